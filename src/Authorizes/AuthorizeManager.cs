@@ -9,7 +9,6 @@ using System.Security.Principal;
 using System.Threading;
 using log4net;
 using CMFNET.CommonLibrary.Misc;
-using CMFNET.CommonLibrary.Extensions;
 using SMSCenter.Authorizes;
 using SMSCenter.Users;
 using SMSCenter.Users.Configs;
@@ -94,7 +93,7 @@ namespace SMSCenter.Authorizes
 
             IsLocalIpAddress(authRequest.ClientIp);
 
-            if (Status != EServiceStatus.Running)
+            if (Status != ServiceStatus.Running)
             {
                 authResponse = new AuthResponse(UserAuthorizeStatus.ServicePending, 0, "service maintance, please try again later.", Guid.Empty);
             }

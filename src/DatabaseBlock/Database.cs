@@ -180,7 +180,7 @@ namespace SMSCenter.DatabaseBlock
         /// Returns the first column of the first row, null when there are no rows, and DBNull when
         /// that value is NULL.
         /// </summary>
-        public object ExecuteScalar(string commandText, CommandType commandType, SqlParameter[] sqlParameters)
+        public object ExecuteScalar(string commandText, CommandType commandType, params SqlParameter[] sqlParameters)
         {
             using (SqlConnection sqlConnection = GetConnection())
             {
@@ -200,7 +200,7 @@ namespace SMSCenter.DatabaseBlock
             }
         }
 
-        public int ExecuteNonQuery(string commandText, CommandType commandType, SqlParameter[] sqlParameters)
+        public int ExecuteNonQuery(string commandText, CommandType commandType, params SqlParameter[] sqlParameters)
         {
             using (SqlConnection sqlConnection = GetConnection())
             {
@@ -245,7 +245,7 @@ namespace SMSCenter.DatabaseBlock
             }
         }
 
-        public DataTable ExecuteDataTable(string commandText, CommandType commandType, SqlParameter[] sqlParameter)
+        public DataTable ExecuteDataTable(string commandText, CommandType commandType, params SqlParameter[] sqlParameter)
         {
             using (SqlConnection sqlConnection = GetConnection())
             {
@@ -329,7 +329,7 @@ namespace SMSCenter.DatabaseBlock
             }
         }
 
-        public DataSet ExecuteDataSet(string commandText, CommandType commandType, SqlParameter[] sqlParameter)
+        public DataSet ExecuteDataSet(string commandText, CommandType commandType, params SqlParameter[] sqlParameter)
         {
             using (SqlConnection sqlConnection = GetConnection())
             {

@@ -22,7 +22,7 @@ namespace SMSCenter.DbJobCommander
         private CancellationTokenSource FThreadCancelationTokenSource;
         private Object FJobTaskSynch;
         private Task FDatabaseJobTask;
-        private CmfProducerConsumerQueue PCQ_JobQue;
+        private TorvonixProducerConsumerQueue PCQ_JobQue;
         private int FThreadSize;
         private int FJobCommanderCheckSecond;
         /// <summary>
@@ -78,7 +78,7 @@ namespace SMSCenter.DbJobCommander
 
             this.FDatabaseJobTask = new Task(FeedDatabaseJobQueue);
 
-            this.PCQ_JobQue = new CmfProducerConsumerQueue();
+            this.PCQ_JobQue = new TorvonixProducerConsumerQueue();
 
             this._interactiveMessage = new InteractiveMessageHelper();
             this._locationSms = new LocationSmsHelper();
@@ -126,7 +126,7 @@ namespace SMSCenter.DbJobCommander
 
             MainSystem.Context.LogSystemInfo("MainSystem stops - 4 : DbJobCommander stopping, waiting the jobque shutdown");
 
-            PCQ_JobQue.Shutdown(initiateShutdown: true);
+            PCQ_JobQue.Shutdown(waitForWorkers: true);
 
             MainSystem.Context.LogSystemInfo("MainSystem stops - 4 : DbJobCommander stopped succeess");
 

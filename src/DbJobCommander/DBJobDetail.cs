@@ -5,10 +5,7 @@ using System.Linq;
 using System.Data.SqlClient;
 using System.Transactions;
 using SMSCenter.DatabaseBlock;
-using GARMENIA.CommonLibrary.Data;
-using GARMENIA.CommonLibrary.Security;
-using Excel;
-using SMSCenter.SystemClasses.Common.Operation;
+using CMFNET.CommonLibrary.Data;
 using SMSCenter.DbJobCommander.CustomizedRecipient;
 using SMSCenter.SystemClasses.Address;
 

@@ -1,5 +1,3 @@
-using SMSCenter.SMSCenter;
-using SMSCenter.Classes.Db;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;

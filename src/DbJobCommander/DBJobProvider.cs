@@ -1,6 +1,5 @@
 using CMFNET.CommonLibrary.Misc;
 using CMFNET.TurkcellLibrary.VoiceMessage;
-using Excel;
 using log4net;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;

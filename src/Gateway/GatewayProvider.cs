@@ -1,5 +1,4 @@
 using System.IO;
-using SMSCenter.CommonLibrary;
 using SMSCenter.Gateway;
 using SMSCenter.Gateway.Formatter;
 using SMSCenter.Gateway.Gateways;

@@ -9,7 +9,6 @@ using Newtonsoft.Json.Linq;
 using RestSharp;
 using System.Data.SqlClient;
 using System.Data;
-using SMSCenter.Users.Accessories;
 using SMSCenter.Users.Configs;
 
 namespace SMSCenter.IYSOrg

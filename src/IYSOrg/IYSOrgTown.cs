@@ -12,17 +12,11 @@ namespace SMSCenter.IYSOrg
 
     using SMSCenter.Gateway.Formatter;
     using SMSCenter.SystemClasses.Address;
-    using SMSCenter.CommonLibrary;
-    using DataTablesDataSetTableAdapters;
-    using SMSCenter.Library;
 
     using SystemClasses;
     using SMSCenter.Gateway.Messages;
     using SystemClasses.Services;
-    using SMSCenter.Gateway.SystemEventLog;
     using SMSCenter.Gateway.Routes;
-    using SMSCenter.Gateway.Statistics;
-    using SMSCenter.Gateway.History;
     using SMSCenter.Gateway.MessageTypes;
     using SMSCenter.Gateway.Templates;
     

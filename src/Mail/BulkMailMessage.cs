@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
-using GARMENIA.CommonLibrary.Data;
+using CMFNET.CommonLibrary.Data;
 
 namespace SMSCenter.Mail
 {

@@ -1,4 +1,4 @@
-using GARMENIA.CommonLibrary.Data;
+using CMFNET.CommonLibrary.Data;
 using System;
 using System.Collections.Generic;
 using System.Data;

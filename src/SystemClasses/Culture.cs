@@ -20,7 +20,7 @@ namespace SMSCenter.SystemClasses
     /// value is the display name.
     /// </summary>
     [Serializable]
-    public class Cultures : XmlConfigFile
+    public class Cultures : ConfigFile.XmlConfigFile
     {
         private readonly SerializableDictionary<string, Culture> cultures;
         private Culture[] allCultures;

@@ -1,7 +1,7 @@
 using System;
 using System.Data.SqlTypes;
 using System.Runtime.Serialization;
-using GARMENIA.CommonLibrary;
+using CMFNET.CommonLibrary;
 
 namespace SMSCenter.SystemClasses
 {

@@ -117,6 +117,10 @@ namespace SMSCenter.Users.Configs
     /// Free is 1, so a default-initialized field (0) matches no named member.
     /// </summary>
     public enum EAllInOneSubscriptionType { Free = 1 }
+    /// <summary>
+    /// The subscription level a user without a subscription row gets.
+    /// </summary>
+    public enum EUserSubscriptionType { Bronze = 1 }
     [Serializable]
     public enum EGatewayOperator
     {

@@ -9,10 +9,7 @@ using System.Text.RegularExpressions;
 using System.Transactions;
 using System.Web;
 using CMFNET.CommonLibrary.Misc;
-using CMFNET.CommonLibrary.Tracing;
-using CMFNET.CommonLibrary.Unity;
 using SMSCenter.IYSOrg;
-using SMSCenter.IYSOrg.Model;
 using SMSCenter.Users.Activation;
 using SMSCenter.Users.Addresses;
 using SMSCenter.Users.AgreementRequestForms;
@@ -29,6 +26,7 @@ using SMSCenter.Users.Roles;
 using SMSCenter.Users.UserNotification;
 using SMSCenter.SystemClasses;
 using SMSCenter.SystemClasses.Services;
+using MainSystem;
 
 namespace SMSCenter.Users
 {

@@ -49,7 +49,7 @@ namespace SMSCenter.BulkMailGateway.Gateways
         /// </summary>
         private readonly object FJobTaskSynch;
 
-        private readonly CmfProducerConsumerQueue PCQ_JobQue;
+        private readonly TorvonixProducerConsumerQueue PCQ_JobQue;
 
         public abstract void DoSendRecipientTask(BulkMailActiveJob activeJob);
 
@@ -121,7 +121,7 @@ namespace SMSCenter.BulkMailGateway.Gateways
 
             FThreadCancelationTokenSource = cancelationTokenSource;
             FJobTaskSynch = new object();
-            PCQ_JobQue = new CmfProducerConsumerQueue();
+            PCQ_JobQue = new TorvonixProducerConsumerQueue();
 
             // Created here but only started in start(), so the worker queue is running before the
             // first job is fed to it.

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 
-using CMFNET.CommonLibrary.Text;
 
 using System.Xml.Serialization; 
 

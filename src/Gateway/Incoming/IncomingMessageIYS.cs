@@ -1,6 +1,4 @@
 using System;
-using SMSCenter.Utils.Logging;
-using SMSCenter.Utils.XmlUtils;
 
 namespace SMSCenter.Gateway.Incoming
 {

@@ -1,5 +1,4 @@
 using System;
-using SMSCenter.Gateway.MessageStorages;
 
 namespace SMSCenter.Gateway.Messages
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GARMENIA.CommonLibrary.Data;
+using CMFNET.CommonLibrary.Data;
 using System.Data.SqlClient;
 using System.Data;
 using SMSCenter.Gateway.Messages;
@@ -9,7 +9,6 @@ using SMSCenter.Gateway;
 using System.Net.Mime;
 using System.Net.Mail;
 using SMSCenter.Utils;
-using SMSCenter.Gateway.MessageTypes.MMSClasses;
 using SMSCenter.Gateway.MessageTypes;
 
 namespace SMSCenter.SystemClasses.Address

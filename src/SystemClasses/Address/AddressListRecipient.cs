@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CMFNET.TurkcellLibrary.GSM;
-using CMFNET.TurkcellLibrary.Validation;
 using System.Data.SqlClient;
 using System.Data;
 using System.Text.RegularExpressions;

@@ -42,7 +42,7 @@ namespace SMSCenter.SystemClasses.Schedule
         {
             // The timer can still fire after the service leaves the Started state, so ticks are
             // ignored unless the service is running.
-            if (Status != ServicesStatus.Started)
+            if (Status != ServiceStatus.Running)
                 return;
 
             // Exceptions are logged and swallowed so that one failing run does not escape the

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GARMENIA.CommonLibrary.Data;
+using CMFNET.CommonLibrary.Data;
 using System.Data.SqlClient;
 using SMSCenter.Gateway.MessageTypes;
 using System.Data;

@@ -2,7 +2,7 @@ namespace SMSCenter.SystemClasses.Services
 {
     using System;
     using System.Runtime.Serialization;
-    using GARMENIA.CommonLibrary;
+    using CMFNET.CommonLibrary;
 
     /// <summary>
     /// Tracks a two-state lifecycle (Stopped/Running), stamps each change in UTC, and raises

@@ -1,21 +1,13 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
-using Inetlab.SMPP;
-using Inetlab.SMPP.Common;
-using Inetlab.SMPP.PDU;
 using System.IO;
 using System.Xml;
 
 using SMSCenter.Utils;
-using SMSCenter.SystemClasses.Config;
-using SMSCenter.SystemClasses.AppLog;
 using SMSCenter.SystemClasses.Exceptions;
 using SMSCenter.SystemClasses.Services;
-using SMSCenter.Transactions;
 
-using SMSCenter.Routes;
-using SMSCenter.Routes.MessageHandling;
 using SMSCenter.Users;
 using SMSCenter.Users.Credits;
 using SMSCenter.Users.Addresses.Countrys;

@@ -2,8 +2,8 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Collections.Generic;
-using MainSystem.Context;
-using SMSCenter.SystemClasses.LogManager;
+using static MainSystem.Context;
+using static SMSCenter.SystemClasses.LogManager;
 namespace SMSCenter.Users.CRM
 {
     /// <summary>

@@ -1,13 +1,5 @@
 using System;
 using System.Data.SqlClient;
-using SMSCenter.SystemClasses.LogManager;
-using SMSCenter.Gateway.Outgoing.OutgoingGroups;
-using SMSCenter.Incoming.IncomingProviders;
-using SMSCenter.Gateway.Outgoing.ClientGateway.ScriptLogging;
-using SMSCenter.Gateway.Notification;
-using SMSCenter.Gateway.Outgoing;
-using SMSCenter.Gateway.Outgoing.LongMessages;
-using SMSCenter.Gateway.Outgoing.MMS.MmsEntity;
 
 
 namespace SMSCenter.Users.Configs

@@ -1,6 +1,5 @@
 using System;
 using System.Data.SqlClient;
-using SMSCenter.Gateway.EndUserEntities;
 
 namespace SMSCenter.Users.Configs
 {

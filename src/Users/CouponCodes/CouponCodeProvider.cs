@@ -1,5 +1,4 @@
 using System;
-using CMFNET.CommonLibrary.Cryptography;
 
 namespace SMSCenter.Users.CouponCodes
 {

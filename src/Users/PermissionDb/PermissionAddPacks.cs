@@ -4,7 +4,6 @@ using System.Linq;
 using System.Data.SqlClient;
 using CMFNET.CommonLibrary.Data;
 using System.Data;
-using MainSystem = SMSCenter.Business.Layer.Permanent.MainSystem;
 
 namespace SMSCenter.Users.PermissionDb
 {

@@ -5,7 +5,6 @@ using System.Data.SqlClient;
 using CMFNET.CommonLibrary.Data;
 using System.Data;
 using CMFNET.CommonLibrary;
-using MainSystem = SMSCenter.Business.Layer.Permanent.MainSystem;
 
 namespace SMSCenter.Users.PermissionDb
 {

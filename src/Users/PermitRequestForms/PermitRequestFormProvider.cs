@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using MainSystem = SMSCenter.Business.Layer.Permanent.MainSystem;
 using SMSCenter.Users.PermitRequestForms;
 using DalAddParameters = CMFNET.CommonLibrary.Data.DalAddParameters;
 

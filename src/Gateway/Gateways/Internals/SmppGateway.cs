@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using SMSCenter.Gateway.Configs;
 using SMSCenter.Gateway.Gateways;
 using SMSCenter.Gateway.Jobs;
 using SMSCenter.Gateway.Messages;

@@ -13,7 +13,6 @@ using System.Xml;
 using SMSCenter.Gateway.Jobs;
 using SMSCenter.Gateway.MessageTypes.Internals;
 using SMSCenter.Gateway.Messages;
-using SMSCenter.Setup;
 using SMSCenter.SystemClasses;
 using SMSCenter.Users.Configs;
 

@@ -10,8 +10,6 @@ using log4net;
 using Newtonsoft.Json;
 using RestSharp;
 
-using SMSCenter.Documents;
-using SMSCenter.Gateway.Exceptions;
 using SMSCenter.Gateway.Gateways.TelvirixHizliOTPGateway.POCOs;
 using SMSCenter.Gateway.Jobs;
 using SMSCenter.Gateway.Messages;

@@ -1,13 +1,9 @@
-using GARMENIA.CommonLibrary.Utility;
 using Newtonsoft.Json;
 using RestSharp;
-using SMSCenter.GarmeRa;
-using SMSCenter.Gateway.Factory;
 using SMSCenter.Gateway.Gateways.TelvirixSSGGateway.POCOs;
 using SMSCenter.Gateway.Gateways.TelvirixSSGGateway.POCOs.MultiSms;
 using SMSCenter.Gateway.Jobs;
 using SMSCenter.Gateway.Messages;
-using SMSCenter.Gateway.XSD.Gateway;
 using SMSCenter.SystemClasses;
 using SMSCenter.Users.Configs;
 using System;

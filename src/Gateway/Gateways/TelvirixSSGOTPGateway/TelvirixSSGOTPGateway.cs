@@ -12,7 +12,6 @@ using SMSCenter.Gateway.Gateways.TelvirixSSGGateway.POCOs.SSGOTP;
 using SMSCenter.Gateway.Gateways.TelvirixSSGOTPGateway.POCOs.SSGOTP;
 using SMSCenter.Gateway.Jobs;
 using SMSCenter.Gateway.Messages;
-using SMSCenter.Statics;
 using SMSCenter.SystemClasses;
 using SMSCenter.Users.Configs;
 

@@ -7,17 +7,13 @@ namespace SMSCenter.Gateway.Gateways.TurkcellGateway
     using System.Web.Services.Protocols;
     using System.Threading;
 
-    using SMSCenter.Gateway.Configs;
     using SMSCenter.Gateway.Gateways;
     using SMSCenter.Gateway.Jobs;
     using SMSCenter.Gateway.Messages;
     using SMSCenter.Gateway.Gateways.TurkcellMMSGateway.TurkcellXmls;
-    using SMSCenter.Gateway.JobProcess;
     using SMSCenter.SystemClasses;
     using CMFNET.MMS.Smil.Mime;
     using System.Collections;
-    using TurkcellMmsResultApp;
-    using SMSCenter.Gateway.Gateways.TurkcellMMSGateway.TurkcellMMSReqRepSend;
     using SMSCenter.Users.Configs;
     using System.Globalization;
     using log4net;

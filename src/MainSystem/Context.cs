@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using log4net;
+using SMSCenter.DatabaseBlock;
+using SMSCenter.SystemClasses;
+using SMSCenter.SystemClasses.Services;
+using SMSCenter.Users;
+using SMSCenter.Authorizes;
+
+namespace MainSystem
+{
+    /// <summary>
+    /// The hub of the running system: creates the services in the order their constructors need,
+    /// starts them, and stops them in reverse order.
+    /// </summary>
+    public static class Context
+    {
+        private static readonly ILog tTelekomServiceLog = LogManager.GetCustomLogger("tTelekomServiceLog");
+        private static readonly Stack<Service> startedServices = new Stack<Service>();
+        private static CancellationTokenSource loopCancellation;
+        private static readonly List<Task> loops = new List<Task>();
+
+        public static Paths Paths { get; private set; }
+        public static Variable Variables { get; private set; }
+        public static DatabaseProvider Databases { get; private set; }
+        public static UserProvider Users { get; private set; }
+        public static AuthorizeManager Authorize { get; private set; }
+
+        public static bool IsStarted { get; private set; }
+
+        public static void Start(string systemFolder)
+        {
+            if (IsStarted)
+            {
+                throw new InvalidOperationException("MainSystem is already started.");
+            }
+            Paths = new Paths(Path.GetFullPath(systemFolder));
+            LogManager.Initialize(Paths.Config);
+            LogSystemInfo("MainSystem starts - 1 : Paths " + Paths.System);
+            Variables = new Variable(Path.Combine(Paths.Config, "variables.xml"));
+            LogSystemInfo("MainSystem starts - 2 : Variables");
+            Databases = new DatabaseProvider();
+            LogSystemInfo("MainSystem starts - 3 : Databases");
+            Users = new UserProvider();
+            LogSystemInfo("MainSystem starts - 4 : Users");
+            Authorize = start(new AuthorizeManager());
+            IsStarted = true;
+            LogSystemInfo("MainSystem started.");
+        }
+
+        public static void Stop()
+        {
+            if (!IsStarted)
+            {
+                throw new SystemNotReadyException();
+            }
+            IsStarted = false;
+            loopCancellation.Cancel();
+            Task.WaitAll(loops.ToArray());
+            loops.Clear();
+            while (startedServices.Count > 0)
+            {
+                Service service = startedServices.Pop();
+                service.Stop();
+                LogSystemInfo("MainSystem stopped " + service.Name);
+            }
+            LogSystemInfo("MainSystem stopped.");
+        }
+
+        private static T start<T>(T service) where T : Service
+        {
+            service.Start();
+            startedServices.Push(service);
+            LogSystemInfo("MainSystem started " + service.Name);
+            return service;
+        }
+
+        private static Task loop(Action work, int seconds)
+        {
+            CancellationToken token = loopCancellation.Token;
+            return Task.Run(() =>
+            {
+                while (!token.WaitHandle.WaitOne(TimeSpan.FromSeconds(seconds)))
+                {
+                    try
+                    {
+                        work();
+                    }
+                    catch (Exception ex)
+                    {
+                        LogSystemError("MainSystem loop " + work.Method.DeclaringType.Name, ex);
+                    }
+                }
+            });
+        }
+
+        public static void LogSystemInfo(string message)
+        {
+            LogManager.SystemLog.Info(message);
+        }
+
+        public static void LogSystemInfoFormat(string format, params object[] args)
+        {
+            LogManager.SystemLog.InfoFormat(format, args);
+        }
+
+        public static void LogSystemError(string message)
+        {
+            LogManager.SystemLog.Error(message);
+        }
+
+        public static void LogSystemError(string message, Exception exception)
+        {
+            LogManager.SystemLog.Error(message, exception);
+        }
+
+        public static void LogTcellServiceInfo(string message)
+        {
+            LogManager.TurkcellServiceLog.Info(message);
+        }
+
+        public static void LogTcellServiceInfoFormat(string format, params object[] args)
+        {
+            LogManager.TurkcellServiceLog.InfoFormat(format, args);
+        }
+
+        public static void LogTcellServiceError(string message)
+        {
+            LogManager.TurkcellServiceLog.Error(message);
+        }
+
+        public static void LogTTelekomInfo(string message)
+        {
+            tTelekomServiceLog.Info(message);
+        }
+
+        public static void LogTTelekomInfoFormat(string format, params object[] args)
+        {
+            tTelekomServiceLog.InfoFormat(format, args);
+        }
+
+        public static void LogTTelekomError(string message)
+        {
+            tTelekomServiceLog.Error(message);
+        }
+    }
+}
