@@ -24,6 +24,7 @@ if ! answers; then
     nohup mariadbd --no-defaults --user=root --datadir="$DIR/data" --socket="$SOCK" \
         --port="$PORT" --bind-address=127.0.0.1 --pid-file="$DIR/mariadbd.pid" \
         --lower-case-table-names=1 --character-set-server=utf8mb4 --collation-server=utf8mb4_general_ci \
+        --old-mode=UTF8_IS_UTF8MB3,NO_NULL_COLLATION_IDS \
         --log-error="$DIR/error.log" --skip-log-bin --max-allowed-packet=64M \
         >/dev/null 2>&1 &
     for _ in $(seq 1 60); do
@@ -33,7 +34,10 @@ if ! answers; then
     answers || { echo "MariaDB did not start; see $DIR/error.log" >&2; exit 1; }
 fi
 
-sql="CREATE USER IF NOT EXISTS 'smscenter'@'%' IDENTIFIED BY 'smscenter';
+# NO_NULL_COLLATION_IDS: MySql.Data 6.9 fails to open a connection when SHOW COLLATION lists collations
+# without an id (MariaDB 10.10+); set here too for a server that was started without it.
+sql="SET GLOBAL old_mode = 'UTF8_IS_UTF8MB3,NO_NULL_COLLATION_IDS';
+CREATE USER IF NOT EXISTS 'smscenter'@'%' IDENTIFIED BY 'smscenter';
 CREATE USER IF NOT EXISTS 'smscenter'@'localhost' IDENTIFIED BY 'smscenter';"
 for db in $DATABASES; do
     sql="$sql

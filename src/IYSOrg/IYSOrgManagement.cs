@@ -536,7 +536,7 @@ namespace SMSCenter.IYSOrg
             foreach (var d in data)
             {
                 var dataRow = dataTable.NewRow();
-                dataRow["DetailId"] = d.Id ?? (object)DBNull.Value;
+                dataRow["DetailId"] = d.Id;
                 // The byte cast requires every status value to fit in 0–255.
                 dataRow["Status"] = (byte)d.Status;
                 dataRow["TransactionId"] = d.TransactionId ?? (object)DBNull.Value;
@@ -544,7 +544,7 @@ namespace SMSCenter.IYSOrg
                 dataRow["SubRequestId"] = d.SubRequestId ?? (object)DBNull.Value;
                 dataRow["RequestStatus"] = d.RequestStatus ?? (object)DBNull.Value;
                 dataRow["CreationDate"] = d.CreationDate ?? (object)DBNull.Value;
-                dataRow["ListRecipientId"] = d.ListRecipientId ?? (object)DBNull.Value;
+                dataRow["ListRecipientId"] = d.ListRecipientId;
                 dataRow["ConsentApplicationStatus"] = d.ConsentApplicationStatus;
                 dataRow["ConsentApplicationResponse"] = d.ConsentApplicationResponse ?? (object)DBNull.Value;
 

@@ -4,11 +4,17 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using log4net;
+using LogManager = SMSCenter.SystemClasses.LogManager;
+using SMSCenter.Authorizes;
+using SMSCenter.BulkMailGateway.Provider;
 using SMSCenter.DatabaseBlock;
+using SMSCenter.Gateway;
+using SMSCenter.IYSOrg;
+using SMSCenter.NotificationManager;
 using SMSCenter.SystemClasses;
+using SMSCenter.SystemClasses.Address;
 using SMSCenter.SystemClasses.Services;
 using SMSCenter.Users;
-using SMSCenter.Authorizes;
 
 namespace MainSystem
 {
@@ -20,6 +26,7 @@ namespace MainSystem
     {
         private static readonly ILog tTelekomServiceLog = LogManager.GetCustomLogger("tTelekomServiceLog");
         private static readonly Stack<Service> startedServices = new Stack<Service>();
+        private static readonly object iysOrgManagerJobTaskSynch = new object();
         private static CancellationTokenSource loopCancellation;
         private static readonly List<Task> loops = new List<Task>();
 
@@ -28,6 +35,9 @@ namespace MainSystem
         public static DatabaseProvider Databases { get; private set; }
         public static UserProvider Users { get; private set; }
         public static AuthorizeManager Authorize { get; private set; }
+        public static GatewayProvider Gateway { get; private set; }
+        public static BulkMailGatewayProvider MailGateway { get; private set; }
+        public static AddressListManager AddressListManager { get; private set; }
 
         public static bool IsStarted { get; private set; }
 
@@ -47,6 +57,13 @@ namespace MainSystem
             Users = new UserProvider();
             LogSystemInfo("MainSystem starts - 4 : Users");
             Authorize = start(new AuthorizeManager());
+            AddressListManager = new AddressListManager();
+            Gateway = start(new GatewayProvider());
+            if (Variables.BulkMailActive)
+            {
+                MailGateway = start(new BulkMailGatewayProvider());
+            }
+            startLoops();
             IsStarted = true;
             LogSystemInfo("MainSystem started.");
         }
@@ -76,6 +93,24 @@ namespace MainSystem
             startedServices.Push(service);
             LogSystemInfo("MainSystem started " + service.Name);
             return service;
+        }
+
+        /// <summary>
+        /// The address-list push and İYS jobs have no service of their own; they run in loops
+        /// while their switches in the gateway variables are on.
+        /// </summary>
+        private static void startLoops()
+        {
+            loopCancellation = new CancellationTokenSource();
+            int seconds = Gateway.Variables.GlobalQueueCheckSecond;
+            if (Gateway.Variables.IsPushNotificationActive)
+            {
+                loops.Add(loop(new PushAddressListUpdates(LogManager.SystemLog).DoWork, seconds));
+            }
+            if (Gateway.Variables.IsIYSOrgActive)
+            {
+                loops.Add(loop(new IYSOrgManagement(LogManager.SystemLog, iysOrgManagerJobTaskSynch).DoWork, seconds));
+            }
         }
 
         private static Task loop(Action work, int seconds)

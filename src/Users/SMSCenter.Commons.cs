@@ -101,7 +101,8 @@ namespace SMSCenter.Users.Addresses {
     /// </summary>
     public enum AddressType:byte
     {
-        ContactAddress = 0x0, BillAddress = 0x1,
+        ContactAddress = 0x0, BillAddress = 0x1, ShippingAddress = 0x2,
+        BillingAddress = BillAddress, Invoice = BillAddress,
     }
 }
 

@@ -9,8 +9,14 @@
 // TransactionScope: connections do not enlist (Auto Enlist=false), so a scope is not transactional: each
 // statement commits on its own, Complete() and rollback by disposing have no effect on the database.
 // SqlConnection.BeginTransaction gives a real MariaDB transaction on that one connection.
+// MariaDB 10.6+ names its 3-byte UTF-8 "utf8mb3" (information_schema columns use it), a name MySql.Data 6.9
+// does not know; the static constructor registers it as an alias of "utf8" in MySql.Data's private charset map.
+// (The server side needs old_mode NO_NULL_COLLATION_IDS, see db/start.sh.)
 using System;
+using System.Collections;
 using System.Data.Common;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using MySql.Data.MySqlClient;
 
 namespace System.Data.SqlClient
@@ -19,6 +25,21 @@ namespace System.Data.SqlClient
     {
         string connectionString = "";
         MySqlConnection inner = new MySqlConnection();
+
+        static SqlConnection()
+        {
+            try
+            {
+                Type map = typeof(MySqlConnection).Assembly.GetType("MySql.Data.MySqlClient.CharSetMap");
+                RuntimeHelpers.RunClassConstructor(map.TypeHandle);
+                foreach (string field in new[] { "mapping", "maxLengths" })
+                {
+                    IDictionary d = (IDictionary)map.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                    if (d != null && d.Contains("utf8") && !d.Contains("utf8mb3")) d["utf8mb3"] = d["utf8"];
+                }
+            }
+            catch (Exception) { } // another MySql.Data build: nothing to patch
+        }
 
         public SqlConnection() { }
         public SqlConnection(string connectionString) { ConnectionString = connectionString; }

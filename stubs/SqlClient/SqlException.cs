@@ -5,6 +5,7 @@
 // deadlock 1213 -> 1205; other errors keep MariaDB's number (0 when the client library gave none).
 using System;
 using System.Data.Common;
+using System.Net.Sockets;
 using MySql.Data.MySqlClient;
 
 namespace System.Data.SqlClient
@@ -32,8 +33,15 @@ namespace System.Data.SqlClient
         {
             if (e is SqlException) return e;
             MySqlException m = e as MySqlException;
-            bool timeout = e is TimeoutException || e.InnerException is TimeoutException
-                || (e.Message != null && e.Message.IndexOf("Timeout expired", StringComparison.OrdinalIgnoreCase) >= 0);
+            bool timeout = false;
+            for (Exception x = e; x != null; x = x.InnerException)
+            {
+                SocketException s = x as SocketException;
+                // Under Mono the socket read timeout MySql.Data uses shows as WouldBlock rather than TimedOut.
+                if (x is TimeoutException || (s != null && (s.SocketErrorCode == SocketError.TimedOut || s.SocketErrorCode == SocketError.WouldBlock))
+                    || (x.Message != null && x.Message.IndexOf("Timeout expired", StringComparison.OrdinalIgnoreCase) >= 0))
+                    timeout = true;
+            }
             if (m == null && !timeout) return e;
             int n = m != null ? m.Number : 0;
             if (timeout || n == 1317 || n == 3024 || n == 1969 || n == 1205) n = -2;

@@ -146,6 +146,17 @@ namespace SMSCenter.Gateway.Messages
         /// </summary>
         PartialSuccessfull = 1100,
 
+        // The operators' own names for the statuses above, as their gateways report them.
+        Processing = WaitSending,
+        SubmittedToProvider = OnRemote, Outgoing = OnRemote, Enroute = OnRemote, Otg_OnOperatorWay = OnRemote,
+        Queued = WaitOnRemote, WaitingResponse = WaitOnRemote, WaitResponseOnRetry = WaitOnRemote,
+        Del_Delivered = Delivered, COMPLETED = Delivered, Success = Delivered,
+        RejectedByMobileOperator = RejectByRemote, Red_Rejected = RejectByRemote,
+        Red_UnessentialStatus = NotDelivered,
+        Invalid_TimeDate_Expired = ExpiredOnRemote, EXPIRED = ExpiredOnRemote, RemoteTimeExpired = ExpiredOnRemote,
+        SendError = ErrorOnSending, ErrorOnConnection = ErrorOnSending, NotSend = UnsubmittedPart,
+        Blacklisted = AddressIsInBlacklist, UnKnownRemoteError = NoDeliveryData,
+
 
         #region DirectionServicesCodes
         // 

@@ -14,5 +14,9 @@ namespace SMSCenter.SystemClasses.Address
         , PermittedAndNotPermitted = 7
         , Free = 8
         ,RequestCreated =9
+        /// <summary>
+        /// No consent filter: a job row whose column is NULL.
+        /// </summary>
+        ,Ignore = 255
     }
 }

@@ -33,7 +33,11 @@ namespace SMSCenter.SystemClasses.Address
         /// </summary>
         NotCkeckSmsPermit = 21,
         OnlySmsPermitted = 22,
-        SmsNotPermitted = 23
+        SmsNotPermitted = 23,
+        /// <summary>
+        /// No consent filter: a job row whose column is NULL.
+        /// </summary>
+        Ignore = 255
         
     }
 }
