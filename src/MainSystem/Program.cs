@@ -1,10 +1,13 @@
 using System;
 using System.Threading;
+using Mono.Unix;
+using Mono.Unix.Native;
 
 namespace MainSystem
 {
     /// <summary>
-    /// Starts the system on the given system folder and runs until SIGINT or SIGTERM.
+    /// Starts the system on the given system folder and runs until SIGINT or SIGTERM, then stops
+    /// it.
     /// </summary>
     public static class Program
     {
@@ -15,12 +18,10 @@ namespace MainSystem
                 Console.Error.WriteLine("usage: SMSCenter.exe <system folder>");
                 return 2;
             }
-            ManualResetEvent stopSignal = new ManualResetEvent(false);
-            Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stopSignal.Set(); };
-            AppDomain.CurrentDomain.ProcessExit += (sender, e) => stopSignal.Set();
+            UnixSignal[] stopSignals = { new UnixSignal(Signum.SIGINT), new UnixSignal(Signum.SIGTERM) };
             Context.Start(args[0]);
             Console.WriteLine("MainSystem started; Ctrl-C stops it.");
-            stopSignal.WaitOne();
+            UnixSignal.WaitAny(stopSignals);
             Context.Stop();
             return 0;
         }

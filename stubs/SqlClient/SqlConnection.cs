@@ -58,7 +58,6 @@ namespace System.Data.SqlClient
         public override string ServerVersion { get { return inner.ServerVersion; } }
         public override ConnectionState State { get { return inner.State; } }
         public override int ConnectionTimeout { get { return inner.ConnectionTimeout; } }
-        public string WorkstationId { get { return Environment.MachineName; } }
 
         public override void Open()
         {
@@ -88,7 +87,6 @@ namespace System.Data.SqlClient
 
         public object Clone() { return new SqlConnection(connectionString); }
         public static void ClearAllPools() { MySqlConnection.ClearAllPools(); }
-        public static void ClearPool(SqlConnection connection) { MySqlConnection.ClearPool(connection.inner); }
 
         protected override void Dispose(bool disposing)
         {

@@ -222,6 +222,5 @@ namespace System.Data.SqlClient
         }
         public override long GetBytes(int i, long dataOffset, byte[] buffer, int bufferOffset, int length) { return r.GetBytes(i, dataOffset, buffer, bufferOffset, length); }
         public override long GetChars(int i, long dataOffset, char[] buffer, int bufferOffset, int length) { return r.GetChars(i, dataOffset, buffer, bufferOffset, length); }
-        public TimeSpan GetTimeSpan(int i) { return (TimeSpan)GetValue(i); }
     }
 }

@@ -53,7 +53,7 @@ namespace System.Data.SqlClient
         public readonly HashSet<string> Assigned = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
         static readonly HashSet<string> StmtStart = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
-        { "SELECT", "INSERT", "UPDATE", "DELETE", "DECLARE", "SET", "IF", "BEGIN", "EXEC", "EXECUTE", "RETURN", "GO", "WHILE" };
+        { "SELECT", "INSERT", "UPDATE", "DELETE", "DECLARE", "SET", "IF", "BEGIN", "EXEC", "EXECUTE", "RETURN", "GO" };
         static readonly HashSet<string> ClauseEnd = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         { "FROM", "WHERE", "GROUP", "ORDER", "HAVING", "UNION", "INTO", "OFFSET" };
         static readonly HashSet<string> NotAlias = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
@@ -562,7 +562,6 @@ namespace System.Data.SqlClient
                     string g = x.S.ToUpperInvariant();
                     if (g == "@@IDENTITY") { r.Add(Tok.Word("LAST_INSERT_ID")); r.Add(Tok.Grp(new List<Tok>())); continue; }
                     if (g == "@@ROWCOUNT") { r.Add(Tok.Word("ROW_COUNT")); r.Add(Tok.Grp(new List<Tok>())); continue; }
-                    if (g == "@@VERSION") { r.Add(Tok.Word("VERSION")); r.Add(Tok.Grp(new List<Tok>())); continue; }
                     r.Add(x); continue;
                 }
                 if (x.Kind == K.Name && next != null && next.Kind == K.Group && IsHint(next)) { r.Add(x); i++; continue; }
@@ -595,7 +594,6 @@ namespace System.Data.SqlClient
                 case "GETDATE": return Call("NOW");
                 case "ISNULL": return Call("IFNULL", Rewrite(args.Kids));
                 case "LEN": return Call("CHAR_LENGTH", Rewrite(args.Kids));
-                case "NEWID": return Call("UUID");
                 case "DATEADD":
                     if (a.Count == 3)
                         return Call("TIMESTAMPADD", Join(new List<Tok> { Tok.Word(Unit(a[0])) }, Rewrite(a[1]), AsDate(a[2])));
@@ -645,7 +643,6 @@ namespace System.Data.SqlClient
                 case "hour": case "hh": return "HOUR";
                 case "minute": case "mi": case "n": return "MINUTE";
                 case "second": case "ss": case "s": return "SECOND";
-                case "millisecond": case "ms": return "MICROSECOND"; // value not scaled: not used by the code
                 default: return "DAY";
             }
         }
@@ -675,7 +672,6 @@ namespace System.Data.SqlClient
                     }
                 case "FLOAT": case "REAL": return new List<Tok> { Tok.Word("DOUBLE") };
                 case "DATETIME": case "DATETIME2": case "SMALLDATETIME": return new List<Tok> { Tok.Word("DATETIME") };
-                case "MONEY": return new List<Tok> { Tok.Word("DECIMAL"), Tok.Grp(new List<Tok> { Tok.Of(K.Num, "19"), Tok.Of(K.Comma, ","), Tok.Of(K.Num, "4") }) };
                 default: return ty;
             }
         }

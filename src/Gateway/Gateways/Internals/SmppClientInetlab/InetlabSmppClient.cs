@@ -27,7 +27,7 @@ namespace SMSCenter.Gateway.Gateways.Internals.SmppClientInetlab
         public SmppDbLog DbLogger;
 
         private InetlabSmppTextLog TextLogger;
-        private SmppClient smppClient;
+        private Inetlab.SMPP.SmppClient smppClient;
 
         private SMPPClientInitializeType smppClientInitializeType;
 
@@ -147,7 +147,7 @@ namespace SMSCenter.Gateway.Gateways.Internals.SmppClientInetlab
         private void InitializeSmppClient(bool immediateResponse,
             int keepAliveInterval, int responseTimeOut, int throttleRate)
         {
-            smppClient = new SmppClient();
+            smppClient = new Inetlab.SMPP.SmppClient();
             // The response timeout is given in seconds and the library expects milliseconds, so 30
             // becomes 30000.
             smppClient.Timeout = responseTimeOut * 1000;
@@ -537,7 +537,7 @@ namespace SMSCenter.Gateway.Gateways.Internals.SmppClientInetlab
         private void client_evDeliverSm(object sender, DeliverSm data)
         {
             // Only delivery receipts are processed; every other incoming deliver_sm is ignored.
-            if (data.MessageType == MessageTypes.SMSC_DeliveryReceipt)
+            if (data.MessageType == Inetlab.SMPP.Common.MessageTypes.SMSC_DeliveryReceipt)
             {
                 try
                 {

@@ -1,0 +1,12 @@
+#!/usr/bin/env bash
+# Builds the program and its tests, brings up MariaDB (db/start.sh) and the stand-ins, runs the tests.
+set -euo pipefail
+cd "$(dirname "$0")"
+export MONO_IOMAP=all
+dotnet build tests/SMSCenter.Tests/SMSCenter.Tests.csproj -v q -nologo
+dotnet build stubs/Services/Services.csproj -v q -nologo
+bash db/start.sh
+mono stubs/Services/bin/Debug/net48/SMSCenter.Stubs.exe "${TMPDIR:-/tmp}/smscenter-stubs" & STUBS=$!
+trap 'kill $STUBS 2>/dev/null || true' EXIT
+mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe \
+    tests/SMSCenter.Tests/bin/Debug/net48/SMSCenter.Tests.dll -parallel none
