@@ -906,7 +906,7 @@ INSERT IGNORE INTO UserRoles (UserId, RoleName) VALUES
 -- (users of a reseller copy from that reseller's admin).
 INSERT IGNORE INTO UserSettings (UserId, ConfigRouteRate, ConfigRouteGatewayGroup, ConfigDefaultMessagePriority,
     ConfigIsCanNegative, ConfigAvailableMessageTypes)
-VALUES (0, '', '', 'Normal', 0, ''),
-       (100000001, '', '', 'Normal', 0, '');
+VALUES (0, 'Standard', 'Default', 'Normal', 0, ''),
+       (100000001, 'Standard', 'Default', 'Normal', 0, '');
 
 INSERT IGNORE INTO UserSettingsTcell (UserId) VALUES (100000001);

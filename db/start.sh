@@ -36,7 +36,9 @@ fi
 
 # NO_NULL_COLLATION_IDS: MySql.Data 6.9 fails to open a connection when SHOW COLLATION lists collations
 # without an id (MariaDB 10.10+); set here too for a server that was started without it.
+# No strict mode: like SQL Server, a value that does not fit a column's type is converted ('' -> 0).
 sql="SET GLOBAL old_mode = 'UTF8_IS_UTF8MB3,NO_NULL_COLLATION_IDS';
+SET GLOBAL sql_mode = 'NO_ENGINE_SUBSTITUTION';
 CREATE USER IF NOT EXISTS 'smscenter'@'%' IDENTIFIED BY 'smscenter';
 CREATE USER IF NOT EXISTS 'smscenter'@'localhost' IDENTIFIED BY 'smscenter';"
 for db in $DATABASES; do

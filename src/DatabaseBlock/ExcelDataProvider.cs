@@ -4,7 +4,7 @@ using System.Data;
 using System.Data.OleDb;
 using System.IO;
 using System.Linq;
-using Excel;
+using ExcelDataReader;
 using MySql.Data.MySqlClient;
 using SMSCenter.Users.PermitRequestForms;
 using CMFNET.CommonLibrary.Misc;
@@ -44,7 +44,7 @@ namespace SMSCenter.DatabaseBlock
 
 
             if (definer.FileName.EndsWith("csv"))
-                excelReader = ExcelReaderFactory.ExcelCsvReader(fs);
+                excelReader = ExcelReaderFactory.CreateCsvReader(fs);
 
 
 
@@ -139,7 +139,7 @@ namespace SMSCenter.DatabaseBlock
 
 
             if (definer.FileName.EndsWith("csv"))
-                excelReader = ExcelReaderFactory.ExcelCsvReader(fs);
+                excelReader = ExcelReaderFactory.CreateCsvReader(fs);
 
 
             ds = excelReader.AsDataSet();

@@ -56,12 +56,15 @@ namespace MainSystem
             LogSystemInfo("MainSystem starts - 3 : Databases");
             Users = new UserProvider();
             LogSystemInfo("MainSystem starts - 4 : Users");
-            Authorize = start(new AuthorizeManager());
+            Authorize = new AuthorizeManager();
+            start(Authorize);
             AddressListManager = new AddressListManager();
-            Gateway = start(new GatewayProvider());
+            Gateway = new GatewayProvider();
+            start(Gateway);
             if (Variables.BulkMailActive)
             {
-                MailGateway = start(new BulkMailGatewayProvider());
+                MailGateway = new BulkMailGatewayProvider();
+                start(MailGateway);
             }
             startLoops();
             IsStarted = true;
@@ -87,12 +90,15 @@ namespace MainSystem
             LogSystemInfo("MainSystem stopped.");
         }
 
-        private static T start<T>(T service) where T : Service
+        /// <summary>
+        /// Services reach each other through the Context while they start, so each is set on the
+        /// Context before it is started.
+        /// </summary>
+        private static void start(Service service)
         {
             service.Start();
             startedServices.Push(service);
             LogSystemInfo("MainSystem started " + service.Name);
-            return service;
         }
 
         /// <summary>

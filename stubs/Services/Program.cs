@@ -13,7 +13,8 @@ namespace SMSCenter.Stubs
             string folder = Path.GetFullPath(args.Length > 0 ? args[0] : "stubs-data");
             Directory.CreateDirectory(folder);
             new SmtpServer(2525, Path.Combine(folder, "smtp")).Start();
-            Console.WriteLine("stubs: listening (smtp 127.0.0.1:2525), keeping what they get in " + folder);
+            new SmppServer(2775, Path.Combine(folder, "smpp")).Start();
+            Console.WriteLine("stubs: listening (smtp 127.0.0.1:2525, smpp 127.0.0.1:2775), keeping what they get in " + folder);
             ManualResetEvent stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
             stop.WaitOne();

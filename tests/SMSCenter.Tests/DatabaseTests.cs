@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
+using System.Data.Common;
 using System.Diagnostics;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
 using MySql.Data.MySqlClient;
 using SMSCenter.DatabaseBlock;
 using Xunit;
@@ -13,7 +16,7 @@ namespace SMSCenter.Tests
     /// Creates the database shimtest with the tables and procedures the tests use, dropping and
     /// recreating them so every run starts from the same rows. Needs the MariaDB of db/start.sh.
     /// </summary>
-    public sealed class DatabaseFixture : IDisposable
+    public sealed class DatabaseFixture
     {
         public const string ConnectionString = "Data Source=127.0.0.1,3307;Initial Catalog=shimtest;User ID=smscenter;Password=smscenter";
 
@@ -53,6 +56,9 @@ namespace SMSCenter.Tests
 
         public DatabaseFixture()
         {
+            // The stand-in SqlConnection's static constructor teaches MySql.Data MariaDB's "utf8mb3";
+            // without it the first statement below fails with a NullReferenceException.
+            RuntimeHelpers.RunClassConstructor(typeof(Database).Assembly.GetType("System.Data.SqlClient.SqlConnection", true).TypeHandle);
             using (MySqlConnection connection = new MySqlConnection("Server=127.0.0.1;Port=3307;User Id=smscenter;Password=smscenter;SslMode=None;CharSet=utf8mb4"))
             {
                 connection.Open();
@@ -60,21 +66,28 @@ namespace SMSCenter.Tests
                 {
                     using (MySqlCommand command = new MySqlCommand(sql, connection))
                     {
-                        command.ExecuteNonQuery();
+                        try
+                        {
+                            command.ExecuteNonQuery();
+                        }
+                        catch (Exception e)
+                        {
+                            throw new InvalidOperationException("fixture SQL failed: " + sql, e);
+                        }
                     }
                 }
             }
             Db = new Database("test", ConnectionString, new Dictionary<string, string>());
-        }
-
-        public void Dispose()
-        {
         }
     }
 
     /// <summary>
     /// The program's Database class over the SqlClient stand-in (stubs/SqlClient) and MariaDB.
     /// Not in the "system" collection: nothing here needs the program started.
+    /// SMSCenter.exe carries the stand-in System.Data.SqlClient types and System.Data.dll the
+    /// framework's, so their names are ambiguous in this project (CS0433) and it has no extern
+    /// alias. The stand-in's types are therefore reached through Database's own signatures
+    /// (Parameters) or late bound (SqlBulkCopy, SqlException.Number).
     /// </summary>
     public class DatabaseTests : IClassFixture<DatabaseFixture>
     {
@@ -85,17 +98,63 @@ namespace SMSCenter.Tests
             db = fixture.Db;
         }
 
+        /// <summary>new T() where T is the return type of witness, which is not called.</summary>
+        private static T Of<T>(Func<T> witness) where T : new()
+        {
+            return new T();
+        }
+
+        /// <summary>
+        /// Parameters(Of(db.GetConnection).CreateCommand().CreateParameter) makes the stand-in's
+        /// SqlParameter from a name and a value (the unopened connection and command are not used).
+        /// </summary>
+        private static Func<string, object, TParameter> Parameters<TParameter>(Func<TParameter> create) where TParameter : DbParameter
+        {
+            return (name, value) =>
+            {
+                TParameter parameter = create();
+                parameter.ParameterName = name;
+                parameter.Value = value;
+                return parameter;
+            };
+        }
+
+        /// <summary>Calls the overload of method that takes exactly the types of args.</summary>
+        private static object Call(object target, string method, params object[] args)
+        {
+            try
+            {
+                return target.GetType().GetMethod(method, Type.GetTypeArray(args)).Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                throw;
+            }
+        }
+
         [Fact]
         public void StoredProcedureFillsOutputInputOutputAndReturnValueIgnoresUndeclaredAndNullsMissing()
         {
-            SqlParameter b = new SqlParameter("@B", SqlDbType.Int) { Direction = ParameterDirection.Output };
-            SqlParameter c = new SqlParameter("@C", "hi") { Direction = ParameterDirection.InputOutput };
-            SqlParameter d = new SqlParameter("@D", SqlDbType.Decimal) { Direction = ParameterDirection.Output, Scale = 2 };
-            SqlParameter t = new SqlParameter("@T", SqlDbType.DateTime) { Direction = ParameterDirection.Output };
-            SqlParameter ret = new SqlParameter("@RETURN_VALUE", SqlDbType.Int) { Direction = ParameterDirection.ReturnValue };
+            var P = Parameters(Of(db.GetConnection).CreateCommand().CreateParameter);
+            var b = P("@B", null);
+            b.SqlDbType = SqlDbType.Int;
+            b.Direction = ParameterDirection.Output;
+            var c = P("@C", "hi");
+            c.Direction = ParameterDirection.InputOutput;
+            var d = P("@D", null);
+            d.SqlDbType = SqlDbType.Decimal;
+            d.Scale = 2;
+            d.Direction = ParameterDirection.Output;
+            var t = P("@T", null);
+            t.SqlDbType = SqlDbType.DateTime;
+            t.Direction = ParameterDirection.Output;
+            var ret = P("@RETURN_VALUE", null);
+            ret.SqlDbType = SqlDbType.Int;
+            ret.Direction = ParameterDirection.ReturnValue;
 
             object first = db.ExecuteScalar("[shimtest].[dbo].[ProcIO]", CommandType.StoredProcedure,
-                new SqlParameter("@a", 21), b, c, d, t, ret, new SqlParameter("@NotDeclared", 5));
+                P("@a", 21), b, c, d, t, ret, P("@NotDeclared", 5));
 
             Assert.Equal(21, Assert.IsType<int>(first));
             Assert.Equal(42, Assert.IsType<int>(b.Value));
@@ -109,8 +168,9 @@ namespace SMSCenter.Tests
         [Fact]
         public void ReaderGivesTheClrTypesTheCodeCastsToOverTwoResultSets()
         {
+            var P = Parameters(Of(db.GetConnection).CreateCommand().CreateParameter);
             bool read = false;
-            db.ExecuteReader("TwoSets", CommandType.StoredProcedure, CommandBehavior.Default, new[] { new SqlParameter("@MinId", 1) }, dr =>
+            db.ExecuteReader("TwoSets", CommandType.StoredProcedure, CommandBehavior.Default, new[] { P("@MinId", 1) }, dr =>
             {
                 Assert.True(dr.Read());
                 Assert.Equal(1, (int)dr["Id"]);
@@ -142,6 +202,7 @@ namespace SMSCenter.Tests
         [Fact]
         public void TheCodesOwnTSqlRunsTopNolockUpsertAndDateAdd()
         {
+            var P = Parameters(Of(db.GetConnection).CreateCommand().CreateParameter);
             // src/Users/Configs/UserSettingsProvider.cs, UpdateUserSettingsOTP, run twice: the first
             // run inserts the row, the second one only updates it.
             for (int round = 0; round < 2; round++)
@@ -163,13 +224,15 @@ namespace SMSCenter.Tests
                         WHERE UserId=@UserId
                       ",
                         CommandType.Text,
-                        new SqlParameter("@ServiceUrl", "http://otp/" + round),
-                        new SqlParameter("@Username", "user" + round),
-                        new SqlParameter("@Password", "pass" + round),
-                        new SqlParameter("@Sender", "SENDER"),
-                        new SqlParameter("@UserId", 77));
+                        P("@ServiceUrl", "http://otp/" + round),
+                        P("@Username", "user" + round),
+                        P("@Password", "pass" + round),
+                        P("@Sender", "SENDER"),
+                        P("@UserId", 77));
+                // The code's own check. (SQL Server gives 2 then 1; the stand-in also counts the
+                // SELECT @C = ... row, so 3 then 2.)
                 Assert.True(result >= 1, "result " + result);
-                Assert.Equal(1, (int)db.ExecuteScalar("SELECT COUNT(0) FROM UserSettingsOTP WHERE UserId=@UserId", CommandType.Text, new SqlParameter("@UserId", 77)));
+                Assert.Equal(1, (int)db.ExecuteScalar("SELECT COUNT(0) FROM UserSettingsOTP WHERE UserId=@UserId", CommandType.Text, P("@UserId", 77)));
 
                 // GetUserSettingsOTP, with the casts of getSettingsOTPFromReader.
                 string url = null, username = null;
@@ -178,7 +241,7 @@ namespace SMSCenter.Tests
                     (@"SELECT top 1 * FROM UserSettingsOTP (nolock) WHERE UserId=@UserId",
                         CommandType.Text,
                         CommandBehavior.Default,
-                        new SqlParameter[] { new SqlParameter("@UserId", 77) },
+                        new[] { P("@UserId", 77) },
                         (_reader) =>
                         {
                             if (_reader.Read())
@@ -196,13 +259,14 @@ namespace SMSCenter.Tests
             // src/Users/PermissionDb/PermissionDbProvider.cs: two of 905551's three messages are
             // from the last 10 days (UTC).
             int _cntSender = (int)db.ExecuteScalar("SELECT COUNT(0) FROM IncomingMessages WHERE SenderAddress=@SenderAddress and createdate > DATEADD(day,-10,getutcdate())", CommandType.Text,
-             new SqlParameter("@SenderAddress", "905551") { Direction = ParameterDirection.Input });
+             P("@SenderAddress", "905551"));
             Assert.Equal(2, _cntSender);
         }
 
         [Fact]
         public void BulkCopyWritesRowsThroughColumnMappings()
         {
+            var P = Parameters(Of(db.GetConnection).CreateCommand().CreateParameter);
             DataTable table = new DataTable("Bulk");
             table.Columns.Add("MessageId", typeof(int));
             table.Columns.Add("MobileAddress", typeof(string));
@@ -213,20 +277,22 @@ namespace SMSCenter.Tests
                 table.Rows.Add(i, "9055" + i, i % 3 == 0 ? null : "t" + i, new DateTime(2024, 1, 1).AddMinutes(i));
             }
 
-            using (SqlBulkCopy bulk = new SqlBulkCopy(db.ConnectionString))
+            Type bulkType = typeof(Database).Assembly.GetType("System.Data.SqlClient.SqlBulkCopy", true);
+            using (IDisposable bulk = (IDisposable)Activator.CreateInstance(bulkType, db.ConnectionString))
             {
-                bulk.DestinationTableName = "dbo.Bulk";
-                bulk.BatchSize = 1000;
-                bulk.ColumnMappings.Add("MessageId", "MessageId");
-                bulk.ColumnMappings.Add("MobileAddress", "Address");
-                bulk.ColumnMappings.Add(2, "Text");
-                bulk.ColumnMappings.Add("When", 4);
-                bulk.WriteToServer(table);
+                bulkType.GetProperty("DestinationTableName").SetValue(bulk, "dbo.Bulk");
+                bulkType.GetProperty("BatchSize").SetValue(bulk, 1000);
+                object mappings = bulkType.GetProperty("ColumnMappings").GetValue(bulk);
+                Call(mappings, "Add", "MessageId", "MessageId");
+                Call(mappings, "Add", "MobileAddress", "Address");
+                Call(mappings, "Add", 2, "Text");
+                Call(mappings, "Add", "When", 4);
+                Call(bulk, "WriteToServer", table);
             }
 
             Assert.Equal(1500, (int)db.ExecuteScalar("SELECT COUNT(0) FROM [dbo].[Bulk]", CommandType.Text));
             Assert.Equal(500, (int)db.ExecuteScalar("SELECT COUNT(0) FROM Bulk WHERE Text IS NULL", CommandType.Text));
-            DataTable row = db.ExecuteDataTable("SELECT Address, Text, Created FROM Bulk WHERE MessageId=@MessageId", CommandType.Text, new SqlParameter("@MessageId", 1234));
+            DataTable row = db.ExecuteDataTable("SELECT Address, Text, Created FROM Bulk WHERE MessageId=@MessageId", CommandType.Text, P("@MessageId", 1234));
             Assert.Equal(1, row.Rows.Count);
             Assert.Equal("90551234", row.Rows[0]["Address"]);
             Assert.Equal("t1234", row.Rows[0]["Text"]);
@@ -237,8 +303,9 @@ namespace SMSCenter.Tests
         public void CommandTimeoutSurfacesAsSqlExceptionNumberMinus2()
         {
             Stopwatch watch = Stopwatch.StartNew();
-            SqlException e = Assert.Throws<SqlException>(() => db.ExecuteNonQueryTimeoutless("SELECT SLEEP(5)", CommandType.Text, null, 1));
-            Assert.Equal(-2, e.Number);
+            DbException e = Assert.ThrowsAny<DbException>(() => db.ExecuteNonQueryTimeoutless("SELECT SLEEP(5)", CommandType.Text, null, 1));
+            Assert.Equal("System.Data.SqlClient.SqlException", e.GetType().FullName);
+            Assert.Equal(-2, e.GetType().GetProperty("Number").GetValue(e));
             Assert.True(watch.Elapsed.TotalSeconds < 4.5, "took " + watch.Elapsed);
         }
     }
