@@ -8,5 +8,11 @@ dotnet build stubs/Services/Services.csproj -v q -nologo
 bash db/start.sh
 mono stubs/Services/bin/Debug/net48/SMSCenter.Stubs.exe "${TMPDIR:-/tmp}/smscenter-stubs" & STUBS=$!
 trap 'kill $STUBS 2>/dev/null || true' EXIT
-mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe \
-    tests/SMSCenter.Tests/bin/Debug/net48/SMSCenter.Tests.dll -parallel none
+packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
+status=0
+mono "$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" \
+    tests/SMSCenter.Tests/bin/Debug/net48/SMSCenter.Tests.dll -parallel none | tee "${TMPDIR:-/tmp}/smscenter-tests.log" || status=$?
+# The closing line in the plain form: N passed, N failed.
+grep -o 'Total: [0-9]*, Errors: [0-9]*, Failed: [0-9]*, Skipped: [0-9]*' "${TMPDIR:-/tmp}/smscenter-tests.log" | tail -1 |
+    awk -F'[:,] *' '{ printf "tests: %d passed, %d failed, %d skipped\n", $2-$4-$6-$8, $4+$6, $8 }'
+exit $status
