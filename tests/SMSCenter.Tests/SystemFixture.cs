@@ -5,7 +5,7 @@ using Xunit;
 namespace SMSCenter.Tests
 {
     /// <summary>
-    /// Starts the program once on a copy of the repository's system folder, against the MariaDB
+    /// Starts the program once on the repository's system folder, against the MariaDB
     /// that db/start.sh brought up, and stops it after the last test.
     /// </summary>
     public sealed class SystemFixture : IDisposable
@@ -19,8 +19,7 @@ namespace SMSCenter.Tests
             {
                 repo = Path.GetDirectoryName(repo);
             }
-            SystemFolder = Path.Combine(Path.GetTempPath(), "smscenter-tests-" + Guid.NewGuid().ToString("N"));
-            copy(Path.Combine(repo, "system"), SystemFolder);
+            SystemFolder = Path.Combine(repo, "system");
             MainSystem.Context.Start(SystemFolder);
         }
 
@@ -29,19 +28,6 @@ namespace SMSCenter.Tests
             if (MainSystem.Context.IsStarted)
             {
                 MainSystem.Context.Stop();
-            }
-        }
-
-        private static void copy(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (string file in Directory.GetFiles(from))
-            {
-                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
-            }
-            foreach (string folder in Directory.GetDirectories(from))
-            {
-                copy(folder, Path.Combine(to, Path.GetFileName(folder)));
             }
         }
     }
