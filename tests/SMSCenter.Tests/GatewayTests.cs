@@ -44,11 +44,12 @@ namespace SMSCenter.Tests
         }
 
         [Fact]
-        public void SmsIsRoutedSplitAndSentThroughSmppAndItsReceiptsAreWritten()
+        public void VeryHighPrioritySmsIsRoutedSplitAndSentSingleShotThroughSmpp()
         {
             string text = new string('a', 150) + "{" + new string('b', 10);
             Message message = new Message(MainSystem.Context.Authorize.SystemAdminUser, "sms");
             message.MessageCategory = MessageCategory.Active;
+            message.Priority = MessagePriority.VeryHigh;
             message.FromName = "SMSCENTER";
             message.Text = text;
             message.AddRecipient("905321234567");

@@ -10,8 +10,8 @@ namespace SMSCenter.Gateway.Jobs
 {
     /// <summary>
     /// The driver of the gateways: every GlobalQueueCheckSecond it takes the active messages and
-    /// hands each to its gateway's DoBulkJob, at most GlobalJobThreadCount at a time; every
-    /// ReportUpdaterSecond it asks the gateways that can request reports for them.
+    /// hands them to their gateways (DoBulkJob, DoSSJob), at most GlobalJobThreadCount at a time;
+    /// every ReportUpdaterSecond it asks the gateways that can request reports for them.
     /// </summary>
     public class GatewayGlobalJob : Service
     {
@@ -23,10 +23,7 @@ namespace SMSCenter.Gateway.Jobs
             GatewayVariables variables = MainSystem.Context.Gateway.Variables;
             cancellation = new CancellationTokenSource();
             List<Task> started = new List<Task>();
-            if (variables.IsGatewayBulkSendingActive)
-            {
-                started.Add(loop(variables.GlobalQueueCheckSecond, sendActiveJobs));
-            }
+            started.Add(loop(variables.GlobalQueueCheckSecond, sendActiveJobs));
             if (variables.IsGatewayReportingActive)
             {
                 started.Add(loop(variables.ReportUpdaterSecond, requestReports));
@@ -61,22 +58,39 @@ namespace SMSCenter.Gateway.Jobs
             });
         }
 
+        /// <summary>
+        /// Very high priority messages (notifications, one-time passwords) go to their gateway as
+        /// one single-shot job per gateway; the others go one bulk job per message while bulk
+        /// sending is on. Expired and finished messages go through DoBulkJob, which archives them.
+        /// </summary>
         private void sendActiveJobs()
         {
             GatewayProvider gateway = MainSystem.Context.Gateway;
             List<ActiveJob> jobs = gateway.Messages.GetActiveJobs(gateway.Variables.GlobalJobThreadCount);
-            Parallel.ForEach(jobs, new ParallelOptions { MaxDegreeOfParallelism = Math.Max(1, gateway.Variables.GlobalJobThreadCount) }, job =>
+            List<ActiveJob> bulk = jobs.Where(j => j.Expired > 0 || j.Sendings == 0 ||
+                (j.Priority != Messages.MessagePriority.VeryHigh && gateway.Variables.IsGatewayBulkSendingActive)).ToList();
+            List<ActiveSSJob> singleShots = jobs.Where(j => !bulk.Contains(j) && j.Priority == Messages.MessagePriority.VeryHigh)
+                .GroupBy(j => j.GatewayName)
+                .Select(g => new ActiveSSJob { GatewayName = g.Key, ItemList = g.Select(j => takeAll(gateway, j)).ToList() }).ToList();
+            Parallel.Invoke(new ParallelOptions { MaxDegreeOfParallelism = Math.Max(1, gateway.Variables.GlobalJobThreadCount) },
+                bulk.Select(j => (Action)(() => gatewayOf(j.GatewayName, j.MessageId)?.DoBulkJob(j)))
+                .Concat(singleShots.Select(ss => (Action)(() => gatewayOf(ss.GatewayName, 0)?.DoSSJob(ss)))).ToArray());
+        }
+
+        private static ActiveSSJobItem takeAll(GatewayProvider gateway, ActiveJob job)
+        {
+            Messages.Message message = gateway.Messages.GetMessage(job.MessageId);
+            return new ActiveSSJobItem { Messg = message, RecpList = gateway.Messages.GetRecipients(job, message, 100, 101, int.MaxValue, int.MaxValue).SelectMany(p => p).ToList() };
+        }
+
+        private GatewayBase gatewayOf(string name, int messageId)
+        {
+            GatewayBase target;
+            if (!MainSystem.Context.Gateway.GatewayCollection.Gateways.TryGetValue(name ?? string.Empty, out target))
             {
-                GatewayBase target;
-                if (gateway.GatewayCollection.Gateways.TryGetValue(job.GatewayName ?? string.Empty, out target))
-                {
-                    target.DoBulkJob(job);
-                }
-                else
-                {
-                    Log.WarnFormat("GatewayGlobalJob: gateway '{0}' of message {1} is not loaded.", job.GatewayName, job.MessageId);
-                }
-            });
+                Log.WarnFormat("GatewayGlobalJob: gateway '{0}' of message {1} is not loaded.", name, messageId);
+            }
+            return target;
         }
 
         private void requestReports()
