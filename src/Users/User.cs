@@ -107,10 +107,6 @@ namespace SMSCenter.Users
                         {
                             this.creditResult = MainSystem.Context.Users.Credits.GetUserCreditResult(this.UserId);
                         }
-                        else
-                        {
-                            this.creditResult = new CreditResult(Decimal.Zero, Decimal.Zero, DateTime.UtcNow);
-                        }
                     }
                 }
                 else

@@ -9,14 +9,14 @@
 //   1900-01-01, as in SQL Server); CAST(x AS INT|VARCHAR(n)|BIT|FLOAT...) -> SIGNED/CHAR(n)/...;
 //   @@IDENTITY -> LAST_INSERT_ID(); @@ROWCOUNT -> ROW_COUNT(); N'..' -> '..'; '+' chains with a string operand
 //   -> CONCAT(..); DECLARE @v type [= x] -> SET @v = NULL|x (session user variables); SELECT @a=x, @b=y FROM ..
-//   -> SELECT x, y INTO @a, @b FROM .. (SELECT @v = @v + x .. over several rows: row by row with := inside a
-//   derived table); EXEC proc a, b / EXEC proc @p=a -> CALL proc(..); DELETE t WHERE ->
+//   -> DO (SELECT COUNT(*) FROM (SELECT @a := x, @b := y FROM .. LIMIT max) AS __acc) (row by row, so
+//   SELECT @v = @v + x accumulates and the last row wins; no affected rows, as in SQL Server);
+//   EXEC proc a, b / EXEC proc @p=a -> CALL proc(..); DELETE t WHERE ->
 //   DELETE FROM t WHERE; DELETE t FROM t alias JOIN .. -> DELETE alias FROM ..; SELECT x, * FROM t -> t.*;
 //   statements without ';' are split at their keywords; IF (..) BEGIN .. END [ELSE ..] / IF [NOT] EXISTS ->
 //   the whole batch runs as BEGIN NOT ATOMIC .. IF .. THEN .. END IF; .. END; -- and /* */ comments and GO dropped.
 // Not translated: OPENDATASOURCE, sys.* catalogs and system procedures, linked servers (the server part of a
-// 4-part name is dropped, so the local database is used), WHILE, TOP inside subqueries. SELECT @v = x over
-// several rows fails (MariaDB 1172) unless x mentions @v.
+// 4-part name is dropped, so the local database is used), WHILE, TOP inside subqueries.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -449,56 +449,31 @@ namespace System.Data.SqlClient
             return null;
         }
 
-        /// <summary>SELECT @a = x, @b = y FROM .. -> SELECT x, y INTO @a, @b FROM ..</summary>
+        /// <summary>SELECT @a = x, @b = y FROM .. -> DO (SELECT COUNT(*) FROM (SELECT @a := x, @b := y FROM .. LIMIT max) AS __acc)</summary>
         void SelectAssign(List<Tok> t)
         {
             int start = 1, end = ListEnd(t, 1);
             List<List<Tok>> items = SplitCommas(t.GetRange(start, end - start), 0);
             if (items.Count == 0 || items[0].Count < 3 || items[0][0].Kind != K.Var || items[0][1].Kind != K.Op || items[0][1].S != "=") return;
-            bool accumulate = false;
             foreach (List<Tok> it in items)
             {
                 if (it.Count < 3 || it[0].Kind != K.Var) return;
-                for (int k = 2; k < it.Count; k++) if (Mentions(it[k], it[0].S)) accumulate = true;
             }
-            if (accumulate)
-            {
-                // SELECT @v = @v + x FROM .. ORDER BY ..: row by row with :=, inside a derived table so that no
-                // result set reaches the caller.
-                List<Tok> inner = new List<Tok> { t[0] };
-                foreach (List<Tok> it in items)
-                {
-                    Assigned.Add(it[0].S);
-                    if (inner.Count > 1) inner.Add(Tok.Of(K.Comma, ","));
-                    inner.Add(it[0]); inner.Add(Tok.Of(K.Op, ":=")); inner.AddRange(it.GetRange(2, it.Count - 2));
-                }
-                inner.AddRange(t.GetRange(end, t.Count - end));
-                inner.Add(Tok.Word("LIMIT")); inner.Add(Tok.Of(K.Num, "18446744073709551615"));
-                t.Clear();
-                t.AddRange(new[] { Tok.Word("SELECT"), Tok.Word("COUNT"), Tok.Grp(new List<Tok> { Tok.Of(K.Op, "*") }), Tok.Word("INTO"),
-                    Tok.Of(K.Var, "@__rows"), Tok.Word("FROM"), Tok.Grp(inner), Tok.Word("AS"), Tok.Word("__acc") });
-                return;
-            }
-            List<Tok> list = new List<Tok>();
-            List<Tok> into = new List<Tok> { Tok.Word("INTO") };
+            // Row by row with := inside a derived table (so SELECT @v = @v + x .. ORDER BY .. accumulates, the
+            // last row wins and no row leaves @v as it was, as in SQL Server), run by DO: no result set reaches
+            // the caller and, as in SQL Server, the assignment adds no affected rows to ExecuteNonQuery's count.
+            List<Tok> inner = new List<Tok> { t[0] };
             foreach (List<Tok> it in items)
             {
-                if (it.Count < 3 || it[0].Kind != K.Var) return;
                 Assigned.Add(it[0].S);
-                if (list.Count > 0) { list.Add(Tok.Of(K.Comma, ",")); into.Add(Tok.Of(K.Comma, ",")); }
-                list.AddRange(it.GetRange(2, it.Count - 2));
-                into.Add(it[0]);
+                if (inner.Count > 1) inner.Add(Tok.Of(K.Comma, ","));
+                inner.Add(it[0]); inner.Add(Tok.Of(K.Op, ":=")); inner.AddRange(it.GetRange(2, it.Count - 2));
             }
-            list.AddRange(into);
-            t.RemoveRange(start, end - start);
-            t.InsertRange(start, list);
-        }
-
-        static bool Mentions(Tok t, string var)
-        {
-            if (t.Kind == K.Var) return string.Equals(t.S, var, StringComparison.OrdinalIgnoreCase);
-            if (t.Kind == K.Group) foreach (Tok k in t.Kids) if (Mentions(k, var)) return true;
-            return false;
+            inner.AddRange(t.GetRange(end, t.Count - end));
+            inner.Add(Tok.Word("LIMIT")); inner.Add(Tok.Of(K.Num, "18446744073709551615"));
+            t.Clear();
+            t.AddRange(new[] { Tok.Word("DO"), Tok.Grp(new List<Tok> { Tok.Word("SELECT"), Tok.Word("COUNT"), Tok.Grp(new List<Tok> { Tok.Of(K.Op, "*") }),
+                Tok.Word("FROM"), Tok.Grp(inner), Tok.Word("AS"), Tok.Word("__acc") }) });
         }
 
         static int ListEnd(List<Tok> t, int from)

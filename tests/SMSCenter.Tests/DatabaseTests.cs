@@ -229,9 +229,8 @@ namespace SMSCenter.Tests
                         P("@Password", "pass" + round),
                         P("@Sender", "SENDER"),
                         P("@UserId", 77));
-                // The code's own check. (SQL Server gives 2 then 1; the stand-in also counts the
-                // SELECT @C = ... row, so 3 then 2.)
-                Assert.True(result >= 1, "result " + result);
+                // As in SQL Server: 2 (insert + update), then 1; the SELECT @C = ... adds no rows.
+                Assert.Equal(2 - round, result);
                 Assert.Equal(1, (int)db.ExecuteScalar("SELECT COUNT(0) FROM UserSettingsOTP WHERE UserId=@UserId", CommandType.Text, P("@UserId", 77)));
 
                 // GetUserSettingsOTP, with the casts of getSettingsOTPFromReader.

@@ -94,7 +94,7 @@ namespace SMSCenter.Users.CouponCodes
        }
 
         /// <summary>
-        /// Never returns null: with no row, the coupon has Id 0 and Code ""; with several rows, the
+        /// Never returns null: with no row, the coupon has Id 0 and a null Code; with several rows, the
         /// last one wins.
         /// </summary>
         public static CouponCode GetNotUsed(int userId, string fixedMobilePhone)
