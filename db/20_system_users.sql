@@ -195,15 +195,6 @@ CREATE TABLE IF NOT EXISTS FileReports (
     CreateDate DATETIME NOT NULL
 );
 
--- Drafts for DraftMessageProvider (no gateway Messages table exists in db/ yet).
-CREATE TABLE IF NOT EXISTS DraftMessages (
-    MessageId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    UserId INT NOT NULL,
-    Text TEXT NULL,
-    CreateDate DATETIME NOT NULL,
-    KEY IX_DraftMessages_UserId (UserId)
-);
-
 -- UserSettingsProvider: one row per user; UserId 0 is the template copied for new resellers.
 -- IsApiUsageEnabled defaults to 1 as UserSettings.IsApiUsageEnabled does (a NULL reads as false).
 CREATE TABLE IF NOT EXISTS UserSettings (
@@ -835,7 +826,8 @@ DROP PROCEDURE IF EXISTS DraftMessage_GetByUserId;
 DELIMITER //
 CREATE PROCEDURE DraftMessage_GetByUserId(IN p_UserId INT)
 BEGIN
-    SELECT MessageId, Text, CreateDate FROM DraftMessages WHERE UserId = p_UserId ORDER BY CreateDate DESC, MessageId DESC;
+    -- A draft is a message saved and not published yet (MessageCategory Draft = 0; Messages is in 30_messages.sql).
+    SELECT MessageId, Text, CreateDate FROM Messages WHERE UserId = p_UserId AND MessageCategory = 0 ORDER BY CreateDate DESC, MessageId DESC;
 END //
 DELIMITER ;
 

@@ -109,6 +109,21 @@ namespace SMSCenter.Tests
             Assert.Equal(new[] { (int)RecipientStatus.Wait }, statusesOf(messageId));
         }
 
+        [Fact]
+        public void SavedMessageIsAUserDraftUntilPublished()
+        {
+            Message message = new Message(MainSystem.Context.Authorize.SystemAdminUser, "sms");
+            message.Text = "draft " + Guid.NewGuid().ToString("N");
+            message.AddRecipient("905321234569");
+            MessageProvider messages = MainSystem.Context.Gateway.Messages;
+            int messageId = messages.SaveMessage(message);
+            Assert.Contains(MainSystem.Context.Users.DraftMessages.GetUserDraftMessages(message.UserId), d => d.MessageId == messageId && d.Text == message.Text);
+
+            messages.PublishDraftMessage(message, null);
+
+            Assert.DoesNotContain(MainSystem.Context.Users.DraftMessages.GetUserDraftMessages(message.UserId), d => d.MessageId == messageId);
+        }
+
         private static int[] statusesOf(int messageId)
         {
             return MainSystem.Context.Databases.System.ExecuteDataTable(
