@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
-using System.Threading.Tasks;
 using log4net;
 using LogManager = SMSCenter.SystemClasses.LogManager;
 using SMSCenter.Authorizes;
 using SMSCenter.BulkMailGateway.Provider;
 using SMSCenter.DatabaseBlock;
 using SMSCenter.Gateway;
-using SMSCenter.IYSOrg;
-using SMSCenter.NotificationManager;
 using SMSCenter.SystemClasses;
 using SMSCenter.SystemClasses.Address;
 using SMSCenter.SystemClasses.Services;
@@ -26,9 +22,6 @@ namespace MainSystem
     {
         private static readonly ILog tTelekomServiceLog = LogManager.GetCustomLogger("tTelekomServiceLog");
         private static readonly Stack<Service> startedServices = new Stack<Service>();
-        private static readonly object iysOrgManagerJobTaskSynch = new object();
-        private static CancellationTokenSource loopCancellation;
-        private static readonly List<Task> loops = new List<Task>();
 
         public static Paths Paths { get; private set; }
         public static Variable Variables { get; private set; }
@@ -66,7 +59,6 @@ namespace MainSystem
                 MailGateway = new BulkMailGatewayProvider();
                 start(MailGateway);
             }
-            startLoops();
             IsStarted = true;
             LogSystemInfo("MainSystem started.");
         }
@@ -78,9 +70,6 @@ namespace MainSystem
                 throw new SystemNotReadyException();
             }
             IsStarted = false;
-            loopCancellation.Cancel();
-            Task.WaitAll(loops.ToArray());
-            loops.Clear();
             while (startedServices.Count > 0)
             {
                 Service service = startedServices.Pop();
@@ -99,43 +88,6 @@ namespace MainSystem
             service.Start();
             startedServices.Push(service);
             LogSystemInfo("MainSystem started " + service.Name);
-        }
-
-        /// <summary>
-        /// The address-list push and İYS jobs have no service of their own; they run in loops
-        /// while their switches in the gateway variables are on.
-        /// </summary>
-        private static void startLoops()
-        {
-            loopCancellation = new CancellationTokenSource();
-            int seconds = Gateway.Variables.GlobalQueueCheckSecond;
-            if (Gateway.Variables.IsPushNotificationActive)
-            {
-                loops.Add(loop(new PushAddressListUpdates(LogManager.SystemLog).DoWork, seconds));
-            }
-            if (Gateway.Variables.IsIYSOrgActive)
-            {
-                loops.Add(loop(new IYSOrgManagement(LogManager.SystemLog, iysOrgManagerJobTaskSynch).DoWork, seconds));
-            }
-        }
-
-        private static Task loop(Action work, int seconds)
-        {
-            CancellationToken token = loopCancellation.Token;
-            return Task.Run(() =>
-            {
-                while (!token.WaitHandle.WaitOne(TimeSpan.FromSeconds(seconds)))
-                {
-                    try
-                    {
-                        work();
-                    }
-                    catch (Exception ex)
-                    {
-                        LogSystemError("MainSystem loop " + work.Method.DeclaringType.Name, ex);
-                    }
-                }
-            });
         }
 
         public static void LogSystemInfo(string message)

@@ -4,6 +4,8 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using SMSCenter.Gateway.Gateways;
+using SMSCenter.IYSOrg;
+using SMSCenter.NotificationManager;
 using SMSCenter.SystemClasses.Services;
 
 namespace SMSCenter.Gateway.Jobs
@@ -11,12 +13,15 @@ namespace SMSCenter.Gateway.Jobs
     /// <summary>
     /// The driver of the gateways: every GlobalQueueCheckSecond it takes the active messages and
     /// hands them to their gateways (DoBulkJob, DoSSJob), at most GlobalJobThreadCount at a time;
-    /// every ReportUpdaterSecond it asks the gateways that can request reports for them.
+    /// every ReportUpdaterSecond it asks the gateways that can request reports for them. While
+    /// their switches are on, it also runs the address-list push and İYS jobs every
+    /// GlobalQueueCheckSecond.
     /// </summary>
     public class GatewayGlobalJob : Service
     {
         private CancellationTokenSource cancellation;
         private Task[] loops;
+        private readonly object iysOrgManagerJobTaskSynch = new object();
 
         protected override void start()
         {
@@ -27,6 +32,14 @@ namespace SMSCenter.Gateway.Jobs
             if (variables.IsGatewayReportingActive)
             {
                 started.Add(loop(variables.ReportUpdaterSecond, requestReports));
+            }
+            if (variables.IsPushNotificationActive)
+            {
+                started.Add(loop(variables.GlobalQueueCheckSecond, new PushAddressListUpdates(Log).DoWork));
+            }
+            if (variables.IsIYSOrgActive)
+            {
+                started.Add(loop(variables.GlobalQueueCheckSecond, new IYSOrgManagement(Log, iysOrgManagerJobTaskSynch).DoWork));
             }
             loops = started.ToArray();
             base.start();
@@ -52,7 +65,7 @@ namespace SMSCenter.Gateway.Jobs
                     }
                     catch (Exception ex)
                     {
-                        Log.Error("GatewayGlobalJob " + work.Method.Name, ex);
+                        Log.Error("GatewayGlobalJob " + work.Method.DeclaringType.Name + "." + work.Method.Name, ex);
                     }
                 }
             });
@@ -67,14 +80,26 @@ namespace SMSCenter.Gateway.Jobs
         {
             GatewayProvider gateway = MainSystem.Context.Gateway;
             List<ActiveJob> jobs = gateway.Messages.GetActiveJobs(gateway.Variables.GlobalJobThreadCount);
-            List<ActiveJob> bulk = jobs.Where(j => j.Expired > 0 || j.Sendings == 0 ||
-                (j.Priority != Messages.MessagePriority.VeryHigh && gateway.Variables.IsGatewayBulkSendingActive)).ToList();
-            List<ActiveSSJob> singleShots = jobs.Where(j => !bulk.Contains(j) && j.Priority == Messages.MessagePriority.VeryHigh)
-                .GroupBy(j => j.GatewayName)
-                .Select(g => new ActiveSSJob { GatewayName = g.Key, ItemList = g.Select(j => takeAll(gateway, j)).ToList() }).ToList();
-            Parallel.Invoke(new ParallelOptions { MaxDegreeOfParallelism = Math.Max(1, gateway.Variables.GlobalJobThreadCount) },
-                bulk.Select(j => (Action)(() => gatewayOf(j.GatewayName, j.MessageId)?.DoBulkJob(j)))
-                .Concat(singleShots.Select(ss => (Action)(() => gatewayOf(ss.GatewayName, 0)?.DoSSJob(ss)))).ToArray());
+            Func<ActiveJob, bool> finished = j => j.Expired > 0 || j.Sendings == 0;
+            List<Action> work = new List<Action>();
+            foreach (ActiveJob job in jobs.Where(j => finished(j) || (j.Priority != Messages.MessagePriority.VeryHigh && gateway.Variables.IsGatewayBulkSendingActive)))
+            {
+                GatewayBase target = gatewayOf(job.GatewayName, job.MessageId);
+                if (target != null)
+                {
+                    work.Add(() => target.DoBulkJob(job));
+                }
+            }
+            foreach (IGrouping<string, ActiveJob> group in jobs.Where(j => !finished(j) && j.Priority == Messages.MessagePriority.VeryHigh).GroupBy(j => j.GatewayName))
+            {
+                GatewayBase target = gatewayOf(group.Key, group.First().MessageId);
+                if (target != null)
+                {
+                    ActiveSSJob singleShot = new ActiveSSJob { GatewayName = group.Key, ItemList = group.Select(j => takeAll(gateway, j)).ToList() };
+                    work.Add(() => target.DoSSJob(singleShot));
+                }
+            }
+            Parallel.Invoke(new ParallelOptions { MaxDegreeOfParallelism = Math.Max(1, gateway.Variables.GlobalJobThreadCount) }, work.ToArray());
         }
 
         private static ActiveSSJobItem takeAll(GatewayProvider gateway, ActiveJob job)

@@ -44,8 +44,6 @@ namespace SMSCenter.Gateway.Messages
             catch (Exception ex) { Log.Error("EX messages: could not roll back recipients being sent.", ex); }
         }
 
-        protected override void stop() { base.stop(); }
-
         /// <summary>
         /// Inserts the message and one Wait row per part of each recipient (own text, else the message text,
         /// split by the message type). An Active message is live at once; a Draft waits for PublishDraftMessage*.
