@@ -2,7 +2,9 @@
 // this machine and keeps what it is sent under the folder given as the first argument.
 using System;
 using System.IO;
+using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace SMSCenter.Stubs
 {
@@ -19,6 +21,22 @@ namespace SMSCenter.Stubs
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
             stop.WaitOne();
             return 0;
+        }
+
+        /// <summary>
+        /// Starts the listener and serves each connection on its own task.
+        /// </summary>
+        public static void Accept(TcpListener listener, Action<TcpClient> serve)
+        {
+            listener.Start();
+            Task.Run(async () =>
+            {
+                while (true)
+                {
+                    TcpClient client = await listener.AcceptTcpClientAsync();
+                    Task.Run(() => serve(client));
+                }
+            });
         }
     }
 }

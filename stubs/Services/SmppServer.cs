@@ -61,15 +61,7 @@ namespace SMSCenter.Stubs
 
         public void Start()
         {
-            listener.Start();
-            Task.Run(async () =>
-            {
-                while (true)
-                {
-                    TcpClient client = await listener.AcceptTcpClientAsync();
-                    Task.Run(() => serve(client));
-                }
-            });
+            Program.Accept(listener, serve);
         }
 
         private void serve(TcpClient client)

@@ -6,7 +6,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 
 namespace SMSCenter.Stubs
 {
@@ -26,15 +25,7 @@ namespace SMSCenter.Stubs
 
         public void Start()
         {
-            listener.Start();
-            Task.Run(async () =>
-            {
-                while (true)
-                {
-                    TcpClient client = await listener.AcceptTcpClientAsync();
-                    Task.Run(() => serve(client));
-                }
-            });
+            Program.Accept(listener, serve);
         }
 
         private void serve(TcpClient client)
