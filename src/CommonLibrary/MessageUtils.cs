@@ -25,17 +25,17 @@ namespace CMFNET.CommonLibrary.Misc
 
         public static int GetSmsMessageLength(string text)
         {
-            return septets(text, false);
+            return septets(text, GetSmsCharacterLength);
         }
 
         public static string[] GetSmsMessageParts(string text)
         {
-            return split(text, 160, 153, ch => GetSmsCharacterLength(ch));
+            return split(text, 160, 153, GetSmsCharacterLength);
         }
 
         public static int GetTurkceSmsMessageLength(string text)
         {
-            return septets(text, true);
+            return septets(text, turkishLength);
         }
 
         public static string[] GetTurkceSmsMessageParts(string text)
@@ -68,12 +68,12 @@ namespace CMFNET.CommonLibrary.Misc
             return TurkishShift.IndexOf(ch) >= 0 ? 2 : GetSmsCharacterLength(ch);
         }
 
-        private static int septets(string text, bool turkish)
+        private static int septets(string text, System.Func<char, int> charLength)
         {
             int length = 0;
             foreach (char ch in text)
             {
-                length += turkish ? turkishLength(ch) : GetSmsCharacterLength(ch);
+                length += charLength(ch);
             }
             return length;
         }
@@ -84,12 +84,7 @@ namespace CMFNET.CommonLibrary.Misc
         /// </summary>
         private static string[] split(string text, int singleSize, int partSize, System.Func<char, int> charLength)
         {
-            int total = 0;
-            foreach (char ch in text)
-            {
-                total += charLength(ch);
-            }
-            if (total <= singleSize)
+            if (septets(text, charLength) <= singleSize)
             {
                 return new[] { text };
             }

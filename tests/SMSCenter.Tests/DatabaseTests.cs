@@ -1,14 +1,16 @@
+extern alias app;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.Common;
 using System.Diagnostics;
-using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Runtime.ExceptionServices;
 using MySql.Data.MySqlClient;
 using SMSCenter.DatabaseBlock;
 using Xunit;
+using SqlBulkCopy = app::System.Data.SqlClient.SqlBulkCopy;
+using SqlConnection = app::System.Data.SqlClient.SqlConnection;
+using SqlException = app::System.Data.SqlClient.SqlException;
+using SqlParameter = app::System.Data.SqlClient.SqlParameter;
 
 namespace SMSCenter.Tests
 {
@@ -58,7 +60,7 @@ namespace SMSCenter.Tests
         {
             // The stand-in SqlConnection's static constructor teaches MySql.Data MariaDB's "utf8mb3";
             // without it the first statement below fails with a NullReferenceException.
-            RuntimeHelpers.RunClassConstructor(typeof(Database).Assembly.GetType("System.Data.SqlClient.SqlConnection", true).TypeHandle);
+            RuntimeHelpers.RunClassConstructor(typeof(SqlConnection).TypeHandle);
             using (MySqlConnection connection = new MySqlConnection("Server=127.0.0.1;Port=3307;User Id=smscenter;Password=smscenter;SslMode=None;CharSet=utf8mb4"))
             {
                 connection.Open();
@@ -84,10 +86,6 @@ namespace SMSCenter.Tests
     /// <summary>
     /// The program's Database class over the SqlClient stand-in (stubs/SqlClient) and MariaDB.
     /// Not in the "system" collection: nothing here needs the program started.
-    /// SMSCenter.exe carries the stand-in System.Data.SqlClient types and System.Data.dll the
-    /// framework's, so their names are ambiguous in this project (CS0433) and it has no extern
-    /// alias. The stand-in's types are therefore reached through Database's own signatures
-    /// (Parameters) or late bound (SqlBulkCopy, SqlException.Number).
     /// </summary>
     public class DatabaseTests : IClassFixture<DatabaseFixture>
     {
@@ -98,45 +96,14 @@ namespace SMSCenter.Tests
             db = fixture.Db;
         }
 
-        /// <summary>new T() where T is the return type of witness, which is not called.</summary>
-        private static T Of<T>(Func<T> witness) where T : new()
+        private static SqlParameter P(string name, object value)
         {
-            return new T();
-        }
-
-        /// <summary>
-        /// Parameters(Of(db.GetConnection).CreateCommand().CreateParameter) makes the stand-in's
-        /// SqlParameter from a name and a value (the unopened connection and command are not used).
-        /// </summary>
-        private static Func<string, object, TParameter> Parameters<TParameter>(Func<TParameter> create) where TParameter : DbParameter
-        {
-            return (name, value) =>
-            {
-                TParameter parameter = create();
-                parameter.ParameterName = name;
-                parameter.Value = value;
-                return parameter;
-            };
-        }
-
-        /// <summary>Calls the overload of method that takes exactly the types of args.</summary>
-        private static object Call(object target, string method, params object[] args)
-        {
-            try
-            {
-                return target.GetType().GetMethod(method, Type.GetTypeArray(args)).Invoke(target, args);
-            }
-            catch (TargetInvocationException e)
-            {
-                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-                throw;
-            }
+            return new SqlParameter(name, value ?? DBNull.Value);
         }
 
         [Fact]
         public void StoredProcedureFillsOutputInputOutputAndReturnValueIgnoresUndeclaredAndNullsMissing()
         {
-            var P = Parameters(Of(db.GetConnection).CreateCommand().CreateParameter);
             var b = P("@B", null);
             b.SqlDbType = SqlDbType.Int;
             b.Direction = ParameterDirection.Output;
@@ -168,7 +135,6 @@ namespace SMSCenter.Tests
         [Fact]
         public void ReaderGivesTheClrTypesTheCodeCastsToOverTwoResultSets()
         {
-            var P = Parameters(Of(db.GetConnection).CreateCommand().CreateParameter);
             bool read = false;
             db.ExecuteReader("TwoSets", CommandType.StoredProcedure, CommandBehavior.Default, new[] { P("@MinId", 1) }, dr =>
             {
@@ -202,7 +168,6 @@ namespace SMSCenter.Tests
         [Fact]
         public void TheCodesOwnTSqlRunsTopNolockUpsertAndDateAdd()
         {
-            var P = Parameters(Of(db.GetConnection).CreateCommand().CreateParameter);
             // src/Users/Configs/UserSettingsProvider.cs, UpdateUserSettingsOTP, run twice: the first
             // run inserts the row, the second one only updates it.
             for (int round = 0; round < 2; round++)
@@ -265,7 +230,6 @@ namespace SMSCenter.Tests
         [Fact]
         public void BulkCopyWritesRowsThroughColumnMappings()
         {
-            var P = Parameters(Of(db.GetConnection).CreateCommand().CreateParameter);
             DataTable table = new DataTable("Bulk");
             table.Columns.Add("MessageId", typeof(int));
             table.Columns.Add("MobileAddress", typeof(string));
@@ -276,17 +240,15 @@ namespace SMSCenter.Tests
                 table.Rows.Add(i, "9055" + i, i % 3 == 0 ? null : "t" + i, new DateTime(2024, 1, 1).AddMinutes(i));
             }
 
-            Type bulkType = typeof(Database).Assembly.GetType("System.Data.SqlClient.SqlBulkCopy", true);
-            using (IDisposable bulk = (IDisposable)Activator.CreateInstance(bulkType, db.ConnectionString))
+            using (SqlBulkCopy bulk = new SqlBulkCopy(db.ConnectionString))
             {
-                bulkType.GetProperty("DestinationTableName").SetValue(bulk, "dbo.Bulk");
-                bulkType.GetProperty("BatchSize").SetValue(bulk, 1000);
-                object mappings = bulkType.GetProperty("ColumnMappings").GetValue(bulk);
-                Call(mappings, "Add", "MessageId", "MessageId");
-                Call(mappings, "Add", "MobileAddress", "Address");
-                Call(mappings, "Add", 2, "Text");
-                Call(mappings, "Add", "When", 4);
-                Call(bulk, "WriteToServer", table);
+                bulk.DestinationTableName = "dbo.Bulk";
+                bulk.BatchSize = 1000;
+                bulk.ColumnMappings.Add("MessageId", "MessageId");
+                bulk.ColumnMappings.Add("MobileAddress", "Address");
+                bulk.ColumnMappings.Add(2, "Text");
+                bulk.ColumnMappings.Add("When", 4);
+                bulk.WriteToServer(table);
             }
 
             Assert.Equal(1500, (int)db.ExecuteScalar("SELECT COUNT(0) FROM [dbo].[Bulk]", CommandType.Text));
@@ -302,9 +264,8 @@ namespace SMSCenter.Tests
         public void CommandTimeoutSurfacesAsSqlExceptionNumberMinus2()
         {
             Stopwatch watch = Stopwatch.StartNew();
-            DbException e = Assert.ThrowsAny<DbException>(() => db.ExecuteNonQueryTimeoutless("SELECT SLEEP(5)", CommandType.Text, null, 1));
-            Assert.Equal("System.Data.SqlClient.SqlException", e.GetType().FullName);
-            Assert.Equal(-2, e.GetType().GetProperty("Number").GetValue(e));
+            SqlException e = Assert.Throws<SqlException>(() => db.ExecuteNonQueryTimeoutless("SELECT SLEEP(5)", CommandType.Text, null, 1));
+            Assert.Equal(-2, e.Number);
             Assert.True(watch.Elapsed.TotalSeconds < 4.5, "took " + watch.Elapsed);
         }
     }
