@@ -1,3 +1,4 @@
+extern alias app;
 using System;
 using System.Data;
 using System.IO;
@@ -13,6 +14,7 @@ using SMSCenter.Users.CRM;
 using SMSCenter.Users.FileReport;
 using SMSCenter.Users.Roles;
 using Xunit;
+using SqlParameter = app::System.Data.SqlClient.SqlParameter;
 
 namespace SMSCenter.Tests
 {
@@ -47,17 +49,13 @@ namespace SMSCenter.Tests
         private static AuthResponse Login(string hint, string password, string ip = "10.1.1.1", bool session = false, bool api = false)
             => Authorize.GetAuthorize(new AuthRequest(hint, password, ip) { IsCreateSession = session, IsApiRequest = api });
 
-        /// <summary>Text SQL through the program's own Databases.System with parameters (the shim's SqlParameter
-        /// shares its name with System.Data's, so the test reaches it by reflection).</summary>
+        /// <summary>Text SQL through the program's own Databases.System, with parameters given as name, value pairs.</summary>
         private static DataTable Sql(string sql, params object[] namesAndValues)
         {
-            Type parameterType = typeof(UserProvider).Assembly.GetType("System.Data.SqlClient.SqlParameter");
-            Array parameters = Array.CreateInstance(parameterType, namesAndValues.Length / 2);
+            SqlParameter[] parameters = new SqlParameter[namesAndValues.Length / 2];
             for (int i = 0; i < parameters.Length; i++)
-                parameters.SetValue(Activator.CreateInstance(parameterType, (string)namesAndValues[2 * i], namesAndValues[2 * i + 1] ?? DBNull.Value), i);
-            object db = MainSystem.Context.Databases.System;
-            MethodInfo execute = db.GetType().GetMethod("ExecuteDataTable", new[] { typeof(string), typeof(CommandType), parameters.GetType() });
-            return (DataTable)execute.Invoke(db, new object[] { sql, CommandType.Text, parameters });
+                parameters[i] = new SqlParameter((string)namesAndValues[2 * i], namesAndValues[2 * i + 1] ?? DBNull.Value);
+            return MainSystem.Context.Databases.System.ExecuteDataTable(sql, CommandType.Text, parameters);
         }
 
         private static object Scalar(string sql, params object[] namesAndValues)
