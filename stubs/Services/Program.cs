@@ -10,13 +10,18 @@ namespace SMSCenter.Stubs
 {
     public static class Program
     {
+        public static HttpServer Http;
+
         public static int Main(string[] args)
         {
             string folder = Path.GetFullPath(args.Length > 0 ? args[0] : "stubs-data");
             Directory.CreateDirectory(folder);
             new SmtpServer(2525, Path.Combine(folder, "smtp")).Start();
             new SmppServer(2775, Path.Combine(folder, "smpp")).Start();
-            Console.WriteLine("stubs: listening (smtp 127.0.0.1:2525, smpp 127.0.0.1:2775), keeping what they get in " + folder);
+            Http = new HttpServer(8088);
+            // Each HTTP stand-in maps its path prefix here, before Http.Start().
+            Http.Start();
+            Console.WriteLine("stubs: listening (smtp 127.0.0.1:2525, smpp 127.0.0.1:2775, http 127.0.0.1:8088), keeping what they get in " + folder);
             ManualResetEvent stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
             stop.WaitOne();
