@@ -103,6 +103,10 @@ namespace SMSCenter.Gateway
         [Config("True")]
         public bool IsPushNotificationActive;
 
+        [Description("İYS otomatik yanıtlarının gönderildiği servis adresi (xml/default.aspx, OptIn.asmx); boşsa kullanıcının RedirectServerUrl'inden seçilir")]
+        [Config("")]
+        public string IncomingReplyServiceUrl;
+
         public GatewayVariables(string configFile)
             : base(configFile)
         {

@@ -525,6 +525,8 @@ namespace SMSCenter.Gateway.Incoming
                                                     </body>
                                                 </packet>";
                 string serviceSendMessageAddress = "http://" + (String.IsNullOrEmpty(user.Settings.RedirectServerUrl) ? "service.smsplatform.example" : user.Settings.RedirectServerUrl.Equals("user.smsplatform.example") ? "service.smsplatform.example" : user.Settings.RedirectServerUrl.Equals("user2.smsplatform.example") ? "service2.smsplatform.example" : user.Settings.RedirectServerUrl.Equals("user3.smsplatform.example") ? "service3.smsplatform.example" : user.Settings.RedirectServerUrl.Equals("test.smsplatform.example") ? "testservice.smsplatform.example" : user.Settings.RedirectServerUrl.Equals("user7.smsplatform.example") ? "service7.smsplatform.example" : user.Settings.RedirectServerUrl.Equals("user6.smsplatform.example") ? "service6.smsplatform.example" : "service.smsplatform.example") + "/xml/default.aspx";
+                if (!String.IsNullOrEmpty(MainSystem.Context.Gateway.Variables.IncomingReplyServiceUrl))
+                    serviceSendMessageAddress = MainSystem.Context.Gateway.Variables.IncomingReplyServiceUrl + "/xml/default.aspx";
                 string loggedRequestStr = requestStr.Replace(@"password=""" + passwordXml + @"""", @"password=""***""");
                 Log.InfoFormat("SendAutoReplyMessageIYS UserId:{0}, sender:{1}, req:{2}, serviceAddress:{3}", user.UserId, message.SenderAddress, loggedRequestStr, serviceSendMessageAddress);
                 //send request to service send xml controller, request send with utf8 type
@@ -567,6 +569,9 @@ namespace SMSCenter.Gateway.Incoming
             {
                 serverUrl = "https://test.smsplatform.example";
             }
+
+            if (!String.IsNullOrEmpty(MainSystem.Context.Gateway.Variables.IncomingReplyServiceUrl))
+                serverUrl = MainSystem.Context.Gateway.Variables.IncomingReplyServiceUrl;
 
             var mpClient = new RestClient(serverUrl);
             var optinRequest = new RestRequest("/Services/LocalServices/OptIn.asmx/SendOptInMessage", Method.POST);

@@ -30,5 +30,6 @@ namespace SMSCenter.Gateway.MessageTypes
         vodafonetckimliksms,
         tckimlikturkcesms,
         verginoturkcesms,
+        telekomturkcesms,
     }
 }

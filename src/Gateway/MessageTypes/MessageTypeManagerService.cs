@@ -142,6 +142,7 @@ namespace SMSCenter.Gateway.MessageTypes
             this.RegisterType(new VodafoneTcKimlikMessageType());
             this.RegisterType(new TcKimlikTurkceSmsMessageType());
             this.RegisterType(new VergiNoTurkceSmsMessageType());
+            this.RegisterType(new TelekomTurkceSmsMessageType());
         }
 
 
