@@ -49,9 +49,8 @@ namespace SMSCenter.Users.AgreementRequestForms
             if (AddressBookId == 0)
                 return;
 
-            // The owner is read through the PermitRequestForm provider with the same id passed in.
-            // That id must therefore refer to a form that provider can read.
-            int UserId = MainSystem.Context.Users.PermitRequestForm.PermitRequestForm_Read(permitRequestFormId).UserId;
+            // The queue entry belongs to the agreement form's owner, as in the standard move.
+            int UserId = MainSystem.Context.Users.AgreementRequestForm.AgreementRequestForm_Read(permitRequestFormId).UserId;
 
             // Queues delivery for the form owner, the same way the standard move does.
             MainSystem.Context.AddressListManager.AddPushQueue(UserId, AddressBookId, listId);

@@ -470,7 +470,7 @@ namespace SMSCenter.Users.AgreementRequestForms
             // All three ids are passed, so at most the one recipient on that list and form is
             // expected.
             MainSystem.Context.Databases.AddressBook.ExecuteReader(
-                "PermitRequestFormRecipient_Temp_ReadByPermitRequestFormIdAndListIdAndListRecipientId",
+                "AgreementRequestFormRecipient_Temp_ReadByPermitRequestFormIdAndListIdAndListRecipientId",
                 System.Data.CommandType.StoredProcedure, System.Data.CommandBehavior.CloseConnection, new SqlParameter[]
                 {
                     new SqlParameter("@AgreementRequestFormId", agreementRequestFormId),
