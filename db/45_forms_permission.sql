@@ -921,3 +921,73 @@ BEGIN
     SELECT * FROM AgreementRequestFormAgreements WHERE FormId = p_formId ORDER BY Id;
 END //
 DELIMITER ;
+
+-- Moving a submitted recipient into the form's list (the address-list area's tables): it gets a new recipient id, joins
+-- p_ListId, its custom field values and contact go with it, and it leaves the *_Temp tables; its consent comes from a
+-- permit request form (PermissionSource 17). p_NewId is the new id, 0 when no such submission of the form waits.
+DROP PROCEDURE IF EXISTS PermitRequestForm_MoveTempRecipient;
+DROP PROCEDURE IF EXISTS PermitRequestForm_MoveTempRecipientForMobileSignature;
+DELIMITER //
+CREATE PROCEDURE PermitRequestForm_MoveTempRecipient(IN p_ListRecipientId INT, IN p_PermitRequestFormId INT, IN p_ListId INT, IN p_FormType TINYINT UNSIGNED,
+    OUT p_NewId INT)
+BEGIN
+    SET p_NewId = 0;
+    IF EXISTS (SELECT 1 FROM PermitRequestFormRecipient_Temp WHERE ListRecipientId = p_ListRecipientId AND PermitRequestFormId = p_PermitRequestFormId) THEN
+        CALL AddressListRecipient_GetPrimaryKey(1, p_NewId);
+        INSERT INTO AddressListRecipient (ListRecipientId, UserId, Name, Surname, MobilePhone, FixedMobilePhone, Email, TcKimlik, Gender,
+            CreateDate, IsActiveSms, IsActiveMail, IsActiveMms, IsActiveIvr, IsActivePush, IsActiveWhatsapp, IsActiveCallCenter,
+            PermissionStatus, KVKKPermissionStatus, CreatedBy, PermissionSource, PermissionProcessDate, PermissionDescription,
+            KVKKPermissionSource, KVKKPermissionProcessDate, KVKKPermissionDescription)
+        SELECT p_NewId, UserId, Name, Surname, FixedMobilePhone, FixedMobilePhone, Email, TcKimlik, Gender, UTC_TIMESTAMP(), IsActiveSms,
+            IsActiveMail, IsActiveMms, IsActiveIvr, IsActivePush, IsActiveWhatsapp, IsActiveCallCenter, IFNULL(PermissionStatus, 0),
+            IFNULL(KVKKPermissionStatus, 0), CreatedBy, 17, UTC_TIMESTAMP(), PermissionDescription, 17, UTC_TIMESTAMP(), KVKKPermissionDescription
+          FROM PermitRequestFormRecipient_Temp WHERE ListRecipientId = p_ListRecipientId;
+        INSERT INTO AddressListRecipientCustomField (IdenticalId, CustomFieldId, ListId, CustomFieldValue)
+        SELECT p_NewId, CustomFieldId, p_ListId, CustomFieldValue FROM PermitRequestFormRecipientCustomField_Temp WHERE ListRecipientId = p_ListRecipientId;
+        INSERT INTO AddressListRecipientContact (ListRecipientId, CityId, DistrictId, FullAddress)
+        SELECT p_NewId, CityId, DistrictId, FullAddress FROM PermitRequestFormRecipientContact_Temp WHERE ListRecipientId = p_ListRecipientId;
+        DELETE FROM PermitRequestFormRecipientCustomField_Temp WHERE ListRecipientId = p_ListRecipientId;
+        DELETE FROM PermitRequestFormRecipientContact_Temp WHERE ListRecipientId = p_ListRecipientId;
+        DELETE FROM PermitRequestFormRecipient_Temp WHERE ListRecipientId = p_ListRecipientId;
+        CALL AddressListRecipient_AddRecipientToList(p_NewId, p_ListId, UTC_TIMESTAMP());
+    END IF;
+END //
+CREATE PROCEDURE PermitRequestForm_MoveTempRecipientForMobileSignature(IN p_ListRecipientId INT, IN p_PermitRequestFormId INT, IN p_ListId INT,
+    IN p_FormType TINYINT UNSIGNED, OUT p_NewId INT)
+BEGIN
+    CALL PermitRequestForm_MoveTempRecipient(p_ListRecipientId, p_PermitRequestFormId, p_ListId, p_FormType, p_NewId);
+END //
+DELIMITER ;
+DROP PROCEDURE IF EXISTS AgreementRequestForm_MoveTempRecipient;
+DROP PROCEDURE IF EXISTS AgreementRequestForm_MoveTempRecipientForMobileSignature;
+DELIMITER //
+CREATE PROCEDURE AgreementRequestForm_MoveTempRecipient(IN p_ListRecipientId INT, IN p_AgreementRequestFormId INT, IN p_ListId INT, IN p_FormType TINYINT UNSIGNED,
+    OUT p_NewId INT)
+BEGIN
+    SET p_NewId = 0;
+    IF EXISTS (SELECT 1 FROM AgreementRequestFormRecipient_Temp WHERE ListRecipientId = p_ListRecipientId AND AgreementRequestFormId = p_AgreementRequestFormId) THEN
+        CALL AddressListRecipient_GetPrimaryKey(1, p_NewId);
+        INSERT INTO AddressListRecipient (ListRecipientId, UserId, Name, Surname, MobilePhone, FixedMobilePhone, Email, TcKimlik, Gender,
+            CreateDate, IsActiveSms, IsActiveMail, IsActiveMms, IsActiveIvr, IsActivePush, IsActiveWhatsapp, IsActiveCallCenter,
+            PermissionStatus, KVKKPermissionStatus, CreatedBy, PermissionSource, PermissionProcessDate, PermissionDescription,
+            KVKKPermissionSource, KVKKPermissionProcessDate, KVKKPermissionDescription)
+        SELECT p_NewId, UserId, Name, Surname, FixedMobilePhone, FixedMobilePhone, Email, TcKimlik, Gender, UTC_TIMESTAMP(), IsActiveSms,
+            IsActiveMail, IsActiveMms, IsActiveIvr, IsActivePush, IsActiveWhatsapp, IsActiveCallCenter, IFNULL(PermissionStatus, 0),
+            IFNULL(KVKKPermissionStatus, 0), CreatedBy, 17, UTC_TIMESTAMP(), PermissionDescription, 17, UTC_TIMESTAMP(), KVKKPermissionDescription
+          FROM AgreementRequestFormRecipient_Temp WHERE ListRecipientId = p_ListRecipientId;
+        INSERT INTO AddressListRecipientCustomField (IdenticalId, CustomFieldId, ListId, CustomFieldValue)
+        SELECT p_NewId, CustomFieldId, p_ListId, CustomFieldValue FROM AgreementRequestFormRecipientCustomField_Temp WHERE ListRecipientId = p_ListRecipientId;
+        INSERT INTO AddressListRecipientContact (ListRecipientId, CityId, DistrictId, FullAddress)
+        SELECT p_NewId, CityId, DistrictId, FullAddress FROM AgreementRequestFormRecipientContact_Temp WHERE ListRecipientId = p_ListRecipientId;
+        DELETE FROM AgreementRequestFormRecipientCustomField_Temp WHERE ListRecipientId = p_ListRecipientId;
+        DELETE FROM AgreementRequestFormRecipientContact_Temp WHERE ListRecipientId = p_ListRecipientId;
+        DELETE FROM AgreementRequestFormRecipient_Temp WHERE ListRecipientId = p_ListRecipientId;
+        CALL AddressListRecipient_AddRecipientToList(p_NewId, p_ListId, UTC_TIMESTAMP());
+    END IF;
+END //
+CREATE PROCEDURE AgreementRequestForm_MoveTempRecipientForMobileSignature(IN p_ListRecipientId INT, IN p_AgreementRequestFormId INT, IN p_ListId INT,
+    IN p_FormType TINYINT UNSIGNED, OUT p_NewId INT)
+BEGIN
+    CALL AgreementRequestForm_MoveTempRecipient(p_ListRecipientId, p_AgreementRequestFormId, p_ListId, p_FormType, p_NewId);
+END //
+DELIMITER ;
