@@ -771,6 +771,7 @@ namespace System.Data.SqlClient
             List<bool> q = new List<bool>(t[0].Quoted);
             Normalize(p, q);
             proc = p[p.Count - 1];
+            if (proc.Length > 64) proc = proc.Substring(0, 64);   // MariaDB names stop at 64 characters (db/*.sql cut them too)
             if (p.Count >= 2) db = p[p.Count - 2];
         }
 
