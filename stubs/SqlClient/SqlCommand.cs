@@ -145,7 +145,7 @@ namespace System.Data.SqlClient
         {
             string db, name;
             TSqlTranslator.SplitProcName(text, out db, out name);
-            List<ProcParam> declared = Declared(db, name);
+            List<ProcParam> declared = Declared(db, ref name);
             if (declared == null) throw new SqlException("Could not find stored procedure '" + text + "'.", 2812, null);
             SqlParameter ret = null;
             foreach (SqlParameter p in parameters) if (p.Direction == ParameterDirection.ReturnValue) ret = p;
@@ -181,7 +181,7 @@ namespace System.Data.SqlClient
                 {
                     string db, name;
                     TSqlTranslator.SplitProcName(proc, out db, out name);
-                    List<ProcParam> d = Declared(db, name);
+                    List<ProcParam> d = Declared(db, ref name);
                     return d == null ? null : d.ConvertAll(x => x.Name);
                 },
                 var =>
@@ -210,8 +210,19 @@ namespace System.Data.SqlClient
         static string Quote(string n) { return "`" + n.Replace("`", "``") + "`"; }
 
         /// <summary>Declared parameters of db.name (db null: the connection's database), null if there is no such procedure.</summary>
-        List<ProcParam> Declared(string db, string name)
+        List<ProcParam> Declared(string db, ref string name)
         {
+            // MariaDB names stop at 64 characters: a longer name is the procedure CONCAT(LEFT(n, 55), '_', LEFT(MD5(LOWER(n)), 8))
+            // where there is one (names that share their first 64 characters), else the name cut at 64 characters.
+            if (name.Length > 64)
+            {
+                string hashed;
+                using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
+                    hashed = name.Substring(0, 55) + "_" + BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(name.ToLowerInvariant()))).Replace("-", "").Substring(0, 8).ToLowerInvariant();
+                List<ProcParam> h = Declared(db, ref hashed);
+                if (h != null) { name = hashed; return h; }
+                name = name.Substring(0, 64);
+            }
             if (db == null) db = connection.Inner.Database;
             string key = connection.ConnectionString + "|" + db + "." + name;
             List<ProcParam> r;

@@ -771,13 +771,7 @@ namespace System.Data.SqlClient
             List<bool> q = new List<bool>(t[0].Quoted);
             Normalize(p, q);
             proc = p[p.Count - 1];
-            if (proc.Length > 64) proc = proc.Substring(0, 64);   // MariaDB names stop at 64 characters (db/*.sql cut them too)
             if (p.Count >= 2) db = p[p.Count - 2];
-            // MariaDB names stop at 64 characters: a longer one is its first 55, '_' and 8 hex digits of the MD5 of its
-            // lower-case form (in SQL: CONCAT(LEFT(n, 55), '_', LEFT(MD5(LOWER(n)), 8))).
-            if (proc.Length > 64)
-                using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
-                    proc = proc.Substring(0, 55) + "_" + BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(proc.ToLowerInvariant()))).Replace("-", "").Substring(0, 8).ToLowerInvariant();
         }
 
         static string Emit(List<Tok> t)

@@ -1,9 +1,12 @@
+extern alias app;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using SMSCenter.SystemClasses.Address;
 using SMSCenter.Users.AgreementRequestForms;
 using SMSCenter.Users.PermitRequestForms;
 using Xunit;
+using SqlParameter = app::System.Data.SqlClient.SqlParameter;
 
 namespace SMSCenter.Tests
 {
@@ -77,6 +80,41 @@ namespace SMSCenter.Tests
             read.Surname = "Demir";
             Permit.PermitRequestFormRecipient_Temp_Update(read);
             Assert.Equal("Demir", Permit.PermitRequestFormRecipient_Temp_Read(recipient.ListRecipientId).Surname);
+        }
+
+        [Fact]
+        public void SubmittedRecipientIsMovedIntoTheFormsListAndQueuedForPush()
+        {
+            AddressListManager lists = MainSystem.Context.AddressListManager;
+            // The owner is a user whose list changes are pushed to its address-book service.
+            Users.User user = MainSystem.Context.Users.CreateUser("form" + NewOwner(), "secret1", 3501);
+            user.Email = user.UserName + "@example.com";
+            int owner = MainSystem.Context.Users.AddUser(user);
+            MainSystem.Context.Databases.System.ExecuteNonQuery("UPDATE UserSettings SET AddressBookServiceUrl='http://127.0.0.1:8088/addressbook' WHERE UserId=@UserId",
+                System.Data.CommandType.Text, new SqlParameter("@UserId", owner));
+            AddressList list = lists.AddressList_Create(new AddressList { UserId = owner, ListName = "Form listesi", CreateDate = DateTime.UtcNow });
+            AddressListCustomField district = lists.AddressListCustomField_Create(new AddressListCustomField { ListId = list.ListId, FieldName = "Ilce" });
+            PermitRequestForm form = NewPermitForm(owner, list.ListId, "Kayit");
+            Permit.PermitRequestFormField_Create(new PermitRequestFormField { PermitRequestFormId = form.Id, LineNumber = 1, CustomFieldId = district.CustomFieldId });
+            Assert.Equal(("Ilce", list.ListId), (Permit.GetCustomFieldById(district.CustomFieldId).CustomFieldValue, Permit.GetCustomFieldById(district.CustomFieldId).ListId));
+
+            string phone = "90536" + random.Next(1000000, 9999999);
+            PermitRequestFormRecipient_Temp submitted = Permit.PermitRequestFormRecipient_Temp_Create(new PermitRequestFormRecipient_Temp
+                { UserId = owner, PermitRequestFormId = form.Id, ListId = list.ListId, Name = "Can", FixedMobilePhone = phone, IsActiveSms = true,
+                  PermissionStatus = EPermissionStatus.Permitted, CreatedBy = owner });
+            Permit.PermitRequestFormRecipientCustomField_Temp_Create(new PermitRequestFormRecipientCustomField_Temp
+                { ListRecipientId = submitted.ListRecipientId, ListId = list.ListId, CustomFieldId = district.CustomFieldId, CustomFieldValue = "Besiktas" });
+
+            // A submission of another form is not moved.
+            Permit.PermitRequestForm_MoveTempRecipient(submitted.ListRecipientId, form.Id + 1, list.ListId, form.FormType);
+            Assert.Equal(phone, Permit.PermitRequestFormRecipient_Temp_Read(submitted.ListRecipientId).FixedMobilePhone);
+
+            Permit.PermitRequestForm_MoveTempRecipient(submitted.ListRecipientId, form.Id, list.ListId, form.FormType);
+            AddressListRecipient moved = lists.AddressListRecipient_GetPushQueue().Single(r => r.FixedMobilePhone == phone);
+            Assert.Equal((owner, list.ListId, EPermissionStatus.Permitted), (moved.UserId, moved.RelListId, moved.PermissionStatus));
+            Assert.Equal(1, lists.AddressList_Read(list.ListId).ActiveRecipientCount);
+            Assert.Equal(0, Permit.PermitRequestFormRecipient_Temp_Read(submitted.ListRecipientId).ListRecipientId);
+            Assert.Empty(Permit.PermitRequestFormRecipientCustomField_Temp_ReadByListRecipientId(submitted.ListRecipientId));
         }
 
         [Fact]
