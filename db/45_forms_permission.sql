@@ -4,29 +4,7 @@ USE smscenter_user;
 -- users' settings (UserPermissionSettings is in 21_user_users.sql; the 2313 shell has its own copy).
 -- A keyword matches a user's ShortNumberKeyword (IYSType 1, stop) or OptInKeyword (IYSType 2, start).
 
--- Same shape as the incoming-messages area's table (read back by IncomingProvider's opt-out and İYS calls).
-CREATE TABLE IF NOT EXISTS IncomingMessages (
-    MessageId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    UserId INT NULL,
-    IYSType TINYINT UNSIGNED NOT NULL DEFAULT 0,
-    Code VARCHAR(8) NULL,
-    Channel VARCHAR(50) NULL,
-    RouteKey VARCHAR(50) NULL,
-    RemoteMsgId VARCHAR(50) NULL,
-    CreateDate DATETIME NOT NULL DEFAULT UTC_TIMESTAMP(),
-    ReciveDate DATETIME NULL,
-    SendDate DATETIME NULL,
-    ReadDate DATETIME NULL,
-    PushDate DATETIME NULL,
-    SenderAddress VARCHAR(50) NULL,
-    RecipientAddress VARCHAR(50) NULL,
-    MessageType TINYINT UNSIGNED NOT NULL DEFAULT 0,
-    Subject VARCHAR(255) NULL,
-    Content VARCHAR(2048) NULL,
-    KEY IX_IncomingMessages_UserId (UserId, PushDate),
-    KEY IX_IncomingMessages_Code (Code),
-    KEY IX_IncomingMessages_SenderAddress (SenderAddress)
-);
+-- IncomingMessages (5650) is the incoming-messages area's table, in 33_incoming.sql.
 CREATE TABLE IF NOT EXISTS IncomingMessages2313 LIKE IncomingMessages;
 CREATE TABLE IF NOT EXISTS UserPermissionSettings2313 LIKE UserPermissionSettings;
 
