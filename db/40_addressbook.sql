@@ -2622,11 +2622,14 @@ CREATE TABLE IF NOT EXISTS AddressbookRecipients (
     KEY IX_AddressbookRecipients_User (UserId)
 );
 
+-- A member row goes with its group or recipient (DeleteGroup / DeleteRecipient then drop recipients left in no group).
 CREATE TABLE IF NOT EXISTS AddressbookMembers (
     GroupId INT NOT NULL,
     RecipientId INT NOT NULL,
     PRIMARY KEY (GroupId, RecipientId),
-    KEY IX_AddressbookMembers_Recipient (RecipientId)
+    KEY IX_AddressbookMembers_Recipient (RecipientId),
+    FOREIGN KEY (GroupId) REFERENCES AddressbookGroups (GroupId) ON DELETE CASCADE,
+    FOREIGN KEY (RecipientId) REFERENCES AddressbookRecipients (RecipientId) ON DELETE CASCADE
 );
 
 -- The legacy book as the names some of its queries use (IsGroupExist, GetGroups and the first zip export read

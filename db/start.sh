@@ -58,4 +58,8 @@ for f in "$HERE"/*.sql; do
     n=$((n + 1))
 done
 
+# The seeded reseller 3501 gets the home a new reseller gets (UserProvider copies this template for a new one).
+mkdir -p "$HERE/../system/homes/3501"
+cp -rn "$HERE/../system/data/hometemplates/reseller.home.template/." "$HERE/../system/homes/3501/"
+
 echo "MariaDB ready on 127.0.0.1:$PORT (data $DIR, $n schema file(s) loaded)"
