@@ -123,6 +123,9 @@ namespace SMSCenter.Tests
             Lists.AddressListRecipient_GetSearchPageableList_AllList(user.UserId, 1, 10, true, false, false, false, false, false, false, false,
                 false, EPermissionStatus.Free, false, EKVKKPermissionStatus.Free, "veli", out int allLists);
             Assert.Equal(1, allLists);
+            Lists.AddressListRecipient_GetSearchPageableList_AllList(user.UserId, 1, 10, false, false, false, false, true, false, false, false,
+                false, EPermissionStatus.Free, false, EKVKKPermissionStatus.Free, phone, out int byPhone);
+            Assert.Equal(1, byPhone);
             Assert.Equal(new[] { "Ali" }, AddressListRecipient.GetSearchPageableList(list.ListId, 1, 10, false, false, true, false, false, false, false,
                 null, EPermissionStatus.Free, "yil", out int bySurname).Select(r => r.Name));
 

@@ -557,6 +557,7 @@ namespace SMSCenter.SystemClasses.Address
             this.Gender = gender;
             this.Birthdate = birthdate;
             this.PermissionStatus = permissionStatus;
+            this.KVKKPermissionStatus = kVKKPermissionStatus;
             this.CreatedBy = createdBy;
 
             return UpdateProperties();
@@ -1515,7 +1516,7 @@ namespace SMSCenter.SystemClasses.Address
                 {
                     _columnList.Add("Birthdate");
                 }
-                if (inEmail)
+                if (inPhone)
                 {
                     _columnList.Add("MobilePhone");
                 }
