@@ -13,7 +13,8 @@ namespace SMSCenter.Tests
 {
     /// <summary>The program's push loop (PushAddressListUpdates, switched on in gatewayVariables.xml) sending address-list
     /// changes made through MainSystem.Context.AddressListManager to each user's AddressBookServiceUrl: the customer
-    /// stand-in under http://127.0.0.1:8088/addressbook/ keeps each call as a line of addressbook/received.log.</summary>
+    /// stand-in under http://127.0.0.1:8088/addressbook/ keeps each call as a line of addressbook/received.log. A new recipient's push (SOAP and REST) is tested in
+    /// AddressListTests.</summary>
     [Collection("system")]
     public class PushTests
     {
@@ -66,20 +67,6 @@ namespace SMSCenter.Tests
                 .FirstOrDefault(l => l.Contains(" " + call + " {") && l.Contains("\"ListRecipientId\":\"" + listRecipientId + "\"")) : null) != null, 20000);
             Assert.NotNull(line);
             return line;
-        }
-
-        [Fact]
-        public void NewRecipientIsPostedWithItsListAndContactAndMarkedPushed()
-        {
-            int user = NewUser("");
-            AddressListRecipient r = NewRecipient(user, "Musteriler");
-            Lists.AddressListRecipientContact_UpdateValues(r.ListRecipientId, 34, 12, "Moda Cd. 1");
-            Serve(user, Rest);
-
-            string line = Received("recipients", r.ListRecipientId);
-            foreach (string field in new[] { "\"Name\":\"Zeynep\"", "\"ListName\":\"Musteriler\"", "\"IsActiveSms\":\"true\"", "\"CityId\":\"34\"", "\"FullAddress\":\"Moda Cd. 1\"" })
-                Assert.Contains(field, line);
-            Assert.True(SpinWait.SpinUntil(() => Pushed("AddressListRecipient", "IsPushed", r.ListRecipientId), 10000));
         }
 
         [Fact]
