@@ -18,8 +18,10 @@ namespace SMSCenter.Stubs
             Directory.CreateDirectory(folder);
             new SmtpServer(2525, Path.Combine(folder, "smtp")).Start();
             new SmppServer(2775, Path.Combine(folder, "smpp")).Start();
+            new Mm7Server(8077, Path.Combine(folder, "mm7")).Start();
             Http = new HttpServer(8088);
             // Each HTTP stand-in maps its path prefix here, before Http.Start().
+            Http.Map("/vodafone/", new VodafoneServer(Path.Combine(folder, "vodafone")).Serve);
             Http.Start();
             Console.WriteLine("stubs: listening (smtp 127.0.0.1:2525, smpp 127.0.0.1:2775, http 127.0.0.1:8088), keeping what they get in " + folder);
             ManualResetEvent stop = new ManualResetEvent(false);

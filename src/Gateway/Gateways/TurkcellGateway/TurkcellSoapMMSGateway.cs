@@ -121,7 +121,7 @@ namespace SMSCenter.Gateway.Gateways.TurkcellGateway
 
                     // parsing to get the parts
 
-                    List<byte[]> messageparts = message.MessageType.GetMessageParts(tRec.Text);
+                    string[] messageparts = message.MessageType.GetMessageParts(tRec.Text);
 
                     tRec.TextParts = messageparts;
                     tRec.PartCount = recipient.PartCount;

@@ -109,12 +109,13 @@ namespace SMSCenter.Gateway.Gateways.TurkcellMMSGateway.TurkcellXmls
 		public SubmitReqReply Request()
 		{
 			StringBuilder builder = new StringBuilder();
-			// Plain HTTP/1.0 on port 80 is used, so the server closes the connection after
-			// replying and ReadToEnd can read the body.
+			// Plain HTTP/1.0 on port 80 (or the port after the server address, "host:port") is
+			// used, so the server closes the connection after replying and ReadToEnd can read the body.
 			builder.AppendLine("POST /Mmsgroup/servlet/messagerouter HTTP/1.0");
 			this.Request(builder);
 			TcpClient client = new TcpClient();
-			client.Connect((string)this.Options["serverAddress"], 80);
+			string[] server = ((string)this.Options["serverAddress"]).Split(':');
+			client.Connect(server[0], server.Length > 1 ? int.Parse(server[1]) : 80);
 			NetworkStream stream = client.GetStream();
 			string requestText = builder.ToString();
 			object password;
