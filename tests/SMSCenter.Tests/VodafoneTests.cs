@@ -107,8 +107,10 @@ namespace SMSCenter.Tests
             // A TCKN job waits a day for its report; once due, the TCKN query's success count decides.
             DataRow waiting = Recipients(tckn, (int)RecipientStatus.WaitingResponse).Single();
             Assert.Equal((int)RecipientStatus.WaitingResponse, Status(waiting));
-            Assert.Contains("/vodafone/tckn\tsendSmsDelivery\tsmscenter-tckn\t", Kept("vodafone/soap.log", "tckn " + token));
-            Assert.Contains("<sendVia>TCKN</sendVia>", Kept("vodafone/soap.log", "<tckn>12345678901</tckn>"));
+            string tcknSend = Kept("vodafone/soap.log", "tckn " + token);
+            Assert.Contains("/vodafone/tckn\tsendSmsDelivery\tsmscenter-tckn\t", tcknSend);
+            Assert.Contains("<sendVia>TCKN</sendVia>", tcknSend);
+            Assert.Contains("<receiver><tckn>12345678901</tckn></receiver>", tcknSend);
             MainSystem.Context.Databases.System.ExecuteNonQuery("UPDATE MessageRecipients SET RequestReportDate=@Date WHERE MessageId=@MessageId", CommandType.Text,
                 new SqlParameter("@Date", DateTime.UtcNow.AddMinutes(-1)), new SqlParameter("@MessageId", tckn));
             DataRow delivered = Recipients(tckn, (int)RecipientStatus.Success).Single();
