@@ -20,6 +20,7 @@ namespace SMSCenter.Stubs
             new SmppServer(2775, Path.Combine(folder, "smpp")).Start();
             Http = new HttpServer(8088);
             // Each HTTP stand-in maps its path prefix here, before Http.Start().
+            TelvirixServer.Map(Http, Path.Combine(folder, "telvirix"));
             Http.Start();
             Console.WriteLine("stubs: listening (smtp 127.0.0.1:2525, smpp 127.0.0.1:2775, http 127.0.0.1:8088), keeping what they get in " + folder);
             ManualResetEvent stop = new ManualResetEvent(false);

@@ -13,7 +13,8 @@ namespace SMSCenter.Gateway.Jobs
     /// <summary>
     /// The driver of the gateways: every GlobalQueueCheckSecond it takes the active messages and
     /// hands them to their gateways (DoBulkJob, DoSSJob), at most GlobalJobThreadCount at a time;
-    /// every ReportUpdaterSecond it asks the gateways that can request reports for them. While
+    /// every ReportUpdaterSecond it has every gateway pull its reports (GetRecipientReport, empty
+    /// in the gateways that pull none; CanRequestReports is false in those that pull them). While
     /// their switches are on, it also runs the address-list push and İYS jobs every
     /// GlobalQueueCheckSecond.
     /// </summary>
@@ -121,7 +122,7 @@ namespace SMSCenter.Gateway.Jobs
         private void requestReports()
         {
             GatewayProvider gateway = MainSystem.Context.Gateway;
-            GatewayBase[] reporting = gateway.GatewayCollection.Gateways.Values.Where(g => g.CanRequestReports).ToArray();
+            GatewayBase[] reporting = gateway.GatewayCollection.Gateways.Values.ToArray();
             Parallel.ForEach(reporting, new ParallelOptions { MaxDegreeOfParallelism = Math.Max(1, gateway.Variables.GlobalReportThreadCount) }, g => g.GetRecipientReport());
         }
     }
