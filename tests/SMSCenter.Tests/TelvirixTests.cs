@@ -32,10 +32,12 @@ namespace SMSCenter.Tests
         private static MessageProvider Messages => MainSystem.Context.Gateway.Messages;
 
         [Fact]
-        public void PimsSmsIsSubmittedWithTheGatewaysCharging()
+        public void PimsSmsIsSubmittedWithTheGatewaysChargingAndAMultipartOneGoesToTheDefaultGateway()
         {
             string token = Guid.NewGuid().ToString("N");
-            int messageId = Send(NewUser("Telvirix"), "sms", MessagePriority.Normal, "Pims " + token, "905321110001");
+            User user = NewUser("Telvirix");
+            int messageId = Send(user, "sms", MessagePriority.Normal, "Pims " + token, "905321110001");
+            int multipart = Send(user, "sms", MessagePriority.Normal, "Pims " + token + new string('x', 160), "905321110002");
 
             DataRow row = WaitForRows(messageId, s => s != 100 && s != 101).Single();
             Assert.Equal((int)RecipientStatus.SubmittedToProvider, Convert.ToInt32(row["StatusId"]));
@@ -43,6 +45,8 @@ namespace SMSCenter.Tests
             string line = Kept("pims", token);
             Assert.Contains("user=smscenter smsType=SMS msisdn=905321110001 header=SENDER serviceKey=SMSCENTER accessChannel=03 chargingAddress=905000000001", line);
             Assert.EndsWith("OK " + row["RemoteMsgId"], line);
+            Assert.Equal(new[] { 206, 206 }, WaitForRows(multipart, s => s == 206).Select(r => Convert.ToInt32(r["StatusId"])));
+            Assert.Equal("Smpp", (string)Db("SELECT GatewayName FROM Messages WHERE MessageId=@MessageId", multipart).Rows[0][0]);
         }
 
         [Fact]
