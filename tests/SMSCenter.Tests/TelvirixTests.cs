@@ -78,7 +78,9 @@ namespace SMSCenter.Tests
         public void VipSmsIsPostedPerRecipientAndPolledToItsDeliveryState()
         {
             string token = Guid.NewGuid().ToString("N");
-            int messageId = Send(NewUser("Telvirix-VIP"), "sms", MessagePriority.Normal, "VIP " + token, "905321110021", "905321110020");
+            User user = NewUser("Telvirix-VIP");
+            int messageId = Send(user, "sms", MessagePriority.Normal, "VIP " + token, "905321110021", "905321110020");
+            int single = Send(user, "sms", MessagePriority.VeryHigh, "VIP-SS " + token, "905321110022");
 
             DataRow[] rows = WaitForRows(messageId, s => s == (int)RecipientStatus.Delivered || s == (int)RecipientStatus.NotDelivered);
             Assert.Equal(new[] { (int)RecipientStatus.Delivered, (int)RecipientStatus.NotDelivered }, rows.Select(r => Convert.ToInt32(r["StatusId"])));
@@ -87,6 +89,7 @@ namespace SMSCenter.Tests
             string line = Kept("vip", token);
             Assert.Contains("gsmno=905321110021 header=SENDER smstype=TX duration=300 onnetsimchange=false otpsim=false messageid=" + rows[0]["RemoteMsgId"], line);
             Assert.Contains("Report user=", Kept("vip", "id=" + rows[0]["RemoteMsgId"] + " -> DELIVRD"));
+            Assert.Equal(206, Convert.ToInt32(WaitForRows(single, s => s == 206).Single()["StatusId"]));
         }
 
         [Fact]
@@ -176,7 +179,7 @@ namespace SMSCenter.Tests
 
             // the operator account of the user: the MMS login fails, the VIP send is refused
             User user = NewUser("Http-TelvirixCorp", "wrong");
-            var mms = new Message(user.UserId, "mms") { MessageCategory = MessageCategory.Active, FromName = "SENDER", Subject = "rejected" };
+            var mms = new Message(user.UserId, "mms") { MessageCategory = MessageCategory.Active, Priority = MessagePriority.VeryHigh, FromName = "SENDER", Subject = "rejected" };
             mms.AddRecipient("905321110071");
             DataRow mmsRow = WaitForRows(Messages.SaveMessage(mms), s => s != 100 && s != 101).Single();
             Assert.Equal((207, "Invalid MMS Account"), (Convert.ToInt32(mmsRow["StatusId"]), (string)mmsRow["RemoteStatus"]));
