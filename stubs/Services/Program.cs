@@ -25,6 +25,7 @@ namespace SMSCenter.Stubs
             Http.Map("/panel/", new PanelServer(Path.Combine(folder, "panel")).Serve);
             Http.Map("/vodafone/", new VodafoneServer(Path.Combine(folder, "vodafone")).Serve);
             Http.Map("/addressbook/", new AddressBookServer(Path.Combine(folder, "addressbook")).Serve);
+            TelvirixServer.Map(Http, Path.Combine(folder, "telvirix"));
             Http.Start();
             Console.WriteLine("stubs: listening (smtp 127.0.0.1:2525, smpp 127.0.0.1:2775, http 127.0.0.1:8088), keeping what they get in " + folder);
             ManualResetEvent stop = new ManualResetEvent(false);
