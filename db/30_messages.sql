@@ -46,6 +46,12 @@ CREATE TABLE IF NOT EXISTS RecipientPendingReports (
   StatusDate DATETIME, RemoteStatus VARCHAR(255), KEY ix_rpr_remote (RemoteMsgId)
 );
 
+-- Answers to asynchronous submits that arrived before the parts they answer were stored as OnAsychRemote.
+CREATE TABLE IF NOT EXISTS RecipientPendingSequenceReports (
+  SequenceId VARCHAR(50) NOT NULL, GatewayName VARCHAR(100), ConnectionId INT, StatusId INT NOT NULL,
+  StatusDate DATETIME, RemoteMsgId VARCHAR(100), RemoteStatus VARCHAR(255), KEY ix_rpsr_seq (SequenceId)
+);
+
 DROP PROCEDURE IF EXISTS Message_Save;
 DROP PROCEDURE IF EXISTS Message_Get;
 DROP PROCEDURE IF EXISTS Message_Update;
@@ -228,6 +234,18 @@ END //
 
 CREATE PROCEDURE Recipient_ApplyPendingReports()
 BEGIN
+  IF EXISTS (SELECT 1 FROM RecipientPendingSequenceReports) THEN
+    UPDATE MessageRecipients r JOIN RecipientPendingSequenceReports p ON p.SequenceId = r.SequenceId
+      AND p.GatewayName = r.GatewayName AND p.ConnectionId = r.ConnectionId
+    SET r.StatusId = p.StatusId, r.StatusDate = p.StatusDate, r.RemoteMsgId = p.RemoteMsgId, r.RemoteStatus = p.RemoteStatus
+    WHERE r.StatusId = 199;
+    UPDATE Messages SET MessageCategory = 1 WHERE MessageCategory = 2 AND MessageId IN (SELECT r.MessageId FROM MessageRecipients r
+      JOIN RecipientPendingSequenceReports p ON p.SequenceId = r.SequenceId AND p.GatewayName = r.GatewayName
+      AND p.ConnectionId = r.ConnectionId WHERE r.StatusId = 100);
+    DELETE p FROM RecipientPendingSequenceReports p JOIN MessageRecipients r ON p.SequenceId = r.SequenceId
+      AND p.GatewayName = r.GatewayName AND p.ConnectionId = r.ConnectionId;
+    DELETE FROM RecipientPendingSequenceReports WHERE StatusDate < UTC_TIMESTAMP() - INTERVAL 3 DAY;
+  END IF;
   IF EXISTS (SELECT 1 FROM RecipientPendingReports) THEN
     UPDATE MessageRecipients r JOIN RecipientPendingReports p ON p.RemoteMsgId = r.RemoteMsgId AND p.GatewayName = r.GatewayName
     SET r.StatusId = p.StatusId, r.StatusDate = p.StatusDate, r.DeliveryDate = p.StatusDate, r.RemoteStatus = p.RemoteStatus
@@ -237,13 +255,18 @@ BEGIN
   END IF;
 END //
 
--- Answer to an asynchronous submit: the parts sent with that sequence on that connection (OnAsychRemote, 199).
+-- Answer to an asynchronous submit: the parts sent with that sequence on that connection (OnAsychRemote, 199);
+-- kept aside when they are not stored as sent yet.
 CREATE PROCEDURE Recipient_SequenceReport(p_Date DATETIME, p_RemoteMsgId VARCHAR(100), p_SequenceId VARCHAR(50),
   p_RemoteStatus VARCHAR(2000), p_StatusId INT, p_GatewayName VARCHAR(100), p_ConnectionId INT)
 BEGIN
   UPDATE MessageRecipients SET StatusId = p_StatusId, StatusDate = p_Date, RemoteMsgId = p_RemoteMsgId,
     RemoteStatus = LEFT(p_RemoteStatus, 255)
   WHERE SequenceId = p_SequenceId AND GatewayName = p_GatewayName AND ConnectionId = p_ConnectionId AND StatusId = 199;
+  IF ROW_COUNT() = 0 THEN
+    INSERT INTO RecipientPendingSequenceReports (SequenceId, GatewayName, ConnectionId, StatusId, StatusDate, RemoteMsgId, RemoteStatus)
+    VALUES (p_SequenceId, p_GatewayName, p_ConnectionId, p_StatusId, p_Date, p_RemoteMsgId, LEFT(p_RemoteStatus, 255));
+  END IF;
   IF p_StatusId = 100 THEN
     UPDATE Messages SET MessageCategory = 1 WHERE MessageCategory = 2 AND MessageId IN
       (SELECT MessageId FROM MessageRecipients WHERE SequenceId = p_SequenceId AND GatewayName = p_GatewayName

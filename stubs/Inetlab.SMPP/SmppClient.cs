@@ -50,7 +50,7 @@ namespace Inetlab.SMPP
         public event DeliverSmEventHandler evDeliverSm;
         /// <summary>submit_sm_resp of a part sent with SubmitAsync.</summary>
         public event SubmitSmRespEventHandler evSubmitComplete;
-        /// <summary>An async submit_sm answered with generic_nack, not sendable, or unanswered when the connection closed.</summary>
+        /// <summary>An async submit_sm answered with generic_nack, or not sendable (not bound, or the write failed).</summary>
         public event PduRejectedEventHandler evPduRejected;
 
         /// <summary>Opens the TCP connection (only from Closed). The program passes false as the third argument; only plain TCP is implemented.</summary>
@@ -126,8 +126,11 @@ namespace Inetlab.SMPP
             {
                 asyncSent[sm.Sequence] = sm;
                 Throttle();
-                if ((Status != ConnectionStatus.Bound || !Send(sm)) && asyncSent.TryRemove(sm.Sequence, out gone))
+                if (Status != ConnectionStatus.Bound || !Send(sm))
+                {
+                    asyncSent.TryRemove(sm.Sequence, out gone);
                     Raise(() => evPduRejected?.Invoke(this, sm));
+                }
             }
         }
 
@@ -264,9 +267,7 @@ namespace Inetlab.SMPP
                 tcp = null;
             }
             foreach (var t in waiting.Values) t.TrySetResult(null);
-            SubmitSm sm;
-            foreach (var seq in asyncSent.Keys)
-                if (asyncSent.TryRemove(seq, out sm)) { var rejected = sm; Raise(() => evPduRejected?.Invoke(this, rejected)); }
+            asyncSent.Clear(); // sent, unanswered async parts get no event: their answers can no longer arrive
             Raise(() => evDisconnected?.Invoke(this));
         }
 

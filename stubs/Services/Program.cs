@@ -17,9 +17,11 @@ namespace SMSCenter.Stubs
             string folder = Path.GetFullPath(args.Length > 0 ? args[0] : "stubs-data");
             Directory.CreateDirectory(folder);
             new SmtpServer(2525, Path.Combine(folder, "smtp")).Start();
-            new SmppServer(2775, Path.Combine(folder, "smpp")).Start();
+            SmppServer smpp = new SmppServer(2775, Path.Combine(folder, "smpp"));
+            smpp.Start();
             Http = new HttpServer(8088);
             // Each HTTP stand-in maps its path prefix here, before Http.Start().
+            Http.Map("/smpp/", smpp.Control);
             Http.Start();
             Console.WriteLine("stubs: listening (smtp 127.0.0.1:2525, smpp 127.0.0.1:2775, http 127.0.0.1:8088), keeping what they get in " + folder);
             ManualResetEvent stop = new ManualResetEvent(false);

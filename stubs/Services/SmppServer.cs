@@ -2,6 +2,8 @@
 // enquire_link and unbind, gives each submit_sm an id MSG<n>, appends one line per part to
 // submitted.log in its folder (time, id, source, dest, data_coding, part i/n, ref, text; tab-separated)
 // and, when registered_delivery asks for a receipt, sends a DELIVRD receipt about a second later.
+// Control (shared HTTP host): GET /smpp/hold keeps submits unanswered, /smpp/down closes every session
+// and refuses connections (as a stopped SMSC), /smpp/up serves again.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,6 +32,7 @@ namespace SMSCenter.Stubs
         private readonly string log;
         private readonly List<Session> sessions = new List<Session>();
         private int count;
+        private string mode = "up";
 
         private class Session
         {
@@ -62,6 +65,20 @@ namespace SMSCenter.Stubs
         public void Start()
         {
             Program.Accept(listener, serve);
+        }
+
+        public HttpReply Control(HttpRequest request)
+        {
+            string to = request.Path.Substring("/smpp/".Length).ToLowerInvariant();
+            if (to != "up" && to != "hold" && to != "down") return new HttpReply("use /smpp/up, /smpp/hold or /smpp/down", "text/plain", 404);
+            lock (sessions)
+            {
+                if (to == "down" && mode != "down") { listener.Stop(); sessions.ForEach(x => x.Stream.Close()); }
+                if (to != "down" && mode == "down") Start();
+                mode = to;
+            }
+            Console.WriteLine("stubs: smpp is " + to);
+            return new HttpReply(to, "text/plain");
         }
 
         private void serve(TcpClient client)
@@ -106,6 +123,7 @@ namespace SMSCenter.Stubs
         private void submit(Session s, uint seq, byte[] b)
         {
             if (s.Bind != BindTransmitter && s.Bind != BindTransceiver) { s.Send(SubmitSm | Resp, 0x04, seq); return; } // ESME_RINVBNDSTS
+            if (mode != "up") return; // held: no answer
             int p = 0;
             cstring(b, ref p); // service_type
             byte sourceTon = b[p++], sourceNpi = b[p++];

@@ -93,17 +93,18 @@ namespace SMSCenter.Gateway.Gateways.Internals
 			
 			FConnectionLock = new object();
 
-			// Only Transmitter mode opens a separate receiver bind for delivery reports, because a
-			// transmitter bind cannot receive them.
-			if (smppInitializeType == SMPPClientInitializeType.Transmitter)
-			{
-				StartListenerThread();
-			}
-
 			TextLogger = new InetlabSmppTextLog();
 			DbLogger = new SmppDbLog();
             FTaskDictionary = new Dictionary<int, Task>();
 			FTaskDictionaryLock = new object();
+
+			// Only Transmitter mode opens a separate receiver bind for delivery reports, because a
+			// transmitter bind cannot receive them. The listener uses the logger and the task
+			// dictionary, so it starts after them.
+			if (smppInitializeType == SMPPClientInitializeType.Transmitter)
+			{
+				StartListenerThread();
+			}
 		}
 		private void StartListenerThread()
 		{

@@ -202,6 +202,8 @@ namespace SMSCenter.Gateway.Gateways.Internals.SmppClientInetlab
                 smppClient.AddrNpi = Convert.ToByte(smppClientInitializeParameters.NPI);
                 smppClient.AddrTon = Convert.ToByte(smppClientInitializeParameters.TON);
                 smppClient.SystemType = (smppClientInitializeParameters.SystemType);
+                Ip = remoteHost;
+                Port = remotePort;
                 smppClient.Connect(remoteHost, remotePort, false);
 
                 if (smppClient.Connected)

@@ -1,0 +1,148 @@
+extern alias app;
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using log4net.Appender;
+using SMSCenter.Gateway.Messages;
+using SMSCenter.SystemClasses;
+using SMSCenter.Users;
+using SMSCenter.Users.Configs;
+using Xunit;
+using SqlParameter = app::System.Data.SqlClient.SqlParameter;
+
+namespace SMSCenter.Tests
+{
+    /// <summary>
+    /// The SMPP gateway SmppTx (transmitter bind + receiver bind, asynchronous submits), reached by the users of
+    /// the gateway group SmppTransmitter, against the SMSC stand-in that test.sh starts (controlled through
+    /// http://127.0.0.1:8088/smpp/{hold,down,up}).
+    /// </summary>
+    [Collection("system")]
+    public class SmppTests
+    {
+        public SmppTests(SystemFixture system) { }
+
+        [Fact]
+        public void TransmitterGatewaySubmitsAsynchronouslyAndTakesReceiptsOnItsReceiverBind()
+        {
+            string text = new string('a', 150) + " " + Guid.NewGuid().ToString("N");
+            int messageId = send(text);
+
+            Assert.Equal(new[] { (int)RecipientStatus.Delivered, (int)RecipientStatus.Delivered },
+                waitForStatuses(messageId, s => s == (int)RecipientStatus.Delivered));
+            string[] remoteIds = sql("SELECT RemoteMsgId FROM MessageRecipients WHERE MessageId=@Id ORDER BY OrderId", messageId)
+                .Rows.Cast<DataRow>().Select(r => (string)r[0]).ToArray();
+            Assert.All(remoteIds, id => Assert.StartsWith("MSG", id));
+            Assert.Equal(2, remoteIds.Distinct().Count());
+
+            // the PDUs in the DB log: two async submits of the message, the answers and receipts by remote id
+            string[] rows = waitFor(() =>
+            {
+                string[] found = sql("SELECT CONCAT(Operation, ' ', RemoteMsgId) FROM SmppLog WHERE Gateway='SmppTx' AND (MessageId=@Id OR RemoteMsgId IN (@R1, @R2)) ORDER BY Operation, RemoteMsgId",
+                    messageId, remoteIds[0], remoteIds[1]).Rows.Cast<DataRow>().Select(r => (string)r[0]).ToArray();
+                return found.Length == 6 ? found : null;
+            });
+            Assert.Equal(new[] { "StatusReportReceived " + remoteIds[0], "StatusReportReceived " + remoteIds[1], "SubmitMessageAsynchron -1", "SubmitMessageAsynchron -1",
+                "SubmitResponseAsyncReceived " + remoteIds[0], "SubmitResponseAsyncReceived " + remoteIds[1] }, rows.OrderBy(r => r, StringComparer.Ordinal));
+
+            // and in the text log
+            string log = textLog();
+            Assert.Contains("ASynchMessageSubmitted Message Id : " + messageId, log);
+            Assert.Contains("SubmitResponseAsync MessageID: " + remoteIds[1], log);
+            Assert.Contains("MessageID: " + remoteIds[1] + "\n", log);
+            Assert.Contains("SmppClient bound. Bind result : system is SMSCSTUB", log);
+        }
+
+        [Fact]
+        public void DroppedConnectionMarksThePendingSubmitsAndSendingResumesWhenTheSmscIsBack()
+        {
+            try
+            {
+                smsc("hold");
+                int pending = send("held " + Guid.NewGuid().ToString("N"));
+                Assert.Equal(new[] { (int)RecipientStatus.OnAsychRemote }, waitForStatuses(pending, s => s == (int)RecipientStatus.OnAsychRemote));
+
+                smsc("down");
+                Assert.Equal(new[] { (int)RecipientStatus.UnknownAsynchOnRemote }, waitForStatuses(pending, s => s == (int)RecipientStatus.UnknownAsynchOnRemote));
+
+                int later = send("later " + Guid.NewGuid().ToString("N"));
+                Thread.Sleep(3000);
+                Assert.Equal(new[] { (int)RecipientStatus.Wait }, statusesOf(later));
+
+                smsc("up");
+                int[] statuses = waitForStatuses(later, s => s == (int)RecipientStatus.OnRemote || s == (int)RecipientStatus.Delivered);
+                Assert.Contains(statuses.Single(), new[] { (int)RecipientStatus.OnRemote, (int)RecipientStatus.Delivered });
+                Assert.StartsWith("MSG", (string)sql("SELECT RemoteMsgId FROM MessageRecipients WHERE MessageId=@Id", later).Rows[0][0]);
+            }
+            finally
+            {
+                smsc("up");
+            }
+        }
+
+        /// <summary>An active sms from a new user of the gateway group SmppTransmitter to a Turkish mobile.</summary>
+        private static int send(string text)
+        {
+            UserProvider users = MainSystem.Context.Users;
+            User user = users.CreateUser("smpp" + Guid.NewGuid().ToString("N").Substring(0, 12), "secret1", 3501);
+            user.Name = "Smpp"; user.Surname = "Tx"; user.Email = user.UserName + "@example.com"; user.UserGroup = "F";
+            user.UserId = users.AddUser(user);
+            users.SettingsProvider.UpdateConfigSettings(new UserSettings { UserId = user.UserId, ConfigRouteRate = "Standard",
+                ConfigRouteGatewayGroup = "SmppTransmitter", ConfigDefaultMessagePriority = "Normal", ConfigAvailableMessageTypes = "sms" });
+
+            Message message = new Message(user.UserId, "sms");
+            message.MessageCategory = MessageCategory.Active;
+            message.FromName = "SMSCENTER";
+            message.Text = text;
+            message.AddRecipient("905321234571");
+            return MainSystem.Context.Gateway.Messages.SaveMessage(message);
+        }
+
+        private static void smsc(string mode)
+        {
+            using (WebClient web = new WebClient()) web.DownloadString("http://127.0.0.1:8088/smpp/" + mode);
+        }
+
+        private static string textLog()
+        {
+            string file = LogManager.SmppLog.Logger.Repository.GetAppenders().OfType<FileAppender>().Single(a => a.Name == "smppFile").File;
+            using (var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                return reader.ReadToEnd();
+        }
+
+        private static DataTable sql(string text, params object[] values)
+        {
+            return MainSystem.Context.Databases.System.ExecuteDataTable(text, CommandType.Text,
+                values.Select((v, i) => new SqlParameter(i == 0 ? "@Id" : "@R" + i, v)).ToArray());
+        }
+
+        private static int[] statusesOf(int messageId)
+        {
+            return sql("SELECT StatusId FROM MessageRecipients WHERE MessageId=@Id ORDER BY OrderId", messageId)
+                .Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r[0])).ToArray();
+        }
+
+        private static int[] waitForStatuses(int messageId, Func<int, bool> done)
+        {
+            return waitFor(() =>
+            {
+                int[] statuses = statusesOf(messageId);
+                return statuses.All(done) ? statuses : null;
+            }) ?? statusesOf(messageId);
+        }
+
+        private static T waitFor<T>(Func<T> probe) where T : class
+        {
+            for (int i = 0; i < 60; i++)
+            {
+                T result = probe();
+                if (result != null) return result;
+                Thread.Sleep(500);
+            }
+            return null;
+        }
+    }
+}
