@@ -243,14 +243,16 @@ BEGIN
       JOIN RecipientPendingSequenceReports p ON p.SequenceId = r.SequenceId AND p.GatewayName = r.GatewayName
       AND p.ConnectionId = r.ConnectionId WHERE r.StatusId = 100);
     DELETE p FROM RecipientPendingSequenceReports p JOIN MessageRecipients r ON p.SequenceId = r.SequenceId
-      AND p.GatewayName = r.GatewayName AND p.ConnectionId = r.ConnectionId;
+      AND p.GatewayName = r.GatewayName AND p.ConnectionId = r.ConnectionId WHERE r.StatusId <> 199;
     DELETE FROM RecipientPendingSequenceReports WHERE StatusDate < UTC_TIMESTAMP() - INTERVAL 3 DAY;
   END IF;
   IF EXISTS (SELECT 1 FROM RecipientPendingReports) THEN
     UPDATE MessageRecipients r JOIN RecipientPendingReports p ON p.RemoteMsgId = r.RemoteMsgId AND p.GatewayName = r.GatewayName
     SET r.StatusId = p.StatusId, r.StatusDate = p.StatusDate, r.DeliveryDate = p.StatusDate, r.RemoteStatus = p.RemoteStatus
     WHERE r.StatusId IN (199, 200, 201, 202);
-    DELETE p FROM RecipientPendingReports p JOIN MessageRecipients r ON p.RemoteMsgId = r.RemoteMsgId AND p.GatewayName = r.GatewayName;
+    -- only the applied ones: a part that got its remote id after the update above keeps its report for the next call
+    DELETE p FROM RecipientPendingReports p JOIN MessageRecipients r ON p.RemoteMsgId = r.RemoteMsgId AND p.GatewayName = r.GatewayName
+    WHERE r.StatusId = p.StatusId OR r.StatusId NOT IN (199, 200, 201, 202);
     DELETE FROM RecipientPendingReports WHERE StatusDate < UTC_TIMESTAMP() - INTERVAL 3 DAY;
   END IF;
 END //

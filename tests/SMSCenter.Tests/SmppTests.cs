@@ -59,6 +59,7 @@ namespace SMSCenter.Tests
         [Fact]
         public void DroppedConnectionMarksThePendingSubmitsAndSendingResumesWhenTheSmscIsBack()
         {
+            DateTime start = DateTime.UtcNow;
             try
             {
                 smsc("hold");
@@ -79,11 +80,10 @@ namespace SMSCenter.Tests
             }
             finally
             {
-                DateTime up = DateTime.UtcNow.AddSeconds(-1);
                 smsc("up");
                 // the receiver bind is back too, so that later receipts find it
                 waitFor(() => sql("SELECT ConnectionId FROM SmppConnectionLog WHERE GatewayName='SmppTx' AND BindType=@Id AND OpenDate>=@R1 AND CloseDate IS NULL",
-                    (byte)SMSCenter.Gateway.Gateways.Internals.SmppClient.SMPPClientInitializeType.Receiver, up).Rows.Count > 0 ? "" : null);
+                    (byte)SMSCenter.Gateway.Gateways.Internals.SmppClient.SMPPClientInitializeType.Receiver, start).Rows.Count > 0 ? "" : null);
             }
         }
 
