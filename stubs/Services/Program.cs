@@ -17,10 +17,12 @@ namespace SMSCenter.Stubs
             string folder = Path.GetFullPath(args.Length > 0 ? args[0] : "stubs-data");
             Directory.CreateDirectory(folder);
             new SmtpServer(2525, Path.Combine(folder, "smtp")).Start();
-            new SmppServer(2775, Path.Combine(folder, "smpp")).Start();
+            SmppServer smpp = new SmppServer(2775, Path.Combine(folder, "smpp"));
+            smpp.Start();
             new Mm7Server(8077, Path.Combine(folder, "mm7")).Start();
             Http = new HttpServer(8088);
             // Each HTTP stand-in maps its path prefix here, before Http.Start().
+            Http.Map("/smpp/", smpp.Control);
             Http.Map("/billing/", new BillingServer(Path.Combine(folder, "billing")).Serve);
             Http.Map("/panel/", new PanelServer(Path.Combine(folder, "panel")).Serve);
             Http.Map("/vodafone/", new VodafoneServer(Path.Combine(folder, "vodafone")).Serve);
