@@ -10,7 +10,7 @@ DIR="${SMSCENTER_DB_DIR:-/tmp/smscenter-db}"
 PORT="${SMSCENTER_DB_PORT:-3307}"
 SOCK="$DIR/mysqld.sock"
 HERE="$(cd "$(dirname "$0")" && pwd)"
-DATABASES="smscenter smscenter_addressbook smscenter_mail smscenter_user route master"
+DATABASES="smscenter smscenter_addressbook smscenter_mail smscenter_user route master clients"
 
 client() { mariadb --protocol=socket -S "$SOCK" -u root "$@"; }
 answers() { mariadb-admin --protocol=socket -S "$SOCK" -u root ping >/dev/null 2>&1; }
@@ -57,5 +57,7 @@ for f in "$HERE"/*.sql; do
     client --default-character-set=utf8mb4 < "$f" || { echo "loading $f failed" >&2; exit 1; }
     n=$((n + 1))
 done
+# The bulk-mail provider's database (an outside system): its stand-in schema.
+client --default-character-set=utf8mb4 < "$HERE/../stubs/BulkMail/clients.sql" || { echo "loading clients.sql failed" >&2; exit 1; }
 
 echo "MariaDB ready on 127.0.0.1:$PORT (data $DIR, $n schema file(s) loaded)"

@@ -33,7 +33,7 @@ namespace SMSCenter.Tests
             }
             Assert.All(services, s => Assert.Equal(ServiceStatus.Stopped, s.Status));
             string[] stopped = log.GetEvents().Select(e => e.RenderedMessage).Where(m => m.StartsWith("MainSystem stopped ")).ToArray();
-            Assert.Equal(new[] { "MainSystem stopped GatewayProvider", "MainSystem stopped AuthorizeManager" }, stopped);
+            Assert.Equal(new[] { "MainSystem stopped BulkMailGatewayProvider", "MainSystem stopped GatewayProvider", "MainSystem stopped AuthorizeManager" }, stopped);
 
             MainSystem.Context.Start(system.SystemFolder);
             Assert.Equal(ServiceStatus.Running, MainSystem.Context.Authorize.Status);

@@ -217,7 +217,7 @@ namespace SMSCenter.BulkMailGateway.Provider
                     foreach (DataRow row in dataSet.Rows)
                     {
                         BulkMailLog.InfoFormat("OK GlobalMailGatewayJob worked. MailRecipientId {0}, Status updated to {1}  ",
-                            row["MailRecipientId "],(int)BulkMailRecipientStatus.Status.PROGRESSING);
+                            row["MailRecipientId"],(int)BulkMailRecipientStatus.Status.PROGRESSING);
                     }
 
                     lock (FGlobalGatewayJobTaskSynch)
