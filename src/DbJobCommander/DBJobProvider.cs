@@ -1312,7 +1312,7 @@ namespace SMSCenter.DbJobCommander
 
             UserSettingsTcell settingsTcell = MainSystem.Context.Users.SettingsProvider.GetUserSettingsTcell(dbJob.UserId);
 
-            TcellServicesResult<int> result = voiceMessageHelper.AddMsisdnToProject(_voiceMessage.TurkcellId, _msisdnList, "", settingsTcell.VoiceMessage_UserName, settingsTcell.VoiceMessage_Password);
+            VoiceMessageResult result = voiceMessageHelper.AddMsisdnToProject(_voiceMessage.TurkcellId, _msisdnList, "", settingsTcell.VoiceMessage_UserName, settingsTcell.VoiceMessage_Password);
 
             // Local recipient rows are stored only when the operator call reports Result 0. A
             // failed batch is not retried and leaves no record.
@@ -1774,7 +1774,7 @@ namespace SMSCenter.DbJobCommander
 
             string RecipientPermDbWebAddress = MainSystem.Context.Variables.PermissionDbWebAddress;
             Regex rgx = new Regex(@"[^\d]");
-            foreach (CustomizedRecipient recipient in recipientColl)
+            foreach (CustomizedRecipient.CustomizedRecipient recipient in recipientColl)
             {
                 DataRow dataRow = dataTable.NewRow();
 

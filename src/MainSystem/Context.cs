@@ -6,6 +6,7 @@ using LogManager = SMSCenter.SystemClasses.LogManager;
 using SMSCenter.Authorizes;
 using SMSCenter.BulkMailGateway.Provider;
 using SMSCenter.DatabaseBlock;
+using SMSCenter.DbJobCommander;
 using SMSCenter.Gateway;
 using SMSCenter.SystemClasses;
 using SMSCenter.SystemClasses.Address;
@@ -31,6 +32,7 @@ namespace MainSystem
         public static GatewayProvider Gateway { get; private set; }
         public static BulkMailGatewayProvider MailGateway { get; private set; }
         public static AddressListManager AddressListManager { get; private set; }
+        public static DBJobCommander DbJobCommander { get; private set; }
 
         public static bool IsStarted { get; private set; }
 
@@ -59,6 +61,8 @@ namespace MainSystem
                 MailGateway = new BulkMailGatewayProvider();
                 start(MailGateway);
             }
+            DbJobCommander = new DBJobCommander(Variables.DbJobThreadSize, Variables.DbJobQueCheckSecond, Variables.DbJobQueLimit);
+            start(DbJobCommander);
             IsStarted = true;
             LogSystemInfo("MainSystem started.");
         }

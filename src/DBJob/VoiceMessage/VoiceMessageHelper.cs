@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using GARMENIA.TurkcellLibrary.VoiceMessage;
+using CMFNET.TurkcellLibrary.VoiceMessage;
 using Krystalware.UploadHelper;
 using System.Collections.Specialized;
 using System.Net;

@@ -14,6 +14,8 @@ namespace SMSCenter.DbJobCommander.DbJobEnums
 		Completed = 206,
         Error = 205,
         WaitToApprove = 120,
+        Prepared = 103,
+        CompletedWithError = 207,
 
         Cancelled = 102
 	}

@@ -65,9 +65,9 @@ namespace SMSCenter.DbJobCommander.DbJobMessageTemp
             // call blocks until the procedure ends.
             return MainSystem.Context.Databases.System.ExecuteNonQueryTimeoutless
              (
-                  procedureName: "DBJobRecipientTemp_BulkInsertFromInputStr"
+                  commandText: "DBJobRecipientTemp_BulkInsertFromInputStr"
                 , commandType: System.Data.CommandType.StoredProcedure
-                , commandParameters: paramList.ToArray()
+                , sqlParameters: paramList.ToArray()
                 , commandTimeout: 0
              );
         }
@@ -96,9 +96,9 @@ namespace SMSCenter.DbJobCommander.DbJobMessageTemp
             paramList.Add(new SqlParameter("@Part9", (!String.IsNullOrEmpty(part9) ? part9 : (object)DBNull.Value)));
             return MainSystem.Context.Databases.System.ExecuteNonQueryTimeoutless
              (
-                  procedureName: "DBJobRecipientTemp_BulkInsertFromInputStr_ForEmailProject"
+                  commandText: "DBJobRecipientTemp_BulkInsertFromInputStr_ForEmailProject"
                 , commandType: System.Data.CommandType.StoredProcedure
-                , commandParameters: paramList.ToArray()
+                , sqlParameters: paramList.ToArray()
                 , commandTimeout: 0
              );
         }
@@ -131,9 +131,9 @@ namespace SMSCenter.DbJobCommander.DbJobMessageTemp
             paramList.Add(new SqlParameter("@PermDbLink", MainSystem.Context.Variables.PermissionDbWebAddress));
             return MainSystem.Context.Databases.System.ExecuteNonQueryTimeoutless
              (
-                  procedureName: "DBJobRecipientTemp_BulkInsertFromRecipientIdString"
+                  commandText: "DBJobRecipientTemp_BulkInsertFromRecipientIdString"
                 , commandType: System.Data.CommandType.StoredProcedure
-                , commandParameters: paramList.ToArray()
+                , sqlParameters: paramList.ToArray()
                 , commandTimeout: 0
              );
         }
@@ -171,9 +171,9 @@ namespace SMSCenter.DbJobCommander.DbJobMessageTemp
             paramList.Add(totalInsertedParam);
             MainSystem.Context.Databases.System.ExecuteNonQueryTimeoutless
             (
-                  procedureName: "DBJobRecipientTemp_BulkInsertFromLargeRecipients"
+                  commandText: "DBJobRecipientTemp_BulkInsertFromLargeRecipients"
                 , commandType: System.Data.CommandType.StoredProcedure
-                , commandParameters: paramList.ToArray()
+                , sqlParameters: paramList.ToArray()
                 , commandTimeout: 0
             );
             // A procedure that never sets @TotalInserted leaves DBNull, reported as 0; a non-int
@@ -211,9 +211,9 @@ namespace SMSCenter.DbJobCommander.DbJobMessageTemp
             paramList.Add(totalInsertedParam);
             MainSystem.Context.Databases.System.ExecuteNonQueryTimeoutless
             (
-                  procedureName: "DBJobRecipientTemp_BulkInsertFromAddressList"
+                  commandText: "DBJobRecipientTemp_BulkInsertFromAddressList"
                 , commandType: System.Data.CommandType.StoredProcedure
-                , commandParameters: paramList.ToArray()
+                , sqlParameters: paramList.ToArray()
                 , commandTimeout: 0
             );
             if (totalInsertedParam.Value != DBNull.Value)
@@ -253,9 +253,9 @@ namespace SMSCenter.DbJobCommander.DbJobMessageTemp
             paramList.Add(totalInsertedParam);
             MainSystem.Context.Databases.System.ExecuteNonQueryTimeoutless
             (
-                  procedureName: "DBJobRecipientTemp_BulkInsertFromAddressList_ForEmail"
+                  commandText: "DBJobRecipientTemp_BulkInsertFromAddressList_ForEmail"
                 , commandType: System.Data.CommandType.StoredProcedure
-                , commandParameters: paramList.ToArray()
+                , sqlParameters: paramList.ToArray()
                 , commandTimeout: 0
             );
             if (totalInsertedParam.Value != DBNull.Value)
@@ -275,9 +275,9 @@ namespace SMSCenter.DbJobCommander.DbJobMessageTemp
 
             MainSystem.Context.Databases.System.ExecuteNonQuery
              (
-                  procedureName: "DBJobRecipientTemp_SplitText"
+                  commandText: "DBJobRecipientTemp_SplitText"
                 , commandType: System.Data.CommandType.StoredProcedure
-                , commandParameters: paramList.ToArray()
+                , sqlParameters: paramList.ToArray()
              );
         }
 
@@ -335,9 +335,9 @@ namespace SMSCenter.DbJobCommander.DbJobMessageTemp
             List<SqlParameter> paramList
                = new List<SqlParameter> { new SqlParameter("@MessageId", messageId) };
             MainSystem.Context.Databases.System.ExecuteNonQuery(
-                 procedureName: "DBJobRecipientTemp_UpdateIsReadyToNull"
+                 commandText: "DBJobRecipientTemp_UpdateIsReadyToNull"
                  , commandType: System.Data.CommandType.StoredProcedure
-                 , commandParameters: paramList.ToArray()
+                 , sqlParameters: paramList.ToArray()
               );
         }
 
