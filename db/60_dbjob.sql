@@ -195,12 +195,13 @@ BEGIN
   WHERE JobId = p_JobId;
 END//
 
--- Takes up to p_Limit jobs waiting in p_FromStatus (most urgent first), moves them to p_ToStatus and returns them.
+-- Takes up to p_Limit jobs waiting in p_FromStatus (most urgent first) whose detail is written (the job row is
+-- created first), moves them to p_ToStatus and returns them.
 CREATE PROCEDURE smscJob_GetDbActiveQueue(p_Limit INT, p_FromStatus TINYINT UNSIGNED, p_ToStatus TINYINT UNSIGNED)
 BEGIN
   DECLARE v_claim VARCHAR(40) DEFAULT UUID();
   UPDATE DBJob SET JobStatus = p_ToStatus, ClaimId = v_claim
-  WHERE JobStatus = p_FromStatus ORDER BY Priority DESC, JobId LIMIT p_Limit;
+  WHERE JobStatus = p_FromStatus AND JobId IN (SELECT JobId FROM DBJobDetail) ORDER BY Priority DESC, JobId LIMIT p_Limit;
   SELECT * FROM DBJob WHERE ClaimId = v_claim ORDER BY Priority DESC, JobId;
 END//
 

@@ -19,7 +19,10 @@ namespace ExcelDataReader
                 while (reader.Read())
                 {
                     object[] values = new object[reader.FieldCount];
-                    reader.GetValues(values);
+                    for (int i = 0; i < values.Length; i++)
+                    {
+                        values[i] = reader.GetValue(i) ?? System.DBNull.Value;
+                    }
                     table.Rows.Add(values);
                 }
                 result.Tables.Add(table);

@@ -1,0 +1,188 @@
+extern alias app;
+using System;
+using System.Data;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using SMSCenter.DatabaseBlock;
+using SMSCenter.DbJobCommander;
+using SMSCenter.DbJobCommander.DbJobEnums;
+using SMSCenter.Gateway.Messages;
+using SMSCenter.SystemClasses.Address;
+using SMSCenter.Users;
+using SMSCenter.Users.Configs;
+using Xunit;
+using SqlParameter = app::System.Data.SqlClient.SqlParameter;
+
+namespace SMSCenter.Tests
+{
+    using DBJob = SMSCenter.DbJobCommander.DBJob;
+
+    /// <summary>
+    /// Jobs created through DBJobProvider and run by the started program's DB job commander; SMS go
+    /// out through the SMPP stand-in, mails through the SMTP stand-in.
+    /// </summary>
+    [Collection("system")]
+    public class DbJobTests
+    {
+        private static readonly string stubs = Path.Combine(Environment.GetEnvironmentVariable("TMPDIR") ?? "/tmp", "smscenter-stubs");
+        private static readonly Random random = new Random();
+        private static DBJobProvider Jobs => MainSystem.Context.DbJobCommander.DBJobProvider;
+        private static User Admin => MainSystem.Context.Authorize.SystemAdminUser;
+
+        public DbJobTests(SystemFixture system)
+        {
+        }
+
+        [Fact]
+        public void SmsFromTypedInputIsSentToEachNumber()
+        {
+            string text = "typed " + Guid.NewGuid().ToString("N");
+            string[] numbers = { Msisdn(), Msisdn() };
+            DBJob job = Run(EDbJobType.SendSMS, Sms(text, d => d.RecipientFromInput = numbers[0] + ",\r\n" + numbers[1]));
+
+            Assert.Equal(EDbJobStatus.Completed, job.JobStatus);
+            Assert.Equal(numbers.Select(n => n + " " + text).OrderBy(s => s), Submitted(numbers).OrderBy(s => s));
+        }
+
+        [Fact]
+        public void PersonalizedSmsFromSpreadsheetGetsEachRowsName()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            string[] numbers = { Msisdn(), Msisdn() };
+            string file = Xlsx(new[] { "Name", "Phone" }, new[] { "Ada", numbers[0] }, new[] { "Linus", numbers[1] });
+            DBJob job = Run(EDbJobType.SendSMS, Sms("Hi {Name} " + tag, d =>
+            {
+                d.IsPersonalized = true;
+                d.RecipientFromFilePath = file;
+                d.RecipientFromFileDefiner = new OleDbFileDefiner { FileFullPath = file, IsFirstRowHeader = true, TableName = "Sheet1" };
+                d.RecipientFromFileMap = new AddressListRecipientImportMap { MobilePhoneMapValue = "Phone" };
+            }));
+
+            Assert.Equal(EDbJobStatus.Completed, job.JobStatus);
+            Assert.Equal(new[] { numbers[0] + " Hi Ada " + tag, numbers[1] + " Hi Linus " + tag }, Submitted(numbers).OrderBy(s => s == numbers[0] + " Hi Ada " + tag ? 0 : 1));
+        }
+
+        [Fact]
+        public void CompletedJobMailsTheUsersAdmin()
+        {
+            UserSettingsProvider settings = MainSystem.Context.Users.SettingsProvider;
+            UserSettingsAlert alert = settings.GetUserSettingsAlert(Admin.UserId);
+            alert.UserId = Admin.UserId;
+            alert.MessageSendAdmin = true;
+            settings.UpdateUserSettingsAlert(alert);
+            UserSettingsContact contact = settings.GetUserSettingsContact(Admin.UserId);
+            contact.UserId = Admin.UserId;
+            contact.AdminEmail = "jobs@example.com";
+            settings.UpdateUserSettingsContactAdminInfo(contact);
+
+            DBJob job = Run(EDbJobType.SendSMS, Sms("mailed", d => d.RecipientFromInput = Msisdn()));
+
+            Assert.Equal(EDbJobStatus.Completed, job.JobStatus);
+            string mail = WaitFor(() => Directory.GetFiles(Path.Combine(stubs, "smtp"), "*.eml").Select(File.ReadAllText)
+                .FirstOrDefault(m => m.Contains("Your job " + job.JobId + " (MessageSend) has completed.")));
+            Assert.Contains("X-Envelope-To: <jobs@example.com>", mail);
+            Assert.Contains("Message: " + Jobs.DBJobDetail_Read(job.JobId).ReportMessageId, mail);
+        }
+
+        [Fact]
+        public void ImportOfAFileThatIsNoSpreadsheetEndsInError()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "notasheet-" + Guid.NewGuid().ToString("N") + ".xlsx");
+            File.WriteAllText(file, "Name;Phone\nAda;905320000000\n");
+            DBJob job = Run(EDbJobType.ImportAddressList, new DBJobDetail
+            {
+                RecipientFromFilePath = file,
+                RecipientFromFileDefiner = new OleDbFileDefiner { FileFullPath = file, IsFirstRowHeader = true, TableName = "Sheet1" },
+                RecipientFromFileMap = new AddressListRecipientImportMap { MobilePhoneMapValue = "Phone" },
+            });
+
+            Assert.Equal(EDbJobStatus.Error, job.JobStatus);
+            Assert.False(string.IsNullOrEmpty(job.JobStatusDescription));
+        }
+
+        private static string Msisdn() => "90532" + random.Next(1000000, 9999999);
+
+        private static DBJobDetail Sms(string text, Action<DBJobDetail> recipients)
+        {
+            DBJobDetail detail = new DBJobDetail
+            {
+                JobDetailType = EDbJobDetailType.MSG_SMS, FromName = "SMSCENTER", Text = text,
+                SendDate = DateTime.Now, ExpireDate = DateTime.Now.AddHours(1)
+            };
+            recipients(detail);
+            return detail;
+        }
+
+        /// <summary>Creates the job as a front end does and waits until the commander has ended it.</summary>
+        private static DBJob Run(EDbJobType type, DBJobDetail detail)
+        {
+            DBJob job = Jobs.AddJobToCommanderList(new DBJob
+            {
+                UserId = Admin.UserId, JobType = type, JobStatus = EDbJobStatus.Wait, Priority = MessagePriority.Normal,
+                UserIp = "127.0.0.1", UtilName = "DbJobTests"
+            }, detail);
+            return WaitFor(() =>
+            {
+                DBJob read = Jobs.DBJob_Read(job.JobId);
+                return read.JobStatus == EDbJobStatus.Completed || read.JobStatus == EDbJobStatus.Error ? read : null;
+            }) ?? Jobs.DBJob_Read(job.JobId);
+        }
+
+        /// <summary>"number text" of each part the SMPP stand-in was given for the numbers.</summary>
+        private static string[] Submitted(string[] numbers)
+        {
+            string log = Path.Combine(stubs, "smpp", "submitted.log");
+            return WaitFor(() =>
+            {
+                string[] lines = File.Exists(log) ? File.ReadAllLines(log).Select(l => l.Split('\t')).Where(f => numbers.Contains(f[3]))
+                    .Select(f => f[3] + " " + f[7]).ToArray() : new string[0];
+                return lines.Length >= numbers.Length ? lines : null;
+            }) ?? new string[0];
+        }
+
+        /// <summary>A one-sheet workbook ("Sheet1") of inline strings.</summary>
+        private static string Xlsx(params string[][] rows)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "dbjob-" + Guid.NewGuid().ToString("N") + ".xlsx");
+            const string main = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
+            const string rels = "http://schemas.openxmlformats.org/package/2006/relationships";
+            const string docRels = "http://schemas.openxmlformats.org/officeDocument/2006/relationships";
+            string sheet = string.Concat(rows.Select((r, i) => "<row r=\"" + (i + 1) + "\">"
+                + string.Concat(r.Select((v, j) => "<c r=\"" + (char)('A' + j) + (i + 1) + "\" t=\"inlineStr\"><is><t>" + v + "</t></is></c>")) + "</row>"));
+            using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Create))
+            {
+                Action<string, string> add = (name, xml) =>
+                {
+                    using (StreamWriter w = new StreamWriter(zip.CreateEntry(name).Open(), new UTF8Encoding(false))) w.Write(xml);
+                };
+                add("[Content_Types].xml", "<Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\">"
+                    + "<Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/>"
+                    + "<Default Extension=\"xml\" ContentType=\"application/xml\"/>"
+                    + "<Override PartName=\"/xl/workbook.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.sheet.main+xml\"/>"
+                    + "<Override PartName=\"/xl/worksheets/sheet1.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.worksheet+xml\"/></Types>");
+                add("_rels/.rels", "<Relationships xmlns=\"" + rels + "\"><Relationship Id=\"rId1\" Type=\"" + docRels + "/officeDocument\" Target=\"xl/workbook.xml\"/></Relationships>");
+                add("xl/workbook.xml", "<workbook xmlns=\"" + main + "\" xmlns:r=\"" + docRels + "\"><sheets><sheet name=\"Sheet1\" sheetId=\"1\" r:id=\"rId1\"/></sheets></workbook>");
+                add("xl/_rels/workbook.xml.rels", "<Relationships xmlns=\"" + rels + "\"><Relationship Id=\"rId1\" Type=\"" + docRels + "/worksheet\" Target=\"worksheets/sheet1.xml\"/></Relationships>");
+                add("xl/worksheets/sheet1.xml", "<worksheet xmlns=\"" + main + "\"><sheetData>" + sheet + "</sheetData></worksheet>");
+            }
+            return file;
+        }
+
+        private static T WaitFor<T>(Func<T> probe) where T : class
+        {
+            for (int i = 0; i < 120; i++)
+            {
+                T result = probe();
+                if (result != null)
+                {
+                    return result;
+                }
+                Thread.Sleep(500);
+            }
+            return null;
+        }
+    }
+}
