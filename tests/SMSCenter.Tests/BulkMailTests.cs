@@ -4,6 +4,8 @@ using System.Data;
 using System.Linq;
 using System.Threading;
 using MySql.Data.MySqlClient;
+using SMSCenter.DbJobCommander;
+using SMSCenter.DbJobCommander.DbJobEnums;
 using SMSCenter.Gateway.Messages;
 using SMSCenter.Mail;
 using Xunit;
@@ -11,6 +13,8 @@ using SqlParameter = app::System.Data.SqlClient.SqlParameter;
 
 namespace SMSCenter.Tests
 {
+    using DBJob = SMSCenter.DbJobCommander.DBJob;
+
     /// <summary>
     /// Bulk e-mail through the running program's mail gateway service (Context.MailGateway, gateway "Garterix"),
     /// which hands each message to the mail provider's database (the `clients` stand-in schema).
@@ -43,9 +47,7 @@ namespace SMSCenter.Tests
             // Sent recipients are OnRemote, and the report job moves them out of the queue.
             Assert.Equal(new[] { (int)RecipientStatus.OnRemote, (int)RecipientStatus.OnRemote },
                 waitFor(() => reportStatusesOf(message.MailMessageId).Length == 2 ? reportStatusesOf(message.MailMessageId) : null));
-            DataTable outbox = MainSystem.Context.Databases.GarterixMail.ExecuteDataTable(
-                "SELECT EMail, ThisIsATest, UniqueID FROM clients.1395_outbox WHERE MessageID = @MessageId ORDER BY OutboxID",
-                CommandType.Text, new[] { new MySqlParameter("@MessageId", remoteId) });
+            DataTable outbox = outboxOf(remoteId);
             Assert.Equal(new[] { "t1." + token + "@example.com|ON|", "t2." + token + "@example.com|ON|",
                                  "a." + token + "@example.com|OFF|" + recipientIds[0], "b." + token + "@example.com|OFF|" + recipientIds[1] },
                 outbox.Rows.Cast<DataRow>().Select(r => r["EMail"] + "|" + r["ThisIsATest"] + "|" + r["UniqueID"]).ToArray());
@@ -71,8 +73,40 @@ namespace SMSCenter.Tests
             Assert.Equal(0, remoteMessage(message.MailMessageId).Rows.Count);
         }
 
+        [Fact]
+        public void BulkEmailJobPublishesAMessageThatGoesToTheProvider()
+        {
+            string token = Guid.NewGuid().ToString("N").Substring(0, 10);
+            string[] addresses = { "a." + token + "@example.com", "b." + token + "@example.com" };
+            MailUser();
+            DBJobProvider jobs = MainSystem.Context.DbJobCommander.DBJobProvider;
+            DBJobDetail detail = new DBJobDetail
+            {
+                JobDetailType = EDbJobDetailType.MSG_BULKMAIL, FromName = "sender@example.com", Subject = "subject " + token,
+                SendDate = DateTime.Now, ExpireDate = DateTime.Now.AddHours(1), RecipientFromInput = addresses[0] + "\r\n" + addresses[1] + "\r\n" + addresses[0]
+            };
+            detail.Text = detail.GetJobTextFromMailParams("title", "", "", "http://127.0.0.1/mail.html");
+            DBJob job = jobs.AddJobToCommanderList(new DBJob
+            {
+                UserId = SeedAdminId, JobType = EDbJobType.SendBulkEmail, JobStatus = EDbJobStatus.Wait, Priority = MessagePriority.Normal,
+                UserIp = "127.0.0.1", UtilName = "BulkMailTests"
+            }, detail);
+
+            Assert.Equal(EDbJobStatus.Completed, waitFor(() => { DBJob read = jobs.DBJob_Read(job.JobId); return read.JobStatus == EDbJobStatus.Completed || read.JobStatus == EDbJobStatus.Error ? read : null; })?.JobStatus);
+            int mailMessageId = jobs.DBJobDetail_Read(job.JobId).ReportMessageId;
+            DataTable remote = waitFor(() => nonEmpty(remoteMessage(mailMessageId)));
+            Assert.NotNull(remote);
+            // The repeated address is left out as a duplicate; the others are sent after the global test address.
+            Assert.Equal(new[] { (int)RecipientStatus.OnRemote, (int)RecipientStatus.OnRemote, 107 },
+                waitFor(() => reportStatusesOf(mailMessageId).Length == 3 ? reportStatusesOf(mailMessageId) : null));
+            Assert.Equal(new[] { MainSystem.Context.MailGateway.Variables.GlobalTestAddress + "|ON", addresses[0] + "|OFF", addresses[1] + "|OFF" },
+                outboxOf((int)remote.Rows[0]["MessageID"]).Rows.Cast<DataRow>().Select(r => r["EMail"] + "|" + r["ThisIsATest"]).ToArray());
+            BulkMailMessage message = Mail.BulkMailMessage_Read(mailMessageId);
+            Assert.Equal(new object[] { "subject " + token, "title", 2 }, new object[] { message.Subject, message.Title, message.TotalRecipient });
+        }
+
         /// <summary>The seed admin's mail account (made on the first run: the database persists).</summary>
-        internal static BulkMailUser MailUser()
+        private static BulkMailUser MailUser()
         {
             int id = Mail.GetBulkMailUserId(SeedAdminId);
             if (id == 0)
@@ -102,15 +136,22 @@ namespace SMSCenter.Tests
             return recipient.MailRecipientId;
         }
 
-        internal static DataTable remoteMessage(int mailMessageId)
+        private static DataTable remoteMessage(int mailMessageId)
         {
             return MainSystem.Context.Databases.GarterixMail.ExecuteDataTable(
                 "SELECT MessageID, AccountId, MsgFrom FROM clients.1395_messages WHERE RefID = @RefId", CommandType.Text,
                 new[] { new MySqlParameter("@RefId", mailMessageId.ToString()) });
         }
 
+        private static DataTable outboxOf(int remoteId)
+        {
+            return MainSystem.Context.Databases.GarterixMail.ExecuteDataTable(
+                "SELECT EMail, ThisIsATest, UniqueID FROM clients.1395_outbox WHERE MessageID = @MessageId ORDER BY OutboxID",
+                CommandType.Text, new[] { new MySqlParameter("@MessageId", remoteId) });
+        }
+
         /// <summary>Statuses of the message's queued recipients (or, from BulkMailRecipientReport, of its finished ones).</summary>
-        internal static int[] statusesOf(int mailMessageId, string table = "BulkMailRecipient")
+        private static int[] statusesOf(int mailMessageId, string table = "BulkMailRecipient")
         {
             return MainSystem.Context.Databases.Mail.ExecuteDataTable(
                 "SELECT StatusId FROM " + table + " WHERE MailMessageId = @MailMessageId ORDER BY MailRecipientId", CommandType.Text,
@@ -121,7 +162,7 @@ namespace SMSCenter.Tests
 
         private static DataTable nonEmpty(DataTable table) => table.Rows.Count > 0 ? table : null;
 
-        internal static T waitFor<T>(Func<T> probe) where T : class
+        private static T waitFor<T>(Func<T> probe) where T : class
         {
             for (int i = 0; i < 60; i++)
             {
