@@ -2455,7 +2455,7 @@ namespace SMSCenter.DbJobCommander
             DataTable dt = ExcelDataProvider.GetAllDataWithIdentityKey(_jobDetail.RecipientFromFileDefiner, _jobDetail.RecipientFromFileDefiner.TableName, "PackId", 1, 1);
             int _totalCount = dt.Rows.Count;
 
-            using (SqlBulkCopy sbc = new SqlBulkCopy(MainSystem.Context.Databases.System.ConnectionString))
+            using (SqlBulkCopy sbc = new SqlBulkCopy(MainSystem.Context.Databases.Mail.ConnectionString))
             {
                 sbc.DestinationTableName = "dbo.BulkMailRecipient";
                 sbc.NotifyAfter = 5000;

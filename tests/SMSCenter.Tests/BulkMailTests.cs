@@ -4,10 +4,12 @@ using System.Data;
 using System.Linq;
 using System.Threading;
 using MySql.Data.MySqlClient;
+using SMSCenter.DatabaseBlock;
 using SMSCenter.DbJobCommander;
 using SMSCenter.DbJobCommander.DbJobEnums;
 using SMSCenter.Gateway.Messages;
 using SMSCenter.Mail;
+using SMSCenter.SystemClasses.Address;
 using Xunit;
 using SqlParameter = app::System.Data.SqlClient.SqlParameter;
 
@@ -74,16 +76,19 @@ namespace SMSCenter.Tests
         }
 
         [Fact]
-        public void BulkEmailJobPublishesAMessageThatGoesToTheProvider()
+        public void BulkEmailJobFromFileAndInputPublishesAMessageThatGoesToTheProvider()
         {
             string token = Guid.NewGuid().ToString("N").Substring(0, 10);
-            string[] addresses = { "a." + token + "@example.com", "b." + token + "@example.com" };
+            string[] addresses = { "a." + token + "@example.com", "b." + token + "@example.com", "c." + token + "@example.com" };
+            string file = DbJobTests.Xlsx(new[] { "Name", "Mail" }, new[] { "Ada", addresses[2] });
             MailUser();
             DBJobProvider jobs = MainSystem.Context.DbJobCommander.DBJobProvider;
             DBJobDetail detail = new DBJobDetail
             {
                 JobDetailType = EDbJobDetailType.MSG_BULKMAIL, FromName = "sender@example.com", Subject = "subject " + token,
-                SendDate = DateTime.Now, ExpireDate = DateTime.Now.AddHours(1), RecipientFromInput = addresses[0] + "\r\n" + addresses[1] + "\r\n" + addresses[0]
+                SendDate = DateTime.Now, ExpireDate = DateTime.Now.AddHours(1), RecipientFromInput = addresses[0] + "\r\n" + addresses[1] + "\r\n" + addresses[0],
+                RecipientFromFilePath = file, RecipientFromFileMap = new AddressListRecipientImportMap { EmailMapValue = "Mail" },
+                RecipientFromFileDefiner = new OleDbFileDefiner { FileFullPath = file, IsFirstRowHeader = true, TableName = "Sheet1" }
             };
             detail.Text = detail.GetJobTextFromMailParams("title", "", "", "http://127.0.0.1/mail.html");
             DBJob job = jobs.AddJobToCommanderList(new DBJob
@@ -96,13 +101,14 @@ namespace SMSCenter.Tests
             int mailMessageId = jobs.DBJobDetail_Read(job.JobId).ReportMessageId;
             DataTable remote = waitFor(() => nonEmpty(remoteMessage(mailMessageId)));
             Assert.NotNull(remote);
-            // The repeated address is left out as a duplicate; the others are sent after the global test address.
-            Assert.Equal(new[] { (int)RecipientStatus.OnRemote, (int)RecipientStatus.OnRemote, 107 },
-                waitFor(() => reportStatusesOf(mailMessageId).Length == 3 ? reportStatusesOf(mailMessageId) : null));
-            Assert.Equal(new[] { MainSystem.Context.MailGateway.Variables.GlobalTestAddress + "|ON", addresses[0] + "|OFF", addresses[1] + "|OFF" },
+            // The file's recipients come first; the repeated typed address is left out as a duplicate; all are sent after
+            // the global test address.
+            Assert.Equal(new[] { (int)RecipientStatus.OnRemote, (int)RecipientStatus.OnRemote, (int)RecipientStatus.OnRemote, 107 },
+                waitFor(() => reportStatusesOf(mailMessageId).Length == 4 ? reportStatusesOf(mailMessageId) : null));
+            Assert.Equal(new[] { MainSystem.Context.MailGateway.Variables.GlobalTestAddress + "|ON", addresses[2] + "|OFF", addresses[0] + "|OFF", addresses[1] + "|OFF" },
                 outboxOf((int)remote.Rows[0]["MessageID"]).Rows.Cast<DataRow>().Select(r => r["EMail"] + "|" + r["ThisIsATest"]).ToArray());
             BulkMailMessage message = Mail.BulkMailMessage_Read(mailMessageId);
-            Assert.Equal(new object[] { "subject " + token, "title", 2 }, new object[] { message.Subject, message.Title, message.TotalRecipient });
+            Assert.Equal(new object[] { "subject " + token, "title", 3 }, new object[] { message.Subject, message.Title, message.TotalRecipient });
         }
 
         /// <summary>The seed admin's mail account (made on the first run: the database persists).</summary>

@@ -144,7 +144,7 @@ namespace SMSCenter.Tests
         }
 
         /// <summary>A one-sheet workbook ("Sheet1") of inline strings.</summary>
-        private static string Xlsx(params string[][] rows)
+        internal static string Xlsx(params string[][] rows)
         {
             string file = Path.Combine(Path.GetTempPath(), "dbjob-" + Guid.NewGuid().ToString("N") + ".xlsx");
             const string main = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
