@@ -86,7 +86,7 @@ namespace SMSCenter.Tests
             Assert.Equal(new[] { (int)RecipientStatus.Delivered, (int)RecipientStatus.NotDelivered }, rows.Select(r => Convert.ToInt32(r["StatusId"])));
             Assert.Equal(new[] { "000", "001" }, rows.Select(r => (string)r["RemoteStatus"]));
             Assert.Equal(new byte[] { 1, 1 }, rows.Select(r => Convert.ToByte(r["ReportStep"])));
-            string line = Kept("vip", token);
+            string line = Kept("vip", "message=VIP " + token);
             Assert.Contains("gsmno=905321110021 header=SENDER smstype=TX duration=300 onnetsimchange=false otpsim=false messageid=" + rows[0]["RemoteMsgId"], line);
             Assert.Contains("Report user=", Kept("vip", "id=" + rows[0]["RemoteMsgId"] + " -> DELIVRD"));
             Assert.Equal(206, Convert.ToInt32(WaitForRows(single, s => s == 206).Single()["StatusId"]));
