@@ -66,6 +66,61 @@ namespace SMSCenter.Tests
         }
 
         [Fact]
+        public void SmsToAListGoesToItsRecipientsWithTheirNames()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            string[] numbers = { Msisdn(), Msisdn() };
+            AddressList list = NewList();
+            AddRecipient(list.ListId, "Grace", numbers[0]);
+            AddRecipient(list.ListId, "Alan", numbers[1]);
+            DBJob job = Run(EDbJobType.SendSMS, Sms("Dear {Name} " + tag, d => { d.IsPersonalized = true; d.RecipientFromList.Add(list.ListId); }));
+
+            Assert.Equal(EDbJobStatus.Completed, job.JobStatus);
+            Assert.Equal(new[] { numbers[0] + " Dear Grace " + tag, numbers[1] + " Dear Alan " + tag }, Submitted(numbers).OrderBy(s => s.StartsWith(numbers[0]) ? 0 : 1));
+        }
+
+        [Fact]
+        public void SpreadsheetImportPutsItsRowsIntoTheList()
+        {
+            string[] numbers = { Msisdn(), Msisdn() };
+            string file = Xlsx(new[] { "Ad", "Telefon" }, new[] { "Ada", numbers[0] }, new[] { "Linus", numbers[1] });
+            AddressList list = NewList();
+            DBJob job = Run(EDbJobType.ImportAddressList, Import(list.ListId, file, "Sheet1", true, "Ad", "Telefon"));
+
+            Assert.Equal(EDbJobStatus.Completed, job.JobStatus);
+            Assert.Equal(new[] { "Ada " + numbers[0], "Linus " + numbers[1] }, Recipients(list.ListId));
+            Assert.Equal(2, MainSystem.Context.AddressListManager.AddressList_Read(list.ListId).ActiveRecipientCount);
+        }
+
+        [Fact]
+        public void CsvImportPutsItsRowsIntoTheList()
+        {
+            string[] numbers = { Msisdn(), Msisdn() };
+            string file = Path.Combine(Path.GetTempPath(), "dbjob-" + Guid.NewGuid().ToString("N") + ".csv");
+            File.WriteAllText(file, "Ada," + numbers[0] + "\nLinus," + numbers[1] + "\n");
+            AddressList list = NewList();
+            DBJob job = Run(EDbJobType.ImportAddressList, Import(list.ListId, file, CsvTable, false, "Column0", "Column1"));
+
+            Assert.Equal(EDbJobStatus.Completed, job.JobStatus);
+            Assert.Equal(new[] { "Ada " + numbers[0], "Linus " + numbers[1] }, Recipients(list.ListId));
+        }
+
+        [Fact]
+        public void ConsentActivationSetsTheListRecipientsConsent()
+        {
+            AddressList list = NewList();
+            AddRecipient(list.ListId, "Grace", Msisdn());
+            AddRecipient(list.ListId, "Alan", Msisdn());
+            DBJobDetail detail = new DBJobDetail { PermissionStatus = EPermissionStatus.Permitted, Subject = EPermissionSource.EMAIL.ToString(), Text = "consent" };
+            detail.RecipientFromList.Add(list.ListId);
+            DBJob job = Run(EDbJobType.ActivateAddressListPermissionStatus, detail);
+
+            Assert.Equal(EDbJobStatus.Completed, job.JobStatus);
+            Assert.All(AddressListRecipient.GetListByListId(list.ListId, Admin.UserId), r => Assert.Equal(EPermissionStatus.Permitted, r.PermissionStatus));
+            Assert.Equal(2, AddressListRecipient.GetListByListId(list.ListId, Admin.UserId).Count);
+        }
+
+        [Fact]
         public void CompletedJobMailsTheUsersAdmin()
         {
             UserSettingsProvider settings = MainSystem.Context.Users.SettingsProvider;
@@ -104,6 +159,38 @@ namespace SMSCenter.Tests
         }
 
         private static string Msisdn() => "90532" + random.Next(1000000, 9999999);
+
+        /// <summary>The table name the CSV reader gives its one sheet.</summary>
+        private const string CsvTable = "Table1";
+
+        private static AddressList NewList()
+        {
+            return MainSystem.Context.AddressListManager.AddressList_Create(new AddressList { UserId = Admin.UserId, ListName = "jobs " + Guid.NewGuid().ToString("N"), CreateDate = DateTime.Now });
+        }
+
+        private static void AddRecipient(int listId, string name, string phone)
+        {
+            MainSystem.Context.AddressListManager.AddressListRecipient_Create(new AddressListRecipient { UserId = Admin.UserId, Name = name, MobilePhone = phone, CreateDate = DateTime.Now }, listId);
+        }
+
+        /// <summary>"Name MobilePhone" of the list's recipients, by name.</summary>
+        private static string[] Recipients(int listId)
+        {
+            return AddressListRecipient.GetListByListId(listId, Admin.UserId).Select(r => r.Name + " " + r.MobilePhone).OrderBy(r => r).ToArray();
+        }
+
+        private static DBJobDetail Import(int listId, string file, string table, bool header, string name, string phone)
+        {
+            DBJobDetail detail = new DBJobDetail
+            {
+                AddresslistImportType = EDbJobDetailImportType.CreateNewAndUpdateIfExist,
+                RecipientFromFilePath = file,
+                RecipientFromFileDefiner = new OleDbFileDefiner { FileFullPath = file, IsFirstRowHeader = header, TableName = table },
+                RecipientFromFileMap = new AddressListRecipientImportMap { NameMapValue = name, MobilePhoneMapValue = phone },
+            };
+            detail.RecipientFromList.Add(listId);
+            return detail;
+        }
 
         private static DBJobDetail Sms(string text, Action<DBJobDetail> recipients)
         {
