@@ -169,7 +169,8 @@ namespace SMSCenter.DbJobCommander
             // CreateDate is also unset. For example, created 09:00 gives 17:00.
             if (ExpireDate == DateTime.MinValue)
                 ExpireDate = CreateDate == DateTime.MinValue ? DateTime.Now.AddHours(8) : CreateDate.AddHours(8);
-            var _params = AddParameters(DalAddParameters.AddInputParameters);
+            var _params = AddParameters(DalAddParameters.AddReadUsingParameters);
+            _params.AddRange(AddParameters(DalAddParameters.AddInputParameters));
             return MainSystem.Context.Databases.System.ExecuteNonQuery("DBJob_Update", CommandType.StoredProcedure, _params.ToArray());
         }
 

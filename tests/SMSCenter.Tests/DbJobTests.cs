@@ -1,5 +1,6 @@
 extern alias app;
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.IO.Compression;
@@ -41,10 +42,12 @@ namespace SMSCenter.Tests
         {
             string text = "typed " + Guid.NewGuid().ToString("N");
             string[] numbers = { Msisdn(), Msisdn() };
-            DBJob job = Run(EDbJobType.SendSMS, Sms(text, d => d.RecipientFromInput = numbers[0] + ",\r\n" + numbers[1]));
+            DBJob job = Run(EDbJobType.SendSMS, Sms(text, d => d.RecipientFromInput = numbers[0] + ",\r\n" + numbers[1] + ";;" + numbers[0]));
 
             Assert.Equal(EDbJobStatus.Completed, job.JobStatus);
             Assert.Equal(numbers.Select(n => n + " " + text).OrderBy(s => s), Submitted(numbers).OrderBy(s => s));
+            Assert.Equal(2, Convert.ToInt32(MainSystem.Context.Databases.System.ExecuteScalar("SELECT COUNT(*) FROM MessageRecipients WHERE MessageId=@MessageId",
+                CommandType.Text, new SqlParameter("@MessageId", Jobs.DBJobDetail_Read(job.JobId).ReportMessageId))));
         }
 
         [Fact]
@@ -143,6 +146,31 @@ namespace SMSCenter.Tests
         }
 
         [Fact]
+        public void DraftJobRunsOnceWaitingAndItsKeywordsFollowItsMessage()
+        {
+            DBJob job = Create(EDbJobStatus.Draft, EDbJobType.SendSMS, Sms("keywords", d => d.RecipientFromInput = Msisdn()));
+            Jobs.DBJobMessageKeywords_Update(job.JobId, new List<MessageKeywords> { new MessageKeywords { Key = "STOP", Reply = "bye" } });
+            job.JobStatusDescription = "approved";
+            job.JobStatus = EDbJobStatus.Wait;
+            Jobs.DBJob_Update(job);
+
+            Assert.Equal(EDbJobStatus.Completed, Wait(job.JobId).JobStatus);
+            MessageKeywords keyword = Jobs.DBJobMessageKeywords_ReadByMessageId(Jobs.DBJobDetail_Read(job.JobId).ReportMessageId).Single();
+            Assert.Equal(("STOP", "bye"), (keyword.Key, keyword.Reply));
+        }
+
+        [Fact]
+        public void DuplicateCheckFindsTheSameJobOnly()
+        {
+            string text = "same " + Guid.NewGuid().ToString("N");
+            DBJobDetail detail = Sms(text, d => d.RecipientFromInput = "905320000001");
+            DBJob job = Create(EDbJobStatus.Draft, EDbJobType.SendSMS, detail);
+
+            Assert.Equal(job.JobId, Jobs.CheckJobDuplicateId("SMSCENTER", text, 0, "905320000001", null, null));
+            Assert.Equal(0, Jobs.CheckJobDuplicateId("SMSCENTER", text, 0, "905320000002", null, null));
+        }
+
+        [Fact]
         public void ImportOfAFileThatIsNoSpreadsheetEndsInError()
         {
             string file = Path.Combine(Path.GetTempPath(), "notasheet-" + Guid.NewGuid().ToString("N") + ".xlsx");
@@ -206,16 +234,25 @@ namespace SMSCenter.Tests
         /// <summary>Creates the job as a front end does and waits until the commander has ended it.</summary>
         private static DBJob Run(EDbJobType type, DBJobDetail detail)
         {
-            DBJob job = Jobs.AddJobToCommanderList(new DBJob
+            return Wait(Create(EDbJobStatus.Wait, type, detail).JobId);
+        }
+
+        private static DBJob Create(EDbJobStatus status, EDbJobType type, DBJobDetail detail)
+        {
+            return Jobs.AddJobToCommanderList(new DBJob
             {
-                UserId = Admin.UserId, JobType = type, JobStatus = EDbJobStatus.Wait, Priority = MessagePriority.Normal,
+                UserId = Admin.UserId, JobType = type, JobStatus = status, Priority = MessagePriority.Normal,
                 UserIp = "127.0.0.1", UtilName = "DbJobTests"
             }, detail);
+        }
+
+        private static DBJob Wait(int jobId)
+        {
             return WaitFor(() =>
             {
-                DBJob read = Jobs.DBJob_Read(job.JobId);
+                DBJob read = Jobs.DBJob_Read(jobId);
                 return read.JobStatus == EDbJobStatus.Completed || read.JobStatus == EDbJobStatus.Error ? read : null;
-            }) ?? Jobs.DBJob_Read(job.JobId);
+            }) ?? Jobs.DBJob_Read(jobId);
         }
 
         /// <summary>"number text" of each part the SMPP stand-in was given for the numbers.</summary>
