@@ -521,3 +521,148 @@ BEGIN
 END//
 
 DELIMITER ;
+
+-- TCKN inquiry / confirmation jobs (SmartCapabilities): one query per job, one item per TCKN
+-- (ServiceType and QueryCategory are read back as the enums' int).
+CREATE TABLE IF NOT EXISTS TcellSmartTcknQuery (
+    QueryId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserId INT NOT NULL, ServiceType INT NOT NULL, QueryDate DATETIME NOT NULL, QueryCategory INT NOT NULL,
+    SuccessCount INT NOT NULL DEFAULT 0, FailCount INT NOT NULL DEFAULT 0, TotalCount INT NOT NULL DEFAULT 0,
+    KEY IX_TcellSmartTcknQuery_User (UserId, QueryDate)
+);
+
+CREATE TABLE IF NOT EXISTS TcellSmartTcknQueryItem (
+    ItemId INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    QueryId INT NOT NULL, TCKN VARCHAR(20) NULL, MSISDN TEXT NULL,
+    ErrorCode INT NULL, ErrorDescription TEXT NULL, ResultCode BIGINT NULL,
+    KEY IX_TcellSmartTcknQueryItem_Query (QueryId)
+);
+
+DROP PROCEDURE IF EXISTS TcellSmartTcknQuery_Create;
+DROP PROCEDURE IF EXISTS TcellSmartTcknQuery_Read;
+DROP PROCEDURE IF EXISTS TcellSmartTcknQuery_Update;
+DROP PROCEDURE IF EXISTS TcellSmartTcknQuery_GetList;
+DROP PROCEDURE IF EXISTS TcellSmartTcknQueryItem_Create;
+DROP PROCEDURE IF EXISTS TcellSmartTcknQueryItem_Read;
+DROP PROCEDURE IF EXISTS TcellSmartTcknQueryItem_Update;
+DROP PROCEDURE IF EXISTS TcellSmartTcknQueryItem_GetListByQueryId;
+DROP PROCEDURE IF EXISTS TcellSmartTcknQueryItem_GetListByQueryId_Pageable;
+DROP PROCEDURE IF EXISTS TcellSmartTcknQueryItem_Insert;
+DROP PROCEDURE IF EXISTS TcellSmartTcknQueryItem_BulkInsertFromAddressList;
+DROP PROCEDURE IF EXISTS TcellSmartTcknQueryItem_BulkInsertFromRecipientIdString;
+DROP PROCEDURE IF EXISTS TcellSmartTcknQueryItem_BulkInsertFromInputStr;
+DROP PROCEDURE IF EXISTS TcellSmartTcknConfirmItem_BulkInsertFromAddressList;
+DROP PROCEDURE IF EXISTS TcellSmartTcknConfirmItem_BulkInsertFromRecipientIdString;
+
+DELIMITER //
+
+CREATE PROCEDURE TcellSmartTcknQuery_Create(INOUT p_QueryId INT, p_UserId INT, p_ServiceType TINYINT UNSIGNED,
+  p_QueryDate DATETIME, p_QueryCategory TINYINT UNSIGNED, p_SuccessCount INT, p_FailCount INT, p_TotalCount INT)
+BEGIN
+  INSERT INTO TcellSmartTcknQuery (UserId, ServiceType, QueryDate, QueryCategory, SuccessCount, FailCount, TotalCount)
+  VALUES (p_UserId, p_ServiceType, p_QueryDate, p_QueryCategory, p_SuccessCount, p_FailCount, p_TotalCount);
+  SET p_QueryId = LAST_INSERT_ID();
+END//
+
+CREATE PROCEDURE TcellSmartTcknQuery_Read(p_QueryId INT)
+BEGIN
+  SELECT * FROM TcellSmartTcknQuery WHERE QueryId = p_QueryId;
+END//
+
+CREATE PROCEDURE TcellSmartTcknQuery_Update(p_QueryId INT, p_UserId INT, p_ServiceType TINYINT UNSIGNED, p_QueryDate DATETIME,
+  p_QueryCategory TINYINT UNSIGNED, p_SuccessCount INT, p_FailCount INT, p_TotalCount INT)
+BEGIN
+  UPDATE TcellSmartTcknQuery SET UserId = p_UserId, ServiceType = p_ServiceType, QueryDate = p_QueryDate,
+    QueryCategory = p_QueryCategory, SuccessCount = p_SuccessCount, FailCount = p_FailCount, TotalCount = p_TotalCount
+  WHERE QueryId = p_QueryId;
+END//
+
+-- A page (1-based) of the user's queries of the service type between the dates, newest first.
+CREATE PROCEDURE TcellSmartTcknQuery_GetList(p_UserId INT, p_PageIndex INT, p_PageSize INT, p_DateFrom DATETIME,
+  p_DateTo DATETIME, p_ServiceType INT, OUT p_TotalCount INT)
+BEGIN
+  DECLARE v_skip INT DEFAULT GREATEST(COALESCE(p_PageIndex, 1) - 1, 0) * COALESCE(p_PageSize, 10);
+  SELECT COUNT(*) INTO p_TotalCount FROM TcellSmartTcknQuery
+  WHERE UserId = p_UserId AND ServiceType = p_ServiceType AND QueryDate BETWEEN p_DateFrom AND p_DateTo;
+  SELECT * FROM TcellSmartTcknQuery
+  WHERE UserId = p_UserId AND ServiceType = p_ServiceType AND QueryDate BETWEEN p_DateFrom AND p_DateTo
+  ORDER BY QueryId DESC LIMIT v_skip, p_PageSize;
+END//
+
+CREATE PROCEDURE TcellSmartTcknQueryItem_Create(INOUT p_ItemId INT, p_QueryId INT, p_TCKN VARCHAR(20), p_MSISDN TEXT,
+  p_ErrorCode INT, p_ErrorDescription TEXT, p_ResultCode BIGINT)
+BEGIN
+  INSERT INTO TcellSmartTcknQueryItem (QueryId, TCKN, MSISDN, ErrorCode, ErrorDescription, ResultCode)
+  VALUES (p_QueryId, p_TCKN, p_MSISDN, p_ErrorCode, p_ErrorDescription, p_ResultCode);
+  SET p_ItemId = LAST_INSERT_ID();
+END//
+
+CREATE PROCEDURE TcellSmartTcknQueryItem_Read(p_ItemId INT)
+BEGIN
+  SELECT * FROM TcellSmartTcknQueryItem WHERE ItemId = p_ItemId;
+END//
+
+CREATE PROCEDURE TcellSmartTcknQueryItem_Update(p_ItemId INT, p_QueryId INT, p_TCKN VARCHAR(20), p_MSISDN TEXT,
+  p_ErrorCode INT, p_ErrorDescription TEXT, p_ResultCode BIGINT)
+BEGIN
+  UPDATE TcellSmartTcknQueryItem SET QueryId = p_QueryId, TCKN = p_TCKN, MSISDN = p_MSISDN, ErrorCode = p_ErrorCode,
+    ErrorDescription = p_ErrorDescription, ResultCode = p_ResultCode
+  WHERE ItemId = p_ItemId;
+END//
+
+CREATE PROCEDURE TcellSmartTcknQueryItem_GetListByQueryId(p_QueryId INT)
+BEGIN
+  SELECT * FROM TcellSmartTcknQueryItem WHERE QueryId = p_QueryId ORDER BY ItemId;
+END//
+
+CREATE PROCEDURE TcellSmartTcknQueryItem_GetListByQueryId_Pageable(p_QueryId INT, p_PageIndex INT, p_PageSize INT, OUT p_TotalCount INT)
+BEGIN
+  DECLARE v_skip INT DEFAULT GREATEST(COALESCE(p_PageIndex, 1) - 1, 0) * COALESCE(p_PageSize, 10);
+  SELECT COUNT(*) INTO p_TotalCount FROM TcellSmartTcknQueryItem WHERE QueryId = p_QueryId;
+  SELECT * FROM TcellSmartTcknQueryItem WHERE QueryId = p_QueryId ORDER BY ItemId LIMIT v_skip, p_PageSize;
+END//
+
+-- Items from address-book recipients (by list or by ids) that have a TCKN; a confirmation also takes their mobile.
+CREATE PROCEDURE TcellSmartTcknQueryItem_Insert(p_QueryId INT, p_ListId INT, p_RecipientIds MEDIUMTEXT, p_WithMsisdn TINYINT(1))
+BEGIN
+  INSERT INTO TcellSmartTcknQueryItem (QueryId, TCKN, MSISDN)
+  SELECT p_QueryId, r.TcKimlik, IF(p_WithMsisdn, COALESCE(NULLIF(r.FixedMobilePhone, ''), r.MobilePhone), NULL)
+  FROM smscenter_addressbook.AddressListRecipient r
+  WHERE COALESCE(r.TcKimlik, '') <> '' AND r.ListRecipientId IN (
+    SELECT l.ListRecipientId FROM smscenter_addressbook.RecipientList l WHERE l.ListId = p_ListId
+    UNION
+    SELECT CAST(i.Id AS SIGNED) FROM JSON_TABLE(DBJob_SplitJson(p_RecipientIds, ','), '$[*]' COLUMNS (Id VARCHAR(20) PATH '$')) i
+    WHERE TRIM(i.Id) <> '')
+  ORDER BY r.ListRecipientId;
+END//
+
+CREATE PROCEDURE TcellSmartTcknQueryItem_BulkInsertFromAddressList(p_QueryId INT, p_AddressListId INT)
+BEGIN
+  CALL TcellSmartTcknQueryItem_Insert(p_QueryId, p_AddressListId, NULL, 0);
+END//
+
+CREATE PROCEDURE TcellSmartTcknQueryItem_BulkInsertFromRecipientIdString(p_QueryId INT, p_InputStr MEDIUMTEXT, p_Splitter VARCHAR(5))
+BEGIN
+  CALL TcellSmartTcknQueryItem_Insert(p_QueryId, NULL, REPLACE(p_InputStr, p_Splitter, ','), 0);
+END//
+
+CREATE PROCEDURE TcellSmartTcknConfirmItem_BulkInsertFromAddressList(p_QueryId INT, p_AddressListId INT)
+BEGIN
+  CALL TcellSmartTcknQueryItem_Insert(p_QueryId, p_AddressListId, NULL, 1);
+END//
+
+CREATE PROCEDURE TcellSmartTcknConfirmItem_BulkInsertFromRecipientIdString(p_QueryId INT, p_InputStr MEDIUMTEXT, p_Splitter VARCHAR(5))
+BEGIN
+  CALL TcellSmartTcknQueryItem_Insert(p_QueryId, NULL, REPLACE(p_InputStr, p_Splitter, ','), 1);
+END//
+
+-- Typed TCKNs, one item each.
+CREATE PROCEDURE TcellSmartTcknQueryItem_BulkInsertFromInputStr(p_QueryId INT, p_InputStr MEDIUMTEXT, p_Splitter VARCHAR(5))
+BEGIN
+  INSERT INTO TcellSmartTcknQueryItem (QueryId, TCKN)
+  SELECT p_QueryId, TRIM(a.Tckn)
+  FROM JSON_TABLE(DBJob_SplitJson(p_InputStr, p_Splitter), '$[*]' COLUMNS (n FOR ORDINALITY, Tckn VARCHAR(20) PATH '$')) a
+  WHERE TRIM(a.Tckn) <> '' ORDER BY a.n;
+END//
+
+DELIMITER ;

@@ -10,6 +10,7 @@ using System.Threading;
 using SMSCenter.DatabaseBlock;
 using SMSCenter.DbJobCommander;
 using SMSCenter.DbJobCommander.DbJobEnums;
+using SMSCenter.DbJobCommander.TcellServices.SmartCapabilities;
 using SMSCenter.Gateway.Messages;
 using SMSCenter.SystemClasses.Address;
 using SMSCenter.Users;
@@ -168,6 +169,18 @@ namespace SMSCenter.Tests
 
             Assert.Equal(job.JobId, Jobs.CheckJobDuplicateId("SMSCENTER", text, 0, "905320000001", null, null));
             Assert.Equal(0, Jobs.CheckJobDuplicateId("SMSCENTER", text, 0, "905320000002", null, null));
+        }
+
+        [Fact]
+        public void TcknInquiryOfAUserWithoutTcknServiceEndsTheQueryWithError()
+        {
+            DateTime from = DateTime.Now.AddSeconds(-1);
+            DBJob job = Run(EDbJobType.TcknInquiry, new DBJobDetail { RecipientFromInput = "12345678901\r\n10987654321" });
+
+            Assert.Equal(EDbJobStatus.Completed, job.JobStatus);
+            DataRow query = MainSystem.Context.DbJobCommander.TcellSmartTcknQuery.GetList(Admin.UserId, (int)ETcellSmartTcknServiceType.SearchMsisdn, 1, 10, from, DateTime.Now.AddMinutes(1), out int total).Rows[0];
+            Assert.Equal((2, (int)ETcellSmartTcknQueryCategory.CompletedWithError), (Convert.ToInt32(query["TotalCount"]), Convert.ToInt32(query["QueryCategory"])));
+            Assert.Equal(new[] { "12345678901", "10987654321" }, TcellSmartTcknQueryItem.GetListByQueryId(Convert.ToInt32(query["QueryId"])).Select(i => i.TCKN));
         }
 
         [Fact]
