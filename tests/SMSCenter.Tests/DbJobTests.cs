@@ -9,6 +9,7 @@ using System.Text;
 using System.Threading;
 using SMSCenter.DatabaseBlock;
 using SMSCenter.DbJobCommander;
+using SMSCenter.DbJobCommander.CustomizedRecipient;
 using SMSCenter.DbJobCommander.DbJobEnums;
 using SMSCenter.DbJobCommander.TcellServices.SmartCapabilities;
 using SMSCenter.Gateway.Messages;
@@ -67,6 +68,21 @@ namespace SMSCenter.Tests
 
             Assert.Equal(EDbJobStatus.Completed, job.JobStatus);
             Assert.Equal(new[] { numbers[0] + " Hi Ada " + tag, numbers[1] + " Hi Linus " + tag }, Submitted(numbers).OrderBy(s => s == numbers[0] + " Hi Ada " + tag ? 0 : 1));
+        }
+
+        [Fact]
+        public void CustomizedRecipientsEachGetTheirOwnText()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            string[] numbers = { Msisdn(), Msisdn() };
+            DBJob job = Run(EDbJobType.SendSMS, Sms("unused", d => d.RecipientFromInputCustomized = new CustomizedRecipientCollection
+            {
+                new CustomizedRecipient { Address = "+" + numbers[0], Content = "first " + tag },
+                new CustomizedRecipient { Address = numbers[1], Content = "second " + tag },
+            }));
+
+            Assert.Equal(EDbJobStatus.Completed, job.JobStatus);
+            Assert.Equal(new[] { numbers[0] + " first " + tag, numbers[1] + " second " + tag }, Submitted(numbers).OrderBy(s => s.StartsWith(numbers[0]) ? 0 : 1));
         }
 
         [Fact]
