@@ -1,5 +1,6 @@
 extern alias app;
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.IO.Compression;
@@ -8,7 +9,9 @@ using System.Text;
 using System.Threading;
 using SMSCenter.DatabaseBlock;
 using SMSCenter.DbJobCommander;
+using SMSCenter.DbJobCommander.CustomizedRecipient;
 using SMSCenter.DbJobCommander.DbJobEnums;
+using SMSCenter.DbJobCommander.TcellServices.SmartCapabilities;
 using SMSCenter.Gateway.Messages;
 using SMSCenter.SystemClasses.Address;
 using SMSCenter.Users;
@@ -41,10 +44,12 @@ namespace SMSCenter.Tests
         {
             string text = "typed " + Guid.NewGuid().ToString("N");
             string[] numbers = { Msisdn(), Msisdn() };
-            DBJob job = Run(EDbJobType.SendSMS, Sms(text, d => d.RecipientFromInput = numbers[0] + ",\r\n" + numbers[1]));
+            DBJob job = Run(EDbJobType.SendSMS, Sms(text, d => d.RecipientFromInput = numbers[0] + ",\r\n" + numbers[1] + ";;" + numbers[0]));
 
             Assert.Equal(EDbJobStatus.Completed, job.JobStatus);
             Assert.Equal(numbers.Select(n => n + " " + text).OrderBy(s => s), Submitted(numbers).OrderBy(s => s));
+            Assert.Equal(2, Convert.ToInt32(MainSystem.Context.Databases.System.ExecuteScalar("SELECT COUNT(*) FROM MessageRecipients WHERE MessageId=@MessageId",
+                CommandType.Text, new SqlParameter("@MessageId", Jobs.DBJobDetail_Read(job.JobId).ReportMessageId))));
         }
 
         [Fact]
@@ -63,6 +68,76 @@ namespace SMSCenter.Tests
 
             Assert.Equal(EDbJobStatus.Completed, job.JobStatus);
             Assert.Equal(new[] { numbers[0] + " Hi Ada " + tag, numbers[1] + " Hi Linus " + tag }, Submitted(numbers).OrderBy(s => s == numbers[0] + " Hi Ada " + tag ? 0 : 1));
+        }
+
+        [Fact]
+        public void CustomizedRecipientsEachGetTheirOwnText()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            string[] numbers = { Msisdn(), Msisdn() };
+            DBJob job = Run(EDbJobType.SendSMS, Sms("unused", d => d.RecipientFromInputCustomized = new CustomizedRecipientCollection
+            {
+                new CustomizedRecipient { Address = "+" + numbers[0], Content = "first " + tag },
+                new CustomizedRecipient { Address = numbers[1], Content = "second " + tag },
+            }));
+
+            Assert.Equal(EDbJobStatus.Completed, job.JobStatus);
+            Assert.Equal(new[] { numbers[0] + " first " + tag, numbers[1] + " second " + tag }, Submitted(numbers).OrderBy(s => s.StartsWith(numbers[0]) ? 0 : 1));
+        }
+
+        [Fact]
+        public void SmsToAListGoesToItsRecipientsWithTheirNames()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            string[] numbers = { Msisdn(), Msisdn() };
+            AddressList list = NewList();
+            AddRecipient(list.ListId, "Grace", numbers[0]);
+            AddRecipient(list.ListId, "Alan", numbers[1]);
+            DBJob job = Run(EDbJobType.SendSMS, Sms("Dear {Name} " + tag, d => { d.IsPersonalized = true; d.RecipientFromList.Add(list.ListId); }));
+
+            Assert.Equal(EDbJobStatus.Completed, job.JobStatus);
+            Assert.Equal(new[] { numbers[0] + " Dear Grace " + tag, numbers[1] + " Dear Alan " + tag }, Submitted(numbers).OrderBy(s => s.StartsWith(numbers[0]) ? 0 : 1));
+        }
+
+        [Fact]
+        public void SpreadsheetImportPutsItsRowsIntoTheList()
+        {
+            string[] numbers = { Msisdn(), Msisdn() };
+            string file = Xlsx(new[] { "Ad", "Telefon" }, new[] { "Ada", numbers[0] }, new[] { "Linus", numbers[1] });
+            AddressList list = NewList();
+            DBJob job = Run(EDbJobType.ImportAddressList, Import(list.ListId, file, "Sheet1", true, "Ad", "Telefon"));
+
+            Assert.Equal(EDbJobStatus.Completed, job.JobStatus);
+            Assert.Equal(new[] { "Ada " + numbers[0], "Linus " + numbers[1] }, Recipients(list.ListId));
+            Assert.Equal(2, MainSystem.Context.AddressListManager.AddressList_Read(list.ListId).ActiveRecipientCount);
+        }
+
+        [Fact]
+        public void CsvImportPutsItsRowsIntoTheList()
+        {
+            string[] numbers = { Msisdn(), Msisdn() };
+            string file = Path.Combine(Path.GetTempPath(), "dbjob-" + Guid.NewGuid().ToString("N") + ".csv");
+            File.WriteAllText(file, "Ada," + numbers[0] + "\nLinus," + numbers[1] + "\n");
+            AddressList list = NewList();
+            DBJob job = Run(EDbJobType.ImportAddressList, Import(list.ListId, file, CsvTable, false, "Column0", "Column1"));
+
+            Assert.Equal(EDbJobStatus.Completed, job.JobStatus);
+            Assert.Equal(new[] { "Ada " + numbers[0], "Linus " + numbers[1] }, Recipients(list.ListId));
+        }
+
+        [Fact]
+        public void ConsentActivationSetsTheListRecipientsConsent()
+        {
+            AddressList list = NewList();
+            AddRecipient(list.ListId, "Grace", Msisdn());
+            AddRecipient(list.ListId, "Alan", Msisdn());
+            DBJobDetail detail = new DBJobDetail { PermissionStatus = EPermissionStatus.Permitted, Subject = EPermissionSource.EMAIL.ToString(), Text = "consent" };
+            detail.RecipientFromList.Add(list.ListId);
+            DBJob job = Run(EDbJobType.ActivateAddressListPermissionStatus, detail);
+
+            Assert.Equal(EDbJobStatus.Completed, job.JobStatus);
+            Assert.All(AddressListRecipient.GetListByListId(list.ListId, Admin.UserId), r => Assert.Equal(EPermissionStatus.Permitted, r.PermissionStatus));
+            Assert.Equal(2, AddressListRecipient.GetListByListId(list.ListId, Admin.UserId).Count);
         }
 
         [Fact]
@@ -88,6 +163,43 @@ namespace SMSCenter.Tests
         }
 
         [Fact]
+        public void DraftJobRunsOnceWaitingAndItsKeywordsFollowItsMessage()
+        {
+            DBJob job = Create(EDbJobStatus.Draft, EDbJobType.SendSMS, Sms("keywords", d => d.RecipientFromInput = Msisdn()));
+            Jobs.DBJobMessageKeywords_Update(job.JobId, new List<MessageKeywords> { new MessageKeywords { Key = "STOP", Reply = "bye" } });
+            job.JobStatusDescription = "approved";
+            job.JobStatus = EDbJobStatus.Wait;
+            Jobs.DBJob_Update(job);
+
+            Assert.Equal(EDbJobStatus.Completed, Wait(job.JobId).JobStatus);
+            MessageKeywords keyword = Jobs.DBJobMessageKeywords_ReadByMessageId(Jobs.DBJobDetail_Read(job.JobId).ReportMessageId).Single();
+            Assert.Equal(("STOP", "bye"), (keyword.Key, keyword.Reply));
+        }
+
+        [Fact]
+        public void DuplicateCheckFindsTheSameJobOnly()
+        {
+            string text = "same " + Guid.NewGuid().ToString("N");
+            DBJobDetail detail = Sms(text, d => d.RecipientFromInput = "905320000001");
+            DBJob job = Create(EDbJobStatus.Draft, EDbJobType.SendSMS, detail);
+
+            Assert.Equal(job.JobId, Jobs.CheckJobDuplicateId("SMSCENTER", text, 0, "905320000001", null, null));
+            Assert.Equal(0, Jobs.CheckJobDuplicateId("SMSCENTER", text, 0, "905320000002", null, null));
+        }
+
+        [Fact]
+        public void TcknInquiryOfAUserWithoutTcknServiceEndsTheQueryWithError()
+        {
+            DateTime from = DateTime.Now.AddSeconds(-1);
+            DBJob job = Run(EDbJobType.TcknInquiry, new DBJobDetail { RecipientFromInput = "12345678901\r\n10987654321" });
+
+            Assert.Equal(EDbJobStatus.Completed, job.JobStatus);
+            DataRow query = MainSystem.Context.DbJobCommander.TcellSmartTcknQuery.GetList(Admin.UserId, (int)ETcellSmartTcknServiceType.SearchMsisdn, 1, 10, from, DateTime.Now.AddMinutes(1), out int total).Rows[0];
+            Assert.Equal((2, (int)ETcellSmartTcknQueryCategory.CompletedWithError), (Convert.ToInt32(query["TotalCount"]), Convert.ToInt32(query["QueryCategory"])));
+            Assert.Equal(new[] { "12345678901", "10987654321" }, TcellSmartTcknQueryItem.GetListByQueryId(Convert.ToInt32(query["QueryId"])).Select(i => i.TCKN));
+        }
+
+        [Fact]
         public void ImportOfAFileThatIsNoSpreadsheetEndsInError()
         {
             string file = Path.Combine(Path.GetTempPath(), "notasheet-" + Guid.NewGuid().ToString("N") + ".xlsx");
@@ -105,6 +217,38 @@ namespace SMSCenter.Tests
 
         private static string Msisdn() => "90532" + random.Next(1000000, 9999999);
 
+        /// <summary>The table name the CSV reader gives its one sheet.</summary>
+        private const string CsvTable = "Table1";
+
+        private static AddressList NewList()
+        {
+            return MainSystem.Context.AddressListManager.AddressList_Create(new AddressList { UserId = Admin.UserId, ListName = "jobs " + Guid.NewGuid().ToString("N"), CreateDate = DateTime.Now });
+        }
+
+        private static void AddRecipient(int listId, string name, string phone)
+        {
+            MainSystem.Context.AddressListManager.AddressListRecipient_Create(new AddressListRecipient { UserId = Admin.UserId, Name = name, MobilePhone = phone, CreateDate = DateTime.Now }, listId);
+        }
+
+        /// <summary>"Name MobilePhone" of the list's recipients, by name.</summary>
+        private static string[] Recipients(int listId)
+        {
+            return AddressListRecipient.GetListByListId(listId, Admin.UserId).Select(r => r.Name + " " + r.MobilePhone).OrderBy(r => r).ToArray();
+        }
+
+        private static DBJobDetail Import(int listId, string file, string table, bool header, string name, string phone)
+        {
+            DBJobDetail detail = new DBJobDetail
+            {
+                AddresslistImportType = EDbJobDetailImportType.CreateNewAndUpdateIfExist,
+                RecipientFromFilePath = file,
+                RecipientFromFileDefiner = new OleDbFileDefiner { FileFullPath = file, IsFirstRowHeader = header, TableName = table },
+                RecipientFromFileMap = new AddressListRecipientImportMap { NameMapValue = name, MobilePhoneMapValue = phone },
+            };
+            detail.RecipientFromList.Add(listId);
+            return detail;
+        }
+
         private static DBJobDetail Sms(string text, Action<DBJobDetail> recipients)
         {
             DBJobDetail detail = new DBJobDetail
@@ -119,16 +263,25 @@ namespace SMSCenter.Tests
         /// <summary>Creates the job as a front end does and waits until the commander has ended it.</summary>
         private static DBJob Run(EDbJobType type, DBJobDetail detail)
         {
-            DBJob job = Jobs.AddJobToCommanderList(new DBJob
+            return Wait(Create(EDbJobStatus.Wait, type, detail).JobId);
+        }
+
+        private static DBJob Create(EDbJobStatus status, EDbJobType type, DBJobDetail detail)
+        {
+            return Jobs.AddJobToCommanderList(new DBJob
             {
-                UserId = Admin.UserId, JobType = type, JobStatus = EDbJobStatus.Wait, Priority = MessagePriority.Normal,
+                UserId = Admin.UserId, JobType = type, JobStatus = status, Priority = MessagePriority.Normal,
                 UserIp = "127.0.0.1", UtilName = "DbJobTests"
             }, detail);
+        }
+
+        private static DBJob Wait(int jobId)
+        {
             return WaitFor(() =>
             {
-                DBJob read = Jobs.DBJob_Read(job.JobId);
+                DBJob read = Jobs.DBJob_Read(jobId);
                 return read.JobStatus == EDbJobStatus.Completed || read.JobStatus == EDbJobStatus.Error ? read : null;
-            }) ?? Jobs.DBJob_Read(job.JobId);
+            }) ?? Jobs.DBJob_Read(jobId);
         }
 
         /// <summary>"number text" of each part the SMPP stand-in was given for the numbers.</summary>
