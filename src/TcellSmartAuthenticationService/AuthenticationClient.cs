@@ -20,6 +20,9 @@ namespace SMSCenter.TcellSmartAuthenticationService {
     }
 
     public partial class AuthenticationClient : ClientBase<Authentication>, Authentication {
+        // Mono's WCF fills a shared cache while it looks up a configuration name, without a lock: the first
+        // client of each contract is made alone.
+        static AuthenticationClient() { lock (typeof(ClientBase<>)) new AuthenticationClient(); }
         public AuthenticationClient() { }
         public AuthenticationClient(string endpointConfigurationName) : base(endpointConfigurationName) { }
         public string createSession(string spId, string serviceVariantId, string password) {

@@ -28,6 +28,7 @@ namespace SMSCenter.Stubs
             Http.Map("/vodafone/", new VodafoneServer(Path.Combine(folder, "vodafone")).Serve);
             Http.Map("/addressbook/", new AddressBookServer(Path.Combine(folder, "addressbook")).Serve);
             TelvirixServer.Map(Http, Path.Combine(folder, "telvirix"));
+            TcellServer.Map(Http, Path.Combine(folder, "tcell"));
             Http.Start();
             Console.WriteLine("stubs: listening (smtp 127.0.0.1:2525, smpp 127.0.0.1:2775, http 127.0.0.1:8088), keeping what they get in " + folder);
             ManualResetEvent stop = new ManualResetEvent(false);

@@ -21,9 +21,9 @@ namespace SMSCenter.DBJob.InteractiveMessage
     public class InteractiveMessageHelper : MarshalByRefObject
     {
         /// <summary>
-        /// Gonderilecek xml ulasacağı Host addresi
+        /// Gonderilecek xml ulasacağı Host addresi (appSetting InteractiveMessageHostAddress, when set)
         /// </summary>
-        public const string HostAddress = "http://service.example/TcellSimInteraktif/TcellSimInteraktif.aspx";
+        public static readonly string HostAddress = System.Configuration.ConfigurationManager.AppSettings["InteractiveMessageHostAddress"] ?? "http://service.example/TcellSimInteraktif/TcellSimInteraktif.aspx";
 
         /// <summary>
         /// Tutulacak sayfa bilgileri, GI-GI ikinci sayfa , DT-DT ikinci sayfa , vs. için kullanılır

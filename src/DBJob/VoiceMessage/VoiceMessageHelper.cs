@@ -19,9 +19,9 @@ namespace SMSCenter.DBJob.VoiceMessage
 
         /// <summary>
         /// Every action posts to this single endpoint; the "action" field alone selects the
-        /// operation.
+        /// operation. The appSetting VoiceMessageHostAddress, when set, replaces the service's own address.
         /// </summary>
-        public const string HostAddress = "https://bulkivr.dmobil.com.tr/api.php";
+        public static readonly string HostAddress = System.Configuration.ConfigurationManager.AppSettings["VoiceMessageHostAddress"] ?? "https://bulkivr.dmobil.com.tr/api.php";
 
         #endregion
 

@@ -44,6 +44,10 @@ namespace SMSCenter.TurkcellLocationServices.Authentication {
 
     public partial class AuthenticationWsClient : ClientBase<AuthenticationWs>, AuthenticationWs {
 
+        // Mono's WCF fills a shared cache while it looks up a configuration name, without a lock: the first
+        // client of each contract is made alone.
+        static AuthenticationWsClient() { lock (typeof(ClientBase<>)) new AuthenticationWsClient(); }
+
         authenticateResponse AuthenticationWs.authenticate(authenticateRequest request) {
             return base.Channel.authenticate(request);
         }
@@ -141,6 +145,10 @@ namespace SMSCenter.TurkcellLocationServices.Campaign {
 
     public partial class CampaignWsClient : ClientBase<CampaignWs>, CampaignWs {
 
+        // Mono's WCF fills a shared cache while it looks up a configuration name, without a lock: the first
+        // client of each contract is made alone.
+        static CampaignWsClient() { lock (typeof(ClientBase<>)) new CampaignWsClient(); }
+
         registerCampaignResponse CampaignWs.registerCampaign(registerCampaignRequest request) {
             return base.Channel.registerCampaign(request);
         }
@@ -229,6 +237,10 @@ namespace SMSCenter.TurkcellLocationServices.KristalQuery {
 
     public partial class KristalQueryAreaClient : ClientBase<KristalQueryArea>, KristalQueryArea {
 
+        // Mono's WCF fills a shared cache while it looks up a configuration name, without a lock: the first
+        // client of each contract is made alone.
+        static KristalQueryAreaClient() { lock (typeof(ClientBase<>)) new KristalQueryAreaClient(); }
+
         processResponse KristalQueryArea.process(processRequest request) {
             return base.Channel.process(request);
         }
@@ -300,6 +312,10 @@ namespace SMSCenter.TurkcellLocationServices.Msisdn {
     }
 
     public partial class MsisdnWsClient : ClientBase<MsisdnWs>, MsisdnWs {
+
+        // Mono's WCF fills a shared cache while it looks up a configuration name, without a lock: the first
+        // client of each contract is made alone.
+        static MsisdnWsClient() { lock (typeof(ClientBase<>)) new MsisdnWsClient(); }
 
         uploadMsisdnResponse MsisdnWs.uploadMsisdn(uploadMsisdnRequest request) {
             return base.Channel.uploadMsisdn(request);
