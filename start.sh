@@ -7,6 +7,9 @@ export MONO_IOMAP=all
 dotnet build src/SMSCenter.csproj -v q -nologo
 dotnet build stubs/Services/Services.csproj -v q -nologo
 bash db/start.sh
+# The program trusts the stand-ins' TLS certificate (stubs/Services/tls) through a Mono user certificate store of its own.
+export XDG_CONFIG_HOME="${TMPDIR:-/tmp}/smscenter-tls"
+mkdir -p "$XDG_CONFIG_HOME/.mono/new-certs/Trust" && cp stubs/Services/tls/stub.crt "$XDG_CONFIG_HOME/.mono/new-certs/Trust/cd1cb7bc.0"
 mono stubs/Services/bin/Debug/net48/SMSCenter.Stubs.exe "${TMPDIR:-/tmp}/smscenter-stubs" & STUBS=$!
 trap 'kill $STUBS 2>/dev/null || true' EXIT
 mono src/bin/Debug/net48/SMSCenter.exe "${1:-system}"

@@ -9,6 +9,9 @@ bash db/start.sh
 mono stubs/Services/bin/Debug/net48/SMSCenter.Stubs.exe "${TMPDIR:-/tmp}/smscenter-stubs" & STUBS=$!
 trap 'kill $STUBS 2>/dev/null || true' EXIT
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
+# The program trusts the stand-ins' TLS certificate (stubs/Services/tls) through a Mono user certificate store of its own.
+export XDG_CONFIG_HOME="${TMPDIR:-/tmp}/smscenter-tls"
+mkdir -p "$XDG_CONFIG_HOME/.mono/new-certs/Trust" && cp stubs/Services/tls/stub.crt "$XDG_CONFIG_HOME/.mono/new-certs/Trust/cd1cb7bc.0"
 status=0
 mono "$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" \
     tests/SMSCenter.Tests/bin/Debug/net48/SMSCenter.Tests.dll -parallel none | tee "${TMPDIR:-/tmp}/smscenter-tests.log" || status=$?

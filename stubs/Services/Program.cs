@@ -20,6 +20,7 @@ namespace SMSCenter.Stubs
             SmppServer smpp = new SmppServer(2775, Path.Combine(folder, "smpp"));
             smpp.Start();
             new Mm7Server(8077, Path.Combine(folder, "mm7")).Start();
+            TelekomServer.Start(8443, Path.Combine(folder, "telekom"));
             Http = new HttpServer(8088);
             // Each HTTP stand-in maps its path prefix here, before Http.Start().
             Http.Map("/smpp/", smpp.Control);
@@ -30,7 +31,7 @@ namespace SMSCenter.Stubs
             TelvirixServer.Map(Http, Path.Combine(folder, "telvirix"));
             TcellServer.Map(Http, Path.Combine(folder, "tcell"));
             Http.Start();
-            Console.WriteLine("stubs: listening (smtp 127.0.0.1:2525, smpp 127.0.0.1:2775, http 127.0.0.1:8088), keeping what they get in " + folder);
+            Console.WriteLine("stubs: listening (smtp 127.0.0.1:2525, smpp 127.0.0.1:2775, http 127.0.0.1:8088, https 127.0.0.1:8443), keeping what they get in " + folder);
             ManualResetEvent stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
             stop.WaitOne();

@@ -57,6 +57,21 @@ namespace SMSCenter.Tests
         }
 
         [Fact]
+        public void TcknInquiryOfATelekomUserGetsEachKnownTcknsNumbers()
+        {
+            User user = NewUser(EGatewayOperator.TURKTELEKOM);
+            Settings.UpdateTcellSmartCapabilitiesTelvirix(new UserSettingsTcell { UserId = user.UserId, SmartCapabilities_Telvirix_Username = "client" + user.UserId });
+            string known = Tckn(), unknown = known.Substring(0, 10) + (char)('0' + (known[10] - '0' + 1) % 10);
+
+            TcellSmartTcknQueryItem[] items = Query(Run(user, EDbJobType.TcknInquiry, new DBJobDetail { RecipientFromInput = known + "," + unknown }),
+                ETcellSmartTcknServiceType.SearchMsisdn, 2, 0);
+            Assert.Equal((0, "9053" + known.Substring(3, 8) + ",9054" + known.Substring(3, 8)), (items[0].ErrorCode, items[0].MSISDN));
+            // the service's "no number" fault is an empty answer
+            Assert.Equal((0, ""), (items[1].ErrorCode, items[1].MSISDN));
+            Assert.StartsWith("No Msisdn found ", items[1].ErrorDescription);
+        }
+
+        [Fact]
         public void TcknConfirmOfATurkcellUserTellsWhichNumbersBelongToTheirTckn()
         {
             User user = NewUser(EGatewayOperator.TURKCELL);
