@@ -397,7 +397,7 @@ namespace SMSCenter.Stubs
                     else project.Status = 3;
                     break;
                 case "commitproject":
-                    if (project == null || project.Status != 0) code = 3;
+                    if (project == null || (project.Status != 0 && project.Status != 6)) code = 3;
                     else project.Status = 1;
                     break;
                 case "starttestrun":
