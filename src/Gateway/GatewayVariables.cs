@@ -107,6 +107,10 @@ namespace SMSCenter.Gateway
         [Config("")]
         public string IncomingReplyServiceUrl;
 
+        [Description("iys.org.tr servis adresi")]
+        [Config("https://api.iys.org.tr")]
+        public string IYSOrgAddress;
+
         public GatewayVariables(string configFile)
             : base(configFile)
         {

@@ -44,13 +44,16 @@ namespace SMSCenter.IYSOrg
         public IYSOrgManagement(log4net.ILog log, object globalIYSOrgManagerJobTaskSynch)
         {
             this.Log = log;
-            this._remoteAddress = "https://api.iys.org.tr";
+            this._remoteAddress = MainSystem.Context.Gateway.Variables.IYSOrgAddress;
             this._userName = "api.user@sender.example";
             this._password = "<IYS_API_PASSWORD>";
         }
 
         public void DoWork()
         {
+            PushPermissions();
+            ReadPermissionStatuses();
+            ReadChanges();
         }
 
         public void PushPermissions()

@@ -22,6 +22,7 @@ namespace SMSCenter.Stubs
             // Each HTTP stand-in maps its path prefix here, before Http.Start().
             Http.Map("/billing/", new BillingServer(Path.Combine(folder, "billing")).Serve);
             Http.Map("/panel/", new PanelServer(Path.Combine(folder, "panel")).Serve);
+            Http.Map("/iys/", new IysServer(Path.Combine(folder, "iys")).Serve);
             Http.Start();
             Console.WriteLine("stubs: listening (smtp 127.0.0.1:2525, smpp 127.0.0.1:2775, http 127.0.0.1:8088), keeping what they get in " + folder);
             ManualResetEvent stop = new ManualResetEvent(false);
