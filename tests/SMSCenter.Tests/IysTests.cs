@@ -85,6 +85,7 @@ namespace SMSCenter.Tests
             Assert.NotNull(sent);
             Assert.StartsWith("POST /iys/sps/" + brand.Value.IYSCode + "/brands/" + brand.Value.BrandCode + "/consents/request\t[", sent);
             Assert.Contains("\"type\":\"MESAJ\",\"source\":\"HS_KARAR\",\"status\":\"ONAY\"", sent);
+            Assert.Equal(brand.Value.BrandCode, Lists.IYSOrgBrandsByUserIdWithMultipleDb(brand.Value.UserId, "Server1").BrandCode);
             DataRow pushed = WaitFor(() => Details(recipient).FirstOrDefault(d => d["RequestId"] != DBNull.Value));
             Assert.NotNull(pushed);
             Assert.Equal(contact, pushed["ContactDetail"]);
