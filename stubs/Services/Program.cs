@@ -30,6 +30,7 @@ namespace SMSCenter.Stubs
             Http.Map("/addressbook/", new AddressBookServer(Path.Combine(folder, "addressbook")).Serve);
             TelvirixServer.Map(Http, Path.Combine(folder, "telvirix"));
             TcellServer.Map(Http, Path.Combine(folder, "tcell"));
+            Http.Map("/iys/", new IysServer(Path.Combine(folder, "iys")).Serve);
             Http.Start();
             Console.WriteLine("stubs: listening (smtp 127.0.0.1:2525, smpp 127.0.0.1:2775, http 127.0.0.1:8088, https 127.0.0.1:8443), keeping what they get in " + folder);
             ManualResetEvent stop = new ManualResetEvent(false);
