@@ -40,7 +40,7 @@ namespace SMSCenter.Tests
             int[] recipientIds = { AddRecipient(message, "a." + token + "@example.com"), AddRecipient(message, "b." + token + "@example.com") };
             message.PublishDraftMail(message.MailMessageId);
 
-            DataTable remote = waitFor(() => nonEmpty(remoteMessage(message.MailMessageId)));
+            DataTable remote = Wait.For(() => nonEmpty(remoteMessage(message.MailMessageId)));
             Assert.NotNull(remote);
             Assert.Equal(Mail.BulkMailUser_Read(message.MailUserId).RemoteAccountId, (int)remote.Rows[0]["AccountId"]);
             Assert.Equal("sender@example.com", (string)remote.Rows[0]["MsgFrom"]);
@@ -48,13 +48,13 @@ namespace SMSCenter.Tests
 
             // Sent recipients are OnRemote, and the report job moves them out of the queue.
             Assert.Equal(new[] { (int)RecipientStatus.OnRemote, (int)RecipientStatus.OnRemote },
-                waitFor(() => reportStatusesOf(message.MailMessageId).Length == 2 ? reportStatusesOf(message.MailMessageId) : null));
+                Wait.For(() => reportStatusesOf(message.MailMessageId).Length == 2 ? reportStatusesOf(message.MailMessageId) : null));
             DataTable outbox = outboxOf(remoteId);
             Assert.Equal(new[] { "t1." + token + "@example.com|ON|", "t2." + token + "@example.com|ON|",
                                  "a." + token + "@example.com|OFF|" + recipientIds[0], "b." + token + "@example.com|OFF|" + recipientIds[1] },
                 outbox.Rows.Cast<DataRow>().Select(r => r["EMail"] + "|" + r["ThisIsATest"] + "|" + r["UniqueID"]).ToArray());
 
-            BulkMailMessage sent = waitFor(() => { var m = Mail.BulkMailMessage_Read(message.MailMessageId); return m.MessageCategory == MessageCategory.SentAndWaitReport ? m : null; });
+            BulkMailMessage sent = Wait.For(() => { var m = Mail.BulkMailMessage_Read(message.MailMessageId); return m.MessageCategory == MessageCategory.SentAndWaitReport ? m : null; });
             Assert.NotNull(sent);
             Assert.Equal(remoteId, sent.RemoteMessageId);
             Assert.True(sent.IsTestSent);
@@ -68,7 +68,7 @@ namespace SMSCenter.Tests
             AddRecipient(message, "late@example.com");
             message.PublishDraftMail(message.MailMessageId);
 
-            Assert.NotNull(waitFor(() => Mail.BulkMailMessage_Read(message.MailMessageId).MessageCategory == MessageCategory.Expired
+            Assert.NotNull(Wait.For(() => Mail.BulkMailMessage_Read(message.MailMessageId).MessageCategory == MessageCategory.Expired
                 && reportStatusesOf(message.MailMessageId).Length == 1 ? "" : null));
             Assert.Equal(new[] { (int)RecipientStatus.Expired }, reportStatusesOf(message.MailMessageId));
             Assert.Empty(statusesOf(message.MailMessageId));
@@ -97,14 +97,14 @@ namespace SMSCenter.Tests
                 UserIp = "127.0.0.1", UtilName = "BulkMailTests"
             }, detail);
 
-            Assert.Equal(EDbJobStatus.Completed, waitFor(() => { DBJob read = jobs.DBJob_Read(job.JobId); return read.JobStatus == EDbJobStatus.Completed || read.JobStatus == EDbJobStatus.Error ? read : null; })?.JobStatus);
+            Assert.Equal(EDbJobStatus.Completed, Wait.For(() => { DBJob read = jobs.DBJob_Read(job.JobId); return read.JobStatus == EDbJobStatus.Completed || read.JobStatus == EDbJobStatus.Error ? read : null; })?.JobStatus);
             int mailMessageId = jobs.DBJobDetail_Read(job.JobId).ReportMessageId;
-            DataTable remote = waitFor(() => nonEmpty(remoteMessage(mailMessageId)));
+            DataTable remote = Wait.For(() => nonEmpty(remoteMessage(mailMessageId)));
             Assert.NotNull(remote);
             // The file's recipients come first; the repeated typed address is left out as a duplicate; all are sent after
             // the global test address.
             Assert.Equal(new[] { (int)RecipientStatus.OnRemote, (int)RecipientStatus.OnRemote, (int)RecipientStatus.OnRemote, 107 },
-                waitFor(() => reportStatusesOf(mailMessageId).Length == 4 ? reportStatusesOf(mailMessageId) : null));
+                Wait.For(() => reportStatusesOf(mailMessageId).Length == 4 ? reportStatusesOf(mailMessageId) : null));
             Assert.Equal(new[] { MainSystem.Context.MailGateway.Variables.GlobalTestAddress + "|ON", addresses[2] + "|OFF", addresses[0] + "|OFF", addresses[1] + "|OFF" },
                 outboxOf((int)remote.Rows[0]["MessageID"]).Rows.Cast<DataRow>().Select(r => r["EMail"] + "|" + r["ThisIsATest"]).ToArray());
             BulkMailMessage message = Mail.BulkMailMessage_Read(mailMessageId);
@@ -167,19 +167,5 @@ namespace SMSCenter.Tests
         private static int[] reportStatusesOf(int mailMessageId) => statusesOf(mailMessageId, "BulkMailRecipientReport");
 
         private static DataTable nonEmpty(DataTable table) => table.Rows.Count > 0 ? table : null;
-
-        private static T waitFor<T>(Func<T> probe) where T : class
-        {
-            for (int i = 0; i < 60; i++)
-            {
-                T result = probe();
-                if (result != null)
-                {
-                    return result;
-                }
-                Thread.Sleep(500);
-            }
-            return null;
-        }
     }
 }

@@ -156,7 +156,7 @@ namespace SMSCenter.Tests
             DBJob job = Run(EDbJobType.SendSMS, Sms("mailed", d => d.RecipientFromInput = Msisdn()));
 
             Assert.Equal(EDbJobStatus.Completed, job.JobStatus);
-            string mail = WaitFor(() => Directory.GetFiles(Path.Combine(stubs, "smtp"), "*.eml").Select(File.ReadAllText)
+            string mail = Tests.Wait.For(() => Directory.GetFiles(Path.Combine(stubs, "smtp"), "*.eml").Select(File.ReadAllText)
                 .FirstOrDefault(m => m.Contains("Your job " + job.JobId + " (MessageSend) has completed.")));
             Assert.Contains("X-Envelope-To: <jobs@example.com>", mail);
             Assert.Contains("Message: " + Jobs.DBJobDetail_Read(job.JobId).ReportMessageId, mail);
@@ -277,7 +277,7 @@ namespace SMSCenter.Tests
 
         private static DBJob Wait(int jobId)
         {
-            return WaitFor(() =>
+            return Tests.Wait.For(() =>
             {
                 DBJob read = Jobs.DBJob_Read(jobId);
                 return read.JobStatus == EDbJobStatus.Completed || read.JobStatus == EDbJobStatus.Error ? read : null;
@@ -288,7 +288,7 @@ namespace SMSCenter.Tests
         private static string[] Submitted(string[] numbers)
         {
             string log = Path.Combine(stubs, "smpp", "submitted.log");
-            return WaitFor(() =>
+            return Tests.Wait.For(() =>
             {
                 string[] lines = File.Exists(log) ? File.ReadAllLines(log).Select(l => l.Split('\t')).Where(f => numbers.Contains(f[3]))
                     .Select(f => f[3] + " " + f[7]).ToArray() : new string[0];
@@ -322,20 +322,6 @@ namespace SMSCenter.Tests
                 add("xl/worksheets/sheet1.xml", "<worksheet xmlns=\"" + main + "\"><sheetData>" + sheet + "</sheetData></worksheet>");
             }
             return file;
-        }
-
-        private static T WaitFor<T>(Func<T> probe) where T : class
-        {
-            for (int i = 0; i < 120; i++)
-            {
-                T result = probe();
-                if (result != null)
-                {
-                    return result;
-                }
-                Thread.Sleep(500);
-            }
-            return null;
         }
     }
 }

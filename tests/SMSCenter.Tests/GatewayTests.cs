@@ -37,7 +37,7 @@ namespace SMSCenter.Tests
 
             int[] statuses = waitForStatuses(messageId, s => s != (int)RecipientStatus.Wait && s != (int)RecipientStatus.WaitSending);
             Assert.Equal(new[] { (int)RecipientStatus.NoDeliveryData }, statuses);
-            string mail = waitFor(() => Directory.GetFiles(Path.Combine(stubs, "smtp"), "*.eml").Select(File.ReadAllText).FirstOrDefault(m => m.Contains("Test " + token)));
+            string mail = Wait.For(() => Directory.GetFiles(Path.Combine(stubs, "smtp"), "*.eml").Select(File.ReadAllText).FirstOrDefault(m => m.Contains("Test " + token)));
             Assert.Contains("X-Envelope-To: <someone@example.com>", mail);
             Assert.Contains("From: \"SMSCenter\" <noreply@smscenter.localhost>", mail);
             Assert.Contains("Hello " + token, mail);
@@ -133,25 +133,11 @@ namespace SMSCenter.Tests
 
         private static int[] waitForStatuses(int messageId, Func<int, bool> done)
         {
-            return waitFor(() =>
+            return Wait.For(() =>
             {
                 int[] statuses = statusesOf(messageId);
                 return statuses.All(done) ? statuses : null;
             }) ?? statusesOf(messageId);
-        }
-
-        private static T waitFor<T>(Func<T> probe) where T : class
-        {
-            for (int i = 0; i < 60; i++)
-            {
-                T result = probe();
-                if (result != null)
-                {
-                    return result;
-                }
-                Thread.Sleep(500);
-            }
-            return null;
         }
     }
 }

@@ -63,17 +63,6 @@ namespace SMSCenter.Tests
                 "JOIN MessageRecipients r ON r.MessageId=m.MessageId AND r.OrderId=1 WHERE m.UserId=@UserId ORDER BY m.MessageId", "@UserId", userId)
                 .Rows.Cast<DataRow>().ToArray();
 
-        private static T WaitFor<T>(Func<T> probe) where T : class
-        {
-            for (int i = 0; i < 60; i++)
-            {
-                T result = probe();
-                if (result != null) return result;
-                Thread.Sleep(500);
-            }
-            return null;
-        }
-
         [Fact]
         public void BatchIsRoutedByExactKeyRegexOrLeftWithoutUser()
         {
@@ -104,7 +93,7 @@ namespace SMSCenter.Tests
             int id = Incoming.SaveIncomingMessage(message);
 
             Assert.Equal(AdminId, Incoming.GetMessage(id).UserId);
-            string mail = WaitFor(() => Directory.Exists(Path.Combine(stubs, "smtp"))
+            string mail = Wait.For(() => Directory.Exists(Path.Combine(stubs, "smtp"))
                 ? Directory.GetFiles(Path.Combine(stubs, "smtp"), "*.eml").Select(File.ReadAllText).FirstOrDefault(m => m.Contains(token)) : null);
             Assert.NotNull(mail);
             Assert.Contains("X-Envelope-To: <alerts@example.com>", mail);
@@ -198,7 +187,7 @@ namespace SMSCenter.Tests
             IncomingMessage message = Received("bilgi " + Token());
             Incoming.SendAutoReplyMessage(user, message);
 
-            DataRow reply = WaitFor(() => MessagesOf(user.UserId).FirstOrDefault(r => Convert.ToInt32(r["StatusId"]) == (int)RecipientStatus.Delivered));
+            DataRow reply = Wait.For(() => MessagesOf(user.UserId).FirstOrDefault(r => Convert.ToInt32(r["StatusId"]) == (int)RecipientStatus.Delivered));
             Assert.NotNull(reply);
             Assert.Equal(("sms", "FIRMA", "Mesajiniz alindi", "IncomingAutoReplyMessage", message.SenderAddress, "Smpp"),
                 ((string)reply["MessageTypeKey"], (string)reply["FromName"], (string)reply["Text"], (string)reply["UtilName"], (string)reply["Address"], (string)reply["GatewayName"]));
@@ -230,12 +219,12 @@ namespace SMSCenter.Tests
             var message = new IncomingMessageIYS { Channel = "2313", SenderAddress = Msisdn(), Code = Token().Substring(0, 8) };
 
             Incoming.SendAutoReplyMessageIYS(user, message, "Onayiniz alindi", "FIRMA", true);
-            string optIn = WaitFor(() => File.Exists(Path.Combine(stubs, "panel", "optin.log"))
+            string optIn = Wait.For(() => File.Exists(Path.Combine(stubs, "panel", "optin.log"))
                 ? File.ReadAllLines(Path.Combine(stubs, "panel", "optin.log")).FirstOrDefault(l => l.Contains(message.Code)) : null);
             Assert.Contains("{\"userId\":" + user.UserId + ",\"senderAddress\":\"" + message.SenderAddress + "\",\"code\":\"" + message.Code + "\"}", optIn);
 
             Incoming.SendAutoReplyMessageIYS(user, message, "Ret " + message.Code, "FIRMA");
-            string packet = WaitFor(() => File.Exists(Path.Combine(stubs, "panel", "xml.log"))
+            string packet = Wait.For(() => File.Exists(Path.Combine(stubs, "panel", "xml.log"))
                 ? File.ReadAllLines(Path.Combine(stubs, "panel", "xml.log")).FirstOrDefault(l => l.Contains("Ret " + message.Code)) : null);
             Assert.Contains("<auth userName=\"3501-" + user.UserName + "\"", packet);
             Assert.Contains("<recipients>" + message.SenderAddress + "</recipients>", packet);

@@ -53,17 +53,6 @@ namespace SMSCenter.Tests
             => MainSystem.Context.Databases.AddressBook.ExecuteDataTable("SELECT * FROM AddressListRecipientIYSOrgActivationDetails WHERE ListRecipientId=@Id ORDER BY Id",
                 CommandType.Text, new[] { new SqlParameter("@Id", recipient.ListRecipientId) }).Rows.Cast<DataRow>().ToArray();
 
-        private static T WaitFor<T>(Func<T> probe) where T : class
-        {
-            for (int i = 0; i < 60; i++)
-            {
-                T result = probe();
-                if (result != null) return result;
-                Thread.Sleep(500);
-            }
-            return null;
-        }
-
         private static string Post(string path, string json, string token = null)
         {
             using (WebClient web = new WebClient())
@@ -81,12 +70,12 @@ namespace SMSCenter.Tests
             SetChannels(recipient, true, false);
 
             string contact = "+" + Lists.AddressListRecipient_Read(recipient.ListRecipientId).FixedMobilePhone;
-            string sent = WaitFor(() => File.Exists(calls) ? File.ReadLines(calls).FirstOrDefault(l => l.Contains(contact)) : null);
+            string sent = Wait.For(() => File.Exists(calls) ? File.ReadLines(calls).FirstOrDefault(l => l.Contains(contact)) : null);
             Assert.NotNull(sent);
             Assert.StartsWith("POST /iys/sps/" + brand.Value.IYSCode + "/brands/" + brand.Value.BrandCode + "/consents/request\t[", sent);
             Assert.Contains("\"type\":\"MESAJ\",\"source\":\"HS_KARAR\",\"status\":\"ONAY\"", sent);
             Assert.Equal(brand.Value.BrandCode, Lists.IYSOrgBrandsByUserIdWithMultipleDb(brand.Value.UserId, "Server1").BrandCode);
-            DataRow pushed = WaitFor(() => Details(recipient).FirstOrDefault(d => d["RequestId"] != DBNull.Value));
+            DataRow pushed = Wait.For(() => Details(recipient).FirstOrDefault(d => d["RequestId"] != DBNull.Value));
             Assert.NotNull(pushed);
             Assert.Equal(contact, pushed["ContactDetail"]);
         }
@@ -97,7 +86,7 @@ namespace SMSCenter.Tests
             AddressListRecipient recipient = NewRecipient();
             SetChannels(recipient, true, false);
 
-            AddressListRecipient landed = WaitFor(() => Lists.AddressListRecipient_Read(recipient.ListRecipientId) is AddressListRecipient r && r.IysMsgCreationDate != null ? r : null);
+            AddressListRecipient landed = Wait.For(() => Lists.AddressListRecipient_Read(recipient.ListRecipientId) is AddressListRecipient r && r.IysMsgCreationDate != null ? r : null);
             Assert.NotNull(landed);
             IYSOrgActivationDetails reported = Lists.GetRecipientIYSOrgActivationDetails(brand.Value.UserId, recipient.ListRecipientId).Single();
             Assert.Equal(("SMS", "İzin Alındı", "Başarılı", "A"), (reported.ConsentType, reported.ConsentRequest, reported.RequestStatus, reported.ConsentApplicationStatus));
@@ -115,7 +104,7 @@ namespace SMSCenter.Tests
             AddressListRecipient recipient = NewRecipient("not-an-address");
             SetChannels(recipient, true, true);
 
-            DataRow[] details = WaitFor(() => Details(recipient) is DataRow[] d && d.Length == 2 && d.All(x => (int)x["Status"] == 206) ? d : null);
+            DataRow[] details = Wait.For(() => Details(recipient) is DataRow[] d && d.Length == 2 && d.All(x => (int)x["Status"] == 206) ? d : null);
             Assert.NotNull(details);
             DataRow mail = details.Single(d => (string)d["ConsentType"] == "2"), sms = details.Single(d => (string)d["ConsentType"] == "1");
             Assert.Equal(("E", "INVALID_RECIPIENT", DBNull.Value), (mail["ConsentApplicationStatus"], mail["ConsentApplicationResponse"], mail["RequestId"]));
@@ -129,12 +118,12 @@ namespace SMSCenter.Tests
             AddressListRecipient recipient = NewRecipient();
             SetChannels(recipient, true, false);
             string contact = "+" + Lists.AddressListRecipient_Read(recipient.ListRecipientId).FixedMobilePhone;
-            Assert.NotNull(WaitFor(() => Lists.AddressListRecipient_Read(recipient.ListRecipientId).IysMsgCreationDate?.ToString()));
+            Assert.NotNull(Wait.For(() => Lists.AddressListRecipient_Read(recipient.ListRecipientId).IysMsgCreationDate?.ToString()));
 
             string token = (string)Newtonsoft.Json.Linq.JObject.Parse(Post("/oauth2/token", "{\"username\":\"u\",\"password\":\"p\",\"grant_type\":\"password\"}"))["accessToken"];
             Post("/sps/" + brand.Value.IYSCode + "/brands/" + brand.Value.BrandCode + "/consents", "{\"recipient\":\"" + contact + "\",\"type\":\"MESAJ\",\"status\":\"RET\"}", token);
 
-            Assert.NotNull(WaitFor(() => Lists.AddressListRecipient_Read(recipient.ListRecipientId).IsActiveSms ? null : "read"));
+            Assert.NotNull(Wait.For(() => Lists.AddressListRecipient_Read(recipient.ListRecipientId).IsActiveSms ? null : "read"));
             IYSOrgActivationDetails change = Lists.GetRecipientIYSOrgHistoryDetails(brand.Value.UserId, contact).First();
             Assert.Equal(("izinden çıkarıldı", "Başarılı", EPermissionSource.IYS_INDIVIDUAL), (change.ConsentRequest, change.RequestStatus, change.ConsentSource));
             // Read from İYS, so not sent back to it.

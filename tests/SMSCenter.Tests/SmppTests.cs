@@ -39,7 +39,7 @@ namespace SMSCenter.Tests
             Assert.Equal(2, remoteIds.Distinct().Count());
 
             // the PDUs in the DB log: two async submits of the message, the answers and receipts by remote id
-            string[] rows = waitFor(() =>
+            string[] rows = Wait.For(() =>
             {
                 string[] found = sql("SELECT CONCAT(Operation, ' ', RemoteMsgId) FROM SmppLog WHERE Gateway='SmppTx' AND (MessageId=@Id OR RemoteMsgId IN (@R1, @R2)) ORDER BY Operation, RemoteMsgId",
                     messageId, remoteIds[0], remoteIds[1]).Rows.Cast<DataRow>().Select(r => (string)r[0]).ToArray();
@@ -82,7 +82,7 @@ namespace SMSCenter.Tests
             {
                 smsc("up");
                 // the receiver bind is back too, so that later receipts find it
-                waitFor(() => sql("SELECT ConnectionId FROM SmppConnectionLog WHERE GatewayName='SmppTx' AND BindType=@Id AND OpenDate>=@R1 AND CloseDate IS NULL",
+                Wait.For(() => sql("SELECT ConnectionId FROM SmppConnectionLog WHERE GatewayName='SmppTx' AND BindType=@Id AND OpenDate>=@R1 AND CloseDate IS NULL",
                     (byte)SMSCenter.Gateway.Gateways.Internals.SmppClient.SMPPClientInitializeType.Receiver, start).Rows.Count > 0 ? "" : null);
             }
         }
@@ -131,22 +131,11 @@ namespace SMSCenter.Tests
 
         private static int[] waitForStatuses(int messageId, Func<int, bool> done)
         {
-            return waitFor(() =>
+            return Wait.For(() =>
             {
                 int[] statuses = statusesOf(messageId);
                 return statuses.All(done) ? statuses : null;
             }) ?? statusesOf(messageId);
-        }
-
-        private static T waitFor<T>(Func<T> probe) where T : class
-        {
-            for (int i = 0; i < 60; i++)
-            {
-                T result = probe();
-                if (result != null) return result;
-                Thread.Sleep(500);
-            }
-            return null;
         }
     }
 }

@@ -228,7 +228,7 @@ namespace SMSCenter.Tests
 
         private static DataRow[] WaitForRows(int messageId, Func<int, bool> done)
         {
-            return WaitFor(() =>
+            return Wait.For(() =>
             {
                 DataRow[] rows = Rows(messageId);
                 return rows.All(r => done(Convert.ToInt32(r["StatusId"]))) ? rows : null;
@@ -239,18 +239,7 @@ namespace SMSCenter.Tests
         private static string Kept(string service, string text)
         {
             string file = Path.Combine(stubs, service + ".log");
-            return WaitFor(() => File.Exists(file) ? File.ReadLines(file).FirstOrDefault(l => l.Contains(text)) : null) ?? "";
-        }
-
-        private static T WaitFor<T>(Func<T> probe) where T : class
-        {
-            for (int i = 0; i < 80; i++)
-            {
-                T result = probe();
-                if (result != null) return result;
-                Thread.Sleep(500);
-            }
-            return null;
+            return Wait.For(() => File.Exists(file) ? File.ReadLines(file).FirstOrDefault(l => l.Contains(text)) : null) ?? "";
         }
     }
 }
