@@ -368,10 +368,11 @@ BEGIN
   WHERE t.MessageId = p_MessageId AND t.IsReady = 1 AND t.RecipientId <> f.FirstId;
 END//
 
+-- Ready: kept by the settings (1), or kept and reset for a schedule's next copy (NULL, UpdateIsReadyToNull).
 CREATE PROCEDURE DBJobRecipientTemp_GetReady(p_MessageId INT)
 BEGIN
   SELECT RecipientId, Address, FriendlyName, Text, PackId FROM DBJobRecipientTemp
-  WHERE MessageId = p_MessageId AND IsReady = 1 ORDER BY PackId, RecipientId;
+  WHERE MessageId = p_MessageId AND (IsReady = 1 OR IsReady IS NULL) ORDER BY PackId, RecipientId;
 END//
 
 -- Typed input: one row per non-empty entry, with the job's text and parts.
@@ -492,7 +493,7 @@ END//
 
 CREATE PROCEDURE DBJobRecipientTemp_UpdateIsReadyToNull(p_MessageId INT)
 BEGIN
-  UPDATE DBJobRecipientTemp SET IsReady = NULL WHERE MessageId = p_MessageId;
+  UPDATE DBJobRecipientTemp SET IsReady = NULL WHERE MessageId = p_MessageId AND IsReady = 1;
 END//
 
 -- Parts to be sent for the job's staged recipients.

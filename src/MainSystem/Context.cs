@@ -10,6 +10,7 @@ using SMSCenter.DbJobCommander;
 using SMSCenter.Gateway;
 using SMSCenter.SystemClasses;
 using SMSCenter.SystemClasses.Address;
+using SMSCenter.SystemClasses.Schedule;
 using SMSCenter.SystemClasses.Services;
 using SMSCenter.Users;
 
@@ -33,6 +34,7 @@ namespace MainSystem
         public static BulkMailGatewayProvider MailGateway { get; private set; }
         public static AddressListManager AddressListManager { get; private set; }
         public static DBJobCommander DbJobCommander { get; private set; }
+        public static ScheduleManager ScheduleManager { get; private set; }
 
         public static bool IsStarted { get; private set; }
 
@@ -63,6 +65,8 @@ namespace MainSystem
             }
             DbJobCommander = new DBJobCommander(Variables.DbJobThreadSize, Variables.DbJobQueCheckSecond, Variables.DbJobQueLimit);
             start(DbJobCommander);
+            ScheduleManager = new ScheduleManager();
+            start(ScheduleManager);
             IsStarted = true;
             LogSystemInfo("MainSystem started.");
         }

@@ -189,7 +189,9 @@ namespace System.Data.SqlClient
                     int i = parameters.IndexOf(var);
                     return i < 0 ? null : SqlParameter.ToDbValue(parameters[i].Value);
                 });
-            string body = tr.Translate(text);
+            string source = text;
+            sql.Append(OpenDataSource.Load(ref source));
+            string body = tr.Translate(source);
             foreach (SqlParameter p in parameters)
             {
                 if (p.Direction == ParameterDirection.ReturnValue) { p.Value = DBNull.Value; continue; }

@@ -15,7 +15,7 @@
 //   DELETE FROM t WHERE; DELETE t FROM t alias JOIN .. -> DELETE alias FROM ..; SELECT x, * FROM t -> t.*;
 //   statements without ';' are split at their keywords; IF (..) BEGIN .. END [ELSE ..] / IF [NOT] EXISTS ->
 //   the whole batch runs as BEGIN NOT ATOMIC .. IF .. THEN .. END IF; .. END; -- and /* */ comments and GO dropped.
-// Not translated: OPENDATASOURCE, sys.* catalogs and system procedures, linked servers (the server part of a
+// OPENDATASOURCE(..)...[t] is read by OpenDataSource.cs before this. Not translated: sys.* catalogs and system procedures, linked servers (the server part of a
 // 4-part name is dropped, so the local database is used), WHILE, TOP inside subqueries.
 using System;
 using System.Collections.Generic;

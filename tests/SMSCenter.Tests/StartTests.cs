@@ -19,7 +19,7 @@ namespace SMSCenter.Tests
         [Fact]
         public void StopStopsTheServicesInReverseOrderAndStartBringsThemBack()
         {
-            Service[] services = { MainSystem.Context.Authorize, MainSystem.Context.Gateway, MainSystem.Context.DbJobCommander };
+            Service[] services = { MainSystem.Context.Authorize, MainSystem.Context.Gateway, MainSystem.Context.DbJobCommander, MainSystem.Context.ScheduleManager };
             Assert.All(services, s => Assert.Equal(ServiceStatus.Running, s.Status));
             MemoryAppender log = new MemoryAppender();
             ((Hierarchy)log4net.LogManager.GetRepository()).Root.AddAppender(log);
@@ -33,12 +33,13 @@ namespace SMSCenter.Tests
             }
             Assert.All(services, s => Assert.Equal(ServiceStatus.Stopped, s.Status));
             string[] stopped = log.GetEvents().Select(e => e.RenderedMessage).Where(m => m.StartsWith("MainSystem stopped ")).ToArray();
-            Assert.Equal(new[] { "MainSystem stopped DBJobCommander", "MainSystem stopped BulkMailGatewayProvider", "MainSystem stopped GatewayProvider", "MainSystem stopped AuthorizeManager" }, stopped);
+            Assert.Equal(new[] { "MainSystem stopped ScheduleManager", "MainSystem stopped DBJobCommander", "MainSystem stopped BulkMailGatewayProvider", "MainSystem stopped GatewayProvider", "MainSystem stopped AuthorizeManager" }, stopped);
 
             MainSystem.Context.Start(system.SystemFolder);
             Assert.Equal(ServiceStatus.Running, MainSystem.Context.Authorize.Status);
             Assert.Equal(ServiceStatus.Running, MainSystem.Context.Gateway.Status);
             Assert.Equal(ServiceStatus.Running, MainSystem.Context.DbJobCommander.Status);
+            Assert.Equal(ServiceStatus.Running, MainSystem.Context.ScheduleManager.Status);
         }
     }
 }

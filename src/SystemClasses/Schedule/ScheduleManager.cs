@@ -10,6 +10,7 @@ using SMSCenter.DbJobCommander;
 using SMSCenter.DbJobCommander.DbJobMessageTemp;
 using SMSCenter.Gateway;
 using SMSCenter.Gateway.Messages;
+using MessageTypes = SMSCenter.Gateway.MessageTypes;
 using SMSCenter.SystemClasses.Address;
 using SMSCenter.SystemClasses.Services;
 using SMSCenter.Users;
@@ -786,8 +787,6 @@ namespace SMSCenter.SystemClasses.Schedule
             _msgTemp.Read();
 
             int gatewayMessageId = DBJobMessageTemp.CreateGatewayMessage(_msgTemp.MessageId, 0);
-            
-            CreateScheduleMessageItem(schM, gatewayMessageId);
 
             // The temporary message is deleted only after the gateway copy exists.
             _msgTemp.Delete(0, _msgTemp.MessageId);

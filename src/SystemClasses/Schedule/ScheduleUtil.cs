@@ -2,6 +2,7 @@ using System;
 using System.Text.RegularExpressions;
 using SMSCenter.Gateway.Messages;
 using SMSCenter.SystemClasses.Schedule.Internal;
+using DayOfWeek = SMSCenter.SystemClasses.Schedule.Flags.DayOfWeek;
 
 namespace SMSCenter.SystemClasses.Schedule
 {

@@ -1,6 +1,7 @@
 using System;
 using SMSCenter.Gateway.Messages;
 using SMSCenter.SystemClasses.Schedule.Internal;
+using DayOfWeek = SMSCenter.SystemClasses.Schedule.Flags.DayOfWeek;
 using SMSCenter.Utils;
 
 namespace SMSCenter.SystemClasses.Schedule
