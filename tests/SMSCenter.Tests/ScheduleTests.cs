@@ -134,6 +134,34 @@ namespace SMSCenter.Tests
             Assert.Equal(DateTime.MinValue, schedule.LastProcessDate);
         }
 
+        [Fact]
+        public void SchedulesAreFoundByTheirListsAndFieldsUpdatedPagedAndDeleted()
+        {
+            AddressList list = NewList();
+            int field = Lists.AddressListCustomField_Create(new AddressListCustomField { ListId = list.ListId, FieldName = "Day", FieldType = 3 }).CustomFieldId;
+            ScheduleMessage schedule = new ScheduleMessage
+            {
+                UserId = Admin.UserId, ScheduleName = "crud", ScheduleType = EScheduleType.CustomFieldDate, Text = "t", PeriodType = EPeriodType.Weekly,
+                CustomFieldIds = new List<int> { field }, RecipientFromList = new List<int> { 1, list.ListId }, DayOfWeek = new List<int> { 1, 7 }
+            };
+            int id = Schedules.ScheduleMessage_Create(schedule).ScheduleId;
+
+            Assert.Equal(1, Schedules.ScheduleMessage_GetUsingAddressLists(Admin.UserId, list.ListId));
+            Assert.Equal(id, Assert.Single(Schedules.ScheduleMessage_GetListUsingCustomFields(Admin.UserId, field)).ScheduleId);
+            ScheduleMessage read = Schedules.ScheduleMessage_Read(id);
+            Assert.Equal(new[] { 1, 7 }, read.DayOfWeek);
+            read.ScheduleName = "crud renamed";
+            Schedules.ScheduleMessage_Update(read);
+            Assert.Equal("crud renamed", Assert.Single(Schedules.ScheduleMessage_GetListUsingAddressList(Admin.UserId, list.ListId)).ScheduleName);
+            int total;
+            DataTable page = Schedules.ScheduleMessage_GetListByUserIdPageable(Admin.UserId, 1, 1, DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1), out total);
+            Assert.True(total >= 1);
+            Assert.Equal(id, Convert.ToInt32(Assert.Single(page.Rows.Cast<DataRow>())["ScheduleId"]));
+
+            Schedules.ScheduleMessage_Delete(id);
+            Assert.DoesNotContain(id, Schedules.ScheduleMessage_GetListByUserId(Admin.UserId).Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["ScheduleId"])));
+        }
+
         private static string Msisdn() => "90532" + random.Next(1000000, 9999999);
 
         private static AddressList NewList()
