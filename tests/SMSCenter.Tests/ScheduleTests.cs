@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using SMSCenter.DatabaseBlock;
 using SMSCenter.Gateway.Messages;
 using SMSCenter.Gateway.MessageTypes;
@@ -212,14 +211,12 @@ namespace SMSCenter.Tests
             Assert.Equal(MessageCategory.Active, message.MessageCategory);
             MainSystem.Context.Gateway.Messages.UpdateSendDate(message.MessageId, DateTime.UtcNow);
             string log = Path.Combine(stubs, "smpp", "submitted.log");
-            for (int i = 0; i < 120; i++)
+            return Wait.For(() =>
             {
                 string[] lines = File.Exists(log) ? File.ReadAllLines(log).Select(l => l.Split('\t')).Where(f => numbers.Contains(f[3]))
                     .Select(f => f[3] + " " + f[7]).ToArray() : new string[0];
-                if (lines.Length >= numbers.Length) return lines;
-                Thread.Sleep(500);
-            }
-            return new string[0];
+                return lines.Length >= numbers.Length ? lines : null;
+            }) ?? new string[0];
         }
     }
 }
