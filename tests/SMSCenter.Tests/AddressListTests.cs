@@ -290,7 +290,8 @@ namespace SMSCenter.Tests
             Assert.Contains("\"name\":\"Ali\"", soapRead);
             Assert.Contains("\"listName\":\"Pushed\"", soapRead);
             Assert.Contains("\"Name\":\"Veli\"", Await("http://127.0.0.1:8088/addressbook/recipients/" + veli.ListRecipientId));
-            Assert.Empty(Lists.AddressListRecipient_GetPushQueue().Where(r => r.ListRecipientId == ali.ListRecipientId || r.ListRecipientId == veli.ListRecipientId));
+            // The loop marks them pushed after the service has answered.
+            Assert.NotNull(Wait.For(() => Lists.AddressListRecipient_GetPushQueue().Any(r => r.ListRecipientId == ali.ListRecipientId || r.ListRecipientId == veli.ListRecipientId) ? null : "pushed"));
 
             // A consent change is told to the service at once (ETKPermStateChanged with the last 10 digits).
             string log = Path.Combine(Path.GetTempPath(), "smscenter-stubs", "addressbook", "received.log");
