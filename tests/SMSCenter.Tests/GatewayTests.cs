@@ -35,7 +35,7 @@ namespace SMSCenter.Tests
             message.AddRecipient("someone@example.com");
             int messageId = MainSystem.Context.Gateway.Messages.SaveMessage(message);
 
-            int[] statuses = waitForStatuses(messageId, s => s != (int)RecipientStatus.Wait && s != (int)RecipientStatus.WaitSending);
+            int[] statuses = Wait.ForStatuses(messageId, s => s != (int)RecipientStatus.Wait && s != (int)RecipientStatus.WaitSending);
             Assert.Equal(new[] { (int)RecipientStatus.NoDeliveryData }, statuses);
             string mail = Wait.For(() => Directory.GetFiles(Path.Combine(stubs, "smtp"), "*.eml").Select(File.ReadAllText).FirstOrDefault(m => m.Contains("Test " + token)));
             Assert.Contains("X-Envelope-To: <someone@example.com>", mail);
@@ -61,7 +61,7 @@ namespace SMSCenter.Tests
             Assert.Equal(MessageUtils.GetSmsMessageParts(text), parts.Rows.Cast<DataRow>().Select(r => (string)r["PartText"]).ToArray());
             Assert.Equal(2, parts.Rows.Count);
 
-            int[] statuses = waitForStatuses(messageId, s => s == (int)RecipientStatus.Delivered);
+            int[] statuses = Wait.ForStatuses(messageId, s => s == (int)RecipientStatus.Delivered);
             Assert.Equal(new[] { (int)RecipientStatus.Delivered, (int)RecipientStatus.Delivered }, statuses);
             Assert.Equal("Smpp", (string)MainSystem.Context.Databases.System.ExecuteScalar(
                 "SELECT GatewayName FROM Messages WHERE MessageId=@MessageId", CommandType.Text, new SqlParameter("@MessageId", messageId)));
@@ -76,7 +76,7 @@ namespace SMSCenter.Tests
             message.AddRecipient("12345");
             int messageId = MainSystem.Context.Gateway.Messages.SaveMessage(message);
 
-            Assert.Equal(new[] { (int)RecipientStatus.NoGateway }, waitForStatuses(messageId, s => s == (int)RecipientStatus.NoGateway));
+            Assert.Equal(new[] { (int)RecipientStatus.NoGateway }, Wait.ForStatuses(messageId, s => s == (int)RecipientStatus.NoGateway));
         }
 
         [Fact]
@@ -89,7 +89,7 @@ namespace SMSCenter.Tests
             message.AddRecipient("late@example.com");
             int messageId = MainSystem.Context.Gateway.Messages.SaveMessage(message);
 
-            Assert.Equal(new[] { (int)RecipientStatus.Expired }, waitForStatuses(messageId, s => s == (int)RecipientStatus.Expired));
+            Assert.Equal(new[] { (int)RecipientStatus.Expired }, Wait.ForStatuses(messageId, s => s == (int)RecipientStatus.Expired));
         }
 
         [Fact]
@@ -102,11 +102,11 @@ namespace SMSCenter.Tests
             int messageId = messages.SaveMessage(message);
             var job = new SMSCenter.Gateway.Jobs.ActiveJob { MessageId = messageId, GatewayName = "Smpp" };
             var packet = messages.GetRecipients(job, messages.GetMessage(messageId), 100, 101, 10, 10).Single();
-            Assert.Equal(new[] { (int)RecipientStatus.WaitSending }, statusesOf(messageId));
+            Assert.Equal(new[] { (int)RecipientStatus.WaitSending }, Wait.StatusesOf(messageId));
 
             messages.RequeuProcessingMessages(messageId, "Smpp", packet);
 
-            Assert.Equal(new[] { (int)RecipientStatus.Wait }, statusesOf(messageId));
+            Assert.Equal(new[] { (int)RecipientStatus.Wait }, Wait.StatusesOf(messageId));
         }
 
         [Fact]
@@ -122,22 +122,6 @@ namespace SMSCenter.Tests
             messages.PublishDraftMessage(message, null);
 
             Assert.DoesNotContain(MainSystem.Context.Users.DraftMessages.GetUserDraftMessages(message.UserId), d => d.MessageId == messageId);
-        }
-
-        private static int[] statusesOf(int messageId)
-        {
-            return MainSystem.Context.Databases.System.ExecuteDataTable(
-                "SELECT StatusId FROM MessageRecipients WHERE MessageId=@MessageId ORDER BY OrderId",
-                CommandType.Text, new SqlParameter("@MessageId", messageId)).Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["StatusId"])).ToArray();
-        }
-
-        private static int[] waitForStatuses(int messageId, Func<int, bool> done)
-        {
-            return Wait.For(() =>
-            {
-                int[] statuses = statusesOf(messageId);
-                return statuses.All(done) ? statuses : null;
-            }) ?? statusesOf(messageId);
         }
     }
 }

@@ -32,7 +32,7 @@ namespace SMSCenter.Tests
             int messageId = send(text);
 
             Assert.Equal(new[] { (int)RecipientStatus.Delivered, (int)RecipientStatus.Delivered },
-                waitForStatuses(messageId, s => s == (int)RecipientStatus.Delivered));
+                Wait.ForStatuses(messageId, s => s == (int)RecipientStatus.Delivered));
             string[] remoteIds = sql("SELECT RemoteMsgId FROM MessageRecipients WHERE MessageId=@Id ORDER BY OrderId", messageId)
                 .Rows.Cast<DataRow>().Select(r => (string)r[0]).ToArray();
             Assert.All(remoteIds, id => Assert.StartsWith("MSG", id));
@@ -64,17 +64,17 @@ namespace SMSCenter.Tests
             {
                 smsc("hold");
                 int pending = send("held " + Guid.NewGuid().ToString("N"));
-                Assert.Equal(new[] { (int)RecipientStatus.OnAsychRemote }, waitForStatuses(pending, s => s == (int)RecipientStatus.OnAsychRemote));
+                Assert.Equal(new[] { (int)RecipientStatus.OnAsychRemote }, Wait.ForStatuses(pending, s => s == (int)RecipientStatus.OnAsychRemote));
 
                 smsc("down");
-                Assert.Equal(new[] { (int)RecipientStatus.UnknownAsynchOnRemote }, waitForStatuses(pending, s => s == (int)RecipientStatus.UnknownAsynchOnRemote));
+                Assert.Equal(new[] { (int)RecipientStatus.UnknownAsynchOnRemote }, Wait.ForStatuses(pending, s => s == (int)RecipientStatus.UnknownAsynchOnRemote));
 
                 int later = send("later " + Guid.NewGuid().ToString("N"));
                 Thread.Sleep(3000);
-                Assert.Equal(new[] { (int)RecipientStatus.Wait }, statusesOf(later));
+                Assert.Equal(new[] { (int)RecipientStatus.Wait }, Wait.StatusesOf(later));
 
                 smsc("up");
-                int[] statuses = waitForStatuses(later, s => s == (int)RecipientStatus.OnRemote || s == (int)RecipientStatus.Delivered);
+                int[] statuses = Wait.ForStatuses(later, s => s == (int)RecipientStatus.OnRemote || s == (int)RecipientStatus.Delivered);
                 Assert.Contains(statuses.Single(), new[] { (int)RecipientStatus.OnRemote, (int)RecipientStatus.Delivered });
                 Assert.StartsWith("MSG", (string)sql("SELECT RemoteMsgId FROM MessageRecipients WHERE MessageId=@Id", later).Rows[0][0]);
             }
@@ -121,21 +121,6 @@ namespace SMSCenter.Tests
         {
             return MainSystem.Context.Databases.System.ExecuteDataTable(text, CommandType.Text,
                 values.Select((v, i) => new SqlParameter(i == 0 ? "@Id" : "@R" + i, v)).ToArray());
-        }
-
-        private static int[] statusesOf(int messageId)
-        {
-            return sql("SELECT StatusId FROM MessageRecipients WHERE MessageId=@Id ORDER BY OrderId", messageId)
-                .Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r[0])).ToArray();
-        }
-
-        private static int[] waitForStatuses(int messageId, Func<int, bool> done)
-        {
-            return Wait.For(() =>
-            {
-                int[] statuses = statusesOf(messageId);
-                return statuses.All(done) ? statuses : null;
-            }) ?? statusesOf(messageId);
         }
     }
 }

@@ -1,5 +1,9 @@
+extern alias app;
 using System;
+using System.Data;
+using System.Linq;
 using System.Threading;
+using SqlParameter = app::System.Data.SqlClient.SqlParameter;
 
 namespace SMSCenter.Tests
 {
@@ -20,6 +24,24 @@ namespace SMSCenter.Tests
                 Thread.Sleep(500);
             }
             return null;
+        }
+
+        /// <summary>The statuses of a message's recipients, in their order.</summary>
+        public static int[] StatusesOf(int messageId)
+        {
+            return MainSystem.Context.Databases.System.ExecuteDataTable(
+                "SELECT StatusId FROM MessageRecipients WHERE MessageId=@MessageId ORDER BY OrderId",
+                CommandType.Text, new SqlParameter("@MessageId", messageId)).Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["StatusId"])).ToArray();
+        }
+
+        /// <summary>The statuses once each of them is done, or as they stand after a minute.</summary>
+        public static int[] ForStatuses(int messageId, Func<int, bool> done)
+        {
+            return For(() =>
+            {
+                int[] statuses = StatusesOf(messageId);
+                return statuses.All(done) ? statuses : null;
+            }) ?? StatusesOf(messageId);
         }
     }
 }
