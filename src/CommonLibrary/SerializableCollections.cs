@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
@@ -7,10 +9,21 @@ namespace SMSCenter.Utils
 {
     /// <summary>
     /// A dictionary the settings and provider classes keep their maps in; XmlSerializer writes it
-    /// as item elements of a key and a value.
+    /// as item elements of a key and a value. It crosses the remoting boundary inside the types that
+    /// hold it (an import map, the settings).
     /// </summary>
+    [Serializable]
     public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>, IXmlSerializable
     {
+        public SerializableDictionary()
+        {
+        }
+
+        protected SerializableDictionary(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+
         public XmlSchema GetSchema()
         {
             return null;

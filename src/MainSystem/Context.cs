@@ -1,6 +1,12 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
+using System.Runtime.Serialization.Formatters;
 using log4net;
 using LogManager = SMSCenter.SystemClasses.LogManager;
 using SMSCenter.Authorizes;
@@ -24,6 +30,8 @@ namespace MainSystem
     {
         private static readonly ILog tTelekomServiceLog = LogManager.GetCustomLogger("tTelekomServiceLog");
         private static readonly Stack<Service> startedServices = new Stack<Service>();
+        private static readonly List<MarshalByRefObject> publishedServices = new List<MarshalByRefObject>();
+        private static TcpChannel remotingChannel;
 
         public static Paths Paths { get; private set; }
         public static Variable Variables { get; private set; }
@@ -67,6 +75,7 @@ namespace MainSystem
             start(DbJobCommander);
             ScheduleManager = new ScheduleManager();
             start(ScheduleManager);
+            publish();
             IsStarted = true;
             LogSystemInfo("MainSystem started.");
         }
@@ -78,6 +87,7 @@ namespace MainSystem
                 throw new SystemNotReadyException();
             }
             IsStarted = false;
+            unpublish();
             while (startedServices.Count > 0)
             {
                 Service service = startedServices.Pop();
@@ -96,6 +106,34 @@ namespace MainSystem
             service.Start();
             startedServices.Push(service);
             LogSystemInfo("MainSystem started " + service.Name);
+        }
+
+        /// <summary>
+        /// Other programs (the panel, an incoming-message receiver) reach the services over .NET
+        /// Remoting: each MarshalByRefObject of the Context is published under its member name,
+        /// tcp://127.0.0.1:RemotingPort/Users, /Authorize, /Gateway, ...
+        /// </summary>
+        private static void publish()
+        {
+            Hashtable properties = new Hashtable { { "port", Variables.RemotingPort }, { "bindTo", "127.0.0.1" }, { "machineName", "127.0.0.1" } };
+            remotingChannel = new TcpChannel(properties, null, new BinaryServerFormatterSinkProvider { TypeFilterLevel = TypeFilterLevel.Full });
+            ChannelServices.RegisterChannel(remotingChannel, false);
+            foreach (PropertyInfo property in typeof(Context).GetProperties(BindingFlags.Public | BindingFlags.Static))
+            {
+                if (property.GetValue(null, null) is MarshalByRefObject service)
+                {
+                    RemotingServices.Marshal(service, property.Name);
+                    publishedServices.Add(service);
+                }
+            }
+            LogSystemInfoFormat("MainSystem published {0} services on tcp://127.0.0.1:{1}/", publishedServices.Count, Variables.RemotingPort);
+        }
+
+        private static void unpublish()
+        {
+            publishedServices.ForEach(service => RemotingServices.Disconnect(service));
+            publishedServices.Clear();
+            ChannelServices.UnregisterChannel(remotingChannel);
         }
 
         public static void LogSystemInfo(string message)

@@ -105,6 +105,9 @@ namespace SMSCenter.SystemClasses
         [Description("İzinli Database için yönlendirilecek adres")]
         [Config("http://m1.example/p")] public readonly string PermissionDbWebAddress;
 
+        [Description("Diğer programların servislere .NET Remoting (TCP, 127.0.0.1) ile ulaşacağı port")]
+        [Config("8090")] public readonly int RemotingPort;
+
         [Description("Bulk Mail aktif mi")]
         [Config("false")] public readonly bool BulkMailActive;
 

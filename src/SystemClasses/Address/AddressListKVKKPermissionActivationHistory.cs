@@ -17,6 +17,7 @@ namespace SMSCenter.SystemClasses.Address
     /// One history entry of a consent status change on an address list, with static helpers for
     /// bulk activation and counting.
     /// </summary>
+    [Serializable]
     public  class AddressListKVKKPermissionActivationHistory
     {
 		public int ActivationId;

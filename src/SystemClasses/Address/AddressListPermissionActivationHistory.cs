@@ -13,6 +13,7 @@ namespace SMSCenter.SystemClasses.Address {
 	/// bind to the stored procedures as tinyint, and are exposed as enums through the properties
 	/// below.
 	/// </summary>
+	[Serializable]
 	public class AddressListPermissionActivationHistory {
         public int ActivationId;
         public int ListId;
