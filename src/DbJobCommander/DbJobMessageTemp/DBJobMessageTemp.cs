@@ -44,16 +44,16 @@ namespace SMSCenter.DbJobCommander.DbJobMessageTemp
         public MessageHeader Header { get { return header; } }
 
         private static Database Db { get { return MainSystem.Context.Databases.System; } }
-        private static object N(object value) { return value ?? DBNull.Value; }
-        private static object D(DateTime date) { return date == DateTime.MinValue ? DBNull.Value : (object)date; }
+        private static object ValueOrDBNull(object value) { return value ?? DBNull.Value; }
+        private static object DateOrDBNull(DateTime date) { return date == DateTime.MinValue ? DBNull.Value : (object)date; }
 
         public int Create()
         {
             MessageId = Convert.ToInt32(Db.ExecuteScalar("DBJobMessageTemp_Create", CommandType.StoredProcedure,
                 new SqlParameter("@UserId", UserId), new SqlParameter("@MessageTypeKey", messageTypeKey),
-                new SqlParameter("@SenderHost", N(SenderHost)), new SqlParameter("@UtilName", N(UtilName)),
-                new SqlParameter("@FromName", N(FromName)), new SqlParameter("@Text", N(Text)), new SqlParameter("@Subject", N(Subject)),
-                new SqlParameter("@SendDate", D(SendDate)), new SqlParameter("@ExpireDate", D(ExpireDate)), new SqlParameter("@CreateDate", D(CreateDate)),
+                new SqlParameter("@SenderHost", ValueOrDBNull(SenderHost)), new SqlParameter("@UtilName", ValueOrDBNull(UtilName)),
+                new SqlParameter("@FromName", ValueOrDBNull(FromName)), new SqlParameter("@Text", ValueOrDBNull(Text)), new SqlParameter("@Subject", ValueOrDBNull(Subject)),
+                new SqlParameter("@SendDate", DateOrDBNull(SendDate)), new SqlParameter("@ExpireDate", DateOrDBNull(ExpireDate)), new SqlParameter("@CreateDate", DateOrDBNull(CreateDate)),
                 new SqlParameter("@Priority", (byte)Priority), new SqlParameter("@MessageCategory", (byte)MessageCategory),
                 new SqlParameter("@IsPersonalized", IsPersonalized),
                 new SqlParameter("@Header", JsonConvert.SerializeObject(header.AllKeys.ToDictionary(k => k, k => header[k])))));

@@ -29,10 +29,10 @@ namespace SMSCenter.Gateway.Messages
         public MessageProvider() : base("Messages", "") { }
 
         private static Database Db { get { return MainSystem.Context.Databases.System; } }
-        private static SqlParameter P(string name, object value) { return new SqlParameter("@" + name, value ?? DBNull.Value); }
-        private static object D(DateTime date) { return date == DateTime.MinValue ? null : (object)date; }
+        private static SqlParameter Parameter(string name, object value) { return new SqlParameter("@" + name, value ?? DBNull.Value); }
+        private static object DateOrNull(DateTime date) { return date == DateTime.MinValue ? null : (object)date; }
         private static DateTime Date(object value) { return value is DateTime ? (DateTime)value : DateTime.MinValue; }
-        private static int I(object value) { return Convert.ToInt32(value); }
+        private static int ToInt(object value) { return Convert.ToInt32(value); }
         private static void Exec(string proc, params SqlParameter[] ps) { Db.ExecuteNonQuery(proc, CommandType.StoredProcedure, ps); }
         private static DataTable Table(string proc, params SqlParameter[] ps) { return Db.ExecuteDataTable(proc, CommandType.StoredProcedure, ps); }
 
@@ -61,14 +61,14 @@ namespace SMSCenter.Gateway.Messages
                 for (int p = 0; p < parts.Length; p++)
                     rows.Add(new { OrderId = rows.Count + 1, PackId = i + 1, PartId = p + 1, PartCount = parts.Length, r.Address, r.FixedAddress, r.FriendlyName, r.Text, PartText = parts[p] });
             }
-            message.MessageId = I(Db.ExecuteScalar("Message_Save", CommandType.StoredProcedure,
-                P("UserId", message.UserId), P("MessageTypeId", type.Id), P("MessageTypeKey", type.Key), P("FromName", message.FromName),
-                P("Subject", message.Subject), P("Text", message.Text), P("SendDate", D(message.SendDate)), P("ExpireDate", D(message.ExpireDate)),
-                P("CreateDate", D(message.CreateDate)), P("Header", HeaderJson(message.Header)), P("IsPersonalized", message.IsPersonalized),
-                P("IsNotification", message.IsNotification), P("IsCommercial", message.IsCommercial), P("BrandCode", message.BrandCode),
-                P("RecipientType", message.RecipientType), P("IsPriceless", message.IsPriceless), P("IsAutomated", message.IsAutomated),
-                P("MessageCategory", (byte)message.MessageCategory), P("Priority", (byte)message.Priority), P("UtilName", message.UtilName),
-                P("Recipients", JsonConvert.SerializeObject(rows, json))));
+            message.MessageId = ToInt(Db.ExecuteScalar("Message_Save", CommandType.StoredProcedure,
+                Parameter("UserId", message.UserId), Parameter("MessageTypeId", type.Id), Parameter("MessageTypeKey", type.Key), Parameter("FromName", message.FromName),
+                Parameter("Subject", message.Subject), Parameter("Text", message.Text), Parameter("SendDate", DateOrNull(message.SendDate)), Parameter("ExpireDate", DateOrNull(message.ExpireDate)),
+                Parameter("CreateDate", DateOrNull(message.CreateDate)), Parameter("Header", HeaderJson(message.Header)), Parameter("IsPersonalized", message.IsPersonalized),
+                Parameter("IsNotification", message.IsNotification), Parameter("IsCommercial", message.IsCommercial), Parameter("BrandCode", message.BrandCode),
+                Parameter("RecipientType", message.RecipientType), Parameter("IsPriceless", message.IsPriceless), Parameter("IsAutomated", message.IsAutomated),
+                Parameter("MessageCategory", (byte)message.MessageCategory), Parameter("Priority", (byte)message.Priority), Parameter("UtilName", message.UtilName),
+                Parameter("Recipients", JsonConvert.SerializeObject(rows, json))));
             return message.MessageId;
         }
 
@@ -95,22 +95,22 @@ namespace SMSCenter.Gateway.Messages
         public List<ActiveJob> GetActiveJobs(int count)
         {
             var jobs = new List<ActiveJob>();
-            foreach (DataRow row in Table("Message_GetActiveJobs", P("Count", count)).Rows)
+            foreach (DataRow row in Table("Message_GetActiveJobs", Parameter("Count", count)).Rows)
             {
                 var job = new ActiveJob
                 {
-                    MessageId = I(row["MessageId"]), GatewayName = row["GatewayName"] as string, Priority = (MessagePriority)Convert.ToByte(row["Priority"]),
-                    Sendings = I(row["Sendings"]), Expired = I(row["Expired"])
+                    MessageId = ToInt(row["MessageId"]), GatewayName = row["GatewayName"] as string, Priority = (MessagePriority)Convert.ToByte(row["Priority"]),
+                    Sendings = ToInt(row["Sendings"]), Expired = ToInt(row["Expired"])
                 };
                 if (string.IsNullOrEmpty(job.GatewayName))
                 {
-                    try { job.GatewayName = FindGateway(I(row["UserId"]), (string)row["MessageTypeKey"], row["Address"] as string, job.Priority); }
+                    try { job.GatewayName = FindGateway(ToInt(row["UserId"]), (string)row["MessageTypeKey"], row["Address"] as string, job.Priority); }
                     catch (Exception ex)
                     {
                         Log.Warn(string.Format("EX messages: routing of message {0} failed.", job.MessageId), ex);
                         continue;
                     }
-                    Exec("Message_SetGateway", P("MessageId", job.MessageId), P("GatewayName", job.GatewayName), P("PackId", null));
+                    Exec("Message_SetGateway", Parameter("MessageId", job.MessageId), Parameter("GatewayName", job.GatewayName), Parameter("PackId", null));
                     if (job.GatewayName == null) continue;
                 }
                 jobs.Add(job);
@@ -129,10 +129,10 @@ namespace SMSCenter.Gateway.Messages
 
         public Message GetMessage(int messageId)
         {
-            DataTable table = Table("Message_Get", P("MessageId", messageId));
+            DataTable table = Table("Message_Get", Parameter("MessageId", messageId));
             if (table.Rows.Count == 0) throw new SystemClasses.ItemNotFoundException(typeof(Message), messageId.ToString());
             DataRow r = table.Rows[0];
-            var message = new Message(I(r["UserId"]), (string)r["MessageTypeKey"])
+            var message = new Message(ToInt(r["UserId"]), (string)r["MessageTypeKey"])
             {
                 MessageId = messageId, FromName = r["FromName"] as string, Subject = r["Subject"] as string, Text = r["Text"] as string,
                 SendDate = Date(r["SendDate"]), ExpireDate = Date(r["ExpireDate"]), CreateDate = Date(r["CreateDate"]),
@@ -148,7 +148,7 @@ namespace SMSCenter.Gateway.Messages
             return message;
         }
 
-        public int GetMessageUserId(int messageId) { return I(Table("Message_Get", P("MessageId", messageId)).Rows[0]["UserId"]); }
+        public int GetMessageUserId(int messageId) { return ToInt(Table("Message_Get", Parameter("MessageId", messageId)).Rows[0]["UserId"]); }
 
         /// <summary>
         /// Takes up to messagePerJob recipients of the message in fromStatus (rounded up to whole addresses),
@@ -156,8 +156,8 @@ namespace SMSCenter.Gateway.Messages
         /// </summary>
         public ICollection<ICollection<Recipient>> GetRecipients(ActiveJob job, Message message, int fromStatus, int toStatus, int messagePerPacket, int messagePerJob)
         {
-            return Packets(Table("Recipient_Take", P("MessageId", message.MessageId), P("GatewayName", job == null ? null : job.GatewayName),
-                P("FromStatus", fromStatus), P("ToStatus", toStatus), P("Count", messagePerJob)), message, messagePerPacket);
+            return Packets(Table("Recipient_Take", Parameter("MessageId", message.MessageId), Parameter("GatewayName", job == null ? null : job.GatewayName),
+                Parameter("FromStatus", fromStatus), Parameter("ToStatus", toStatus), Parameter("Count", messagePerJob)), message, messagePerPacket);
         }
 
         /// <summary>
@@ -171,8 +171,8 @@ namespace SMSCenter.Gateway.Messages
 
         private static DataTable TakeForReport(string gatewayName, string statuses, int toStatus, string messageTypeIds, int count, bool grouped)
         {
-            return Table("Recipient_TakeForReport", P("GatewayName", gatewayName), P("Statuses", statuses), P("ToStatus", toStatus),
-                P("MessageTypeIds", messageTypeIds), P("Count", count), P("Grouped", grouped));
+            return Table("Recipient_TakeForReport", Parameter("GatewayName", gatewayName), Parameter("Statuses", statuses), Parameter("ToStatus", toStatus),
+                Parameter("MessageTypeIds", messageTypeIds), Parameter("Count", count), Parameter("Grouped", grouped));
         }
 
         /// <summary>A new packet starts once one is full, never inside the parts of one address.</summary>
@@ -184,9 +184,9 @@ namespace SMSCenter.Gateway.Messages
             {
                 var recipient = new Recipient
                 {
-                    MessageId = I(r["MessageId"]), OrderId = I(r["OrderId"]), PackId = I(r["PackId"]), PartId = I(r["PartId"]), PartCount = I(r["PartCount"]),
+                    MessageId = ToInt(r["MessageId"]), OrderId = ToInt(r["OrderId"]), PackId = ToInt(r["PackId"]), PartId = ToInt(r["PartId"]), PartCount = ToInt(r["PartCount"]),
                     Text = r["WholeText"] as string, PartText = r["PartText"] as string, Address = r["Address"] as string,
-                    FixedAddress = r["FixedAddress"] as string, FriendlyName = r["FriendlyName"] as string, Status = (RecipientStatus)I(r["StatusId"]),
+                    FixedAddress = r["FixedAddress"] as string, FriendlyName = r["FriendlyName"] as string, Status = (RecipientStatus)ToInt(r["StatusId"]),
                     RemoteMsgId = r["RemoteMsgId"] as string, ReportStep = Convert.ToByte(r["ReportStep"]), OutDate = Date(r["OutDate"]),
                     OutRequestDate = Date(r["OutRequestDate"]), Parent = parent
                 };
@@ -198,15 +198,15 @@ namespace SMSCenter.Gateway.Messages
             return packets;
         }
 
-        public void UpdateMessageAsExpired(int messageId) { Exec("Message_Expire", P("MessageId", messageId)); }
+        public void UpdateMessageAsExpired(int messageId) { Exec("Message_Expire", Parameter("MessageId", messageId)); }
 
         public void UpdateMessageCategory(int messageId, MessageCategory category)
         {
-            Exec("Message_Update", P("MessageId", messageId), P("MessageCategory", (byte)category));
+            Exec("Message_Update", Parameter("MessageId", messageId), Parameter("MessageCategory", (byte)category));
         }
 
-        public void UpdateSendDate(int messageId, DateTime sendDate) { Exec("Message_Update", P("MessageId", messageId), P("SendDate", D(sendDate))); }
-        public void UpdateMessageHeader(Message message) { Exec("Message_Update", P("MessageId", message.MessageId), P("Header", HeaderJson(message.Header))); }
+        public void UpdateSendDate(int messageId, DateTime sendDate) { Exec("Message_Update", Parameter("MessageId", messageId), Parameter("SendDate", DateOrNull(sendDate))); }
+        public void UpdateMessageHeader(Message message) { Exec("Message_Update", Parameter("MessageId", message.MessageId), Parameter("Header", HeaderJson(message.Header))); }
 
         /// <summary>
         /// Writes status rows (MessageStatus objects or DataTable rows); see Recipient_SetStatuses for the
@@ -214,8 +214,8 @@ namespace SMSCenter.Gateway.Messages
         /// </summary>
         private static void SetStatuses(object rows, string gatewayName, int? fromStatus = null, string remoteMsgId = null, int? updateType = null)
         {
-            Exec("Recipient_SetStatuses", P("Rows", JsonConvert.SerializeObject(rows, json)), P("GatewayName", gatewayName),
-                P("FromStatus", fromStatus), P("RemoteMsgId", remoteMsgId), P("UpdateType", updateType));
+            Exec("Recipient_SetStatuses", Parameter("Rows", JsonConvert.SerializeObject(rows, json)), Parameter("GatewayName", gatewayName),
+                Parameter("FromStatus", fromStatus), Parameter("RemoteMsgId", remoteMsgId), Parameter("UpdateType", updateType));
         }
 
         /// <summary>Recipients being sent (WaitSending) get the status; Wait revives an archived message.</summary>
@@ -274,34 +274,34 @@ namespace SMSCenter.Gateway.Messages
         /// <summary>The pack goes back to Wait and the rest of the message to the default gateway.</summary>
         public void UpdateMessageGatewayToDefaultAndRequeu(int messageId, string defaultGatewayName, int packId)
         {
-            Exec("Message_SetGateway", P("MessageId", messageId), P("GatewayName", string.IsNullOrEmpty(defaultGatewayName) ? null : defaultGatewayName), P("PackId", packId));
+            Exec("Message_SetGateway", Parameter("MessageId", messageId), Parameter("GatewayName", string.IsNullOrEmpty(defaultGatewayName) ? null : defaultGatewayName), Parameter("PackId", packId));
         }
 
         /// <summary>Parts still waiting for their submit answer on the dropped connection get UnknownAsynchOnRemote.</summary>
         public void UpdatePendingRecipientsOnTcpDisconnection(string gatewayName, int connectionId)
         {
-            Exec("Recipient_TcpDisconnected", P("GatewayName", gatewayName), P("ConnectionId", connectionId));
+            Exec("Recipient_TcpDisconnected", Parameter("GatewayName", gatewayName), Parameter("ConnectionId", connectionId));
         }
 
         public int OpenSmppConnectionLog(string gatewayName, SMPPClientInitializeType type)
         {
-            return I(Db.ExecuteScalar("SmppConnectionLog_Open", CommandType.StoredProcedure, P("GatewayName", gatewayName), P("BindType", (byte)type)));
+            return ToInt(Db.ExecuteScalar("SmppConnectionLog_Open", CommandType.StoredProcedure, Parameter("GatewayName", gatewayName), Parameter("BindType", (byte)type)));
         }
 
-        public void CloseSmppConnectionLog(int connectionId, string reason) { Exec("SmppConnectionLog_Close", P("ConnectionId", connectionId), P("Reason", reason)); }
+        public void CloseSmppConnectionLog(int connectionId, string reason) { Exec("SmppConnectionLog_Close", Parameter("ConnectionId", connectionId), Parameter("Reason", reason)); }
 
         /// <summary>submit_sm_resp: the parts sent as OnAsychRemote with that sequence on that connection.</summary>
         public void InsertRecipientAsynchSequenceReport(DateTime date, string remoteMsgId, string sequence, string statusDetail, RecipientStatus status, string gatewayName, int connectionId)
         {
-            Exec("Recipient_SequenceReport", P("Date", date), P("RemoteMsgId", remoteMsgId), P("SequenceId", sequence), P("RemoteStatus", statusDetail),
-                P("StatusId", (int)status), P("GatewayName", gatewayName), P("ConnectionId", connectionId));
+            Exec("Recipient_SequenceReport", Parameter("Date", date), Parameter("RemoteMsgId", remoteMsgId), Parameter("SequenceId", sequence), Parameter("RemoteStatus", statusDetail),
+                Parameter("StatusId", (int)status), Parameter("GatewayName", gatewayName), Parameter("ConnectionId", connectionId));
         }
 
         /// <summary>Delivery report by remote id; one that comes before its submit answer is applied when that arrives.</summary>
         public void InsertRecipientReport(int status, DateTime date, string remoteMsgId, string detail, string gatewayName, string sourceAddress)
         {
-            Exec("Recipient_Report", P("StatusId", status), P("Date", date), P("RemoteMsgId", remoteMsgId), P("RemoteStatus", detail),
-                P("GatewayName", gatewayName), P("SourceAddress", sourceAddress));
+            Exec("Recipient_Report", Parameter("StatusId", status), Parameter("Date", date), Parameter("RemoteMsgId", remoteMsgId), Parameter("RemoteStatus", detail),
+                Parameter("GatewayName", gatewayName), Parameter("SourceAddress", sourceAddress));
         }
 
         /// <summary>An sms from the system admin user to each NotifyAdminMobileNos number (';' or ',' separated).</summary>
