@@ -18,7 +18,8 @@ namespace SMSCenter.Tests
     /// <summary>
     /// Schedules saved through the started program's ScheduleManager and run by its own tick
     /// (CheckScheduleMessages, which its 60-second timer calls). A schedule sends at whole hours later
-    /// today, so each test moves the made message's send date to now to see the SMPP stand-in get it.
+    /// today, so each test moves the made message's send date to now to see the SMPP stand-in get it. The send hours
+    /// are 22 and 23: at 23:00 and later no send hour is left today, and the schedule makes no message.
     /// </summary>
     [Collection("system")]
     public class ScheduleTests
@@ -37,42 +38,44 @@ namespace SMSCenter.Tests
         [Fact]
         public void DailyScheduleToAListMakesAMessagePerHourLeftTodayAndMovesToTomorrow()
         {
-            if (DateTime.Now.Hour >= 22) return; // two whole hours must be left today
             string text = "daily " + Guid.NewGuid().ToString("N");
             AddressList list = NewList();
             string[] numbers = { Msisdn(), Msisdn() };
             foreach (string n in numbers) NewRecipient(list.ListId, "Ada", n, DateTime.MinValue);
-            int hour = DateTime.Now.Hour + 1;
-            ScheduleMessage schedule = Run(EScheduleType.CustomDate, text, s => { s.RecipientFromList.Add(list.ListId); s.HoursOfDay = new List<int> { hour, hour + 1 }; });
+            int hour = DateTime.Now.Hour;
+            ScheduleMessage schedule = Run(EScheduleType.CustomDate, text, s => { s.RecipientFromList.Add(list.ListId); s.HoursOfDay = new List<int> { 22, 23 }; });
 
             Message[] messages = Made(schedule);
-            Assert.Equal(new[] { hour, hour + 1 }.Select(h => DateTime.Today.AddHours(h).ToUniversalTime()), messages.Select(m => m.SendDate));
+            Assert.Equal(new[] { 22, 23 }.Where(h => h > hour).Select(h => DateTime.Today.AddHours(h).ToUniversalTime()), messages.Select(m => m.SendDate));
             Assert.All(messages, m => Assert.Equal(2, Recipients(m.MessageId).Length));
             Assert.Equal(Tomorrow0001, schedule.NextProcessDate);
-            Assert.Equal(numbers.Select(n => n + " " + text).OrderBy(s => s), Sent(messages[0], numbers).OrderBy(s => s));
+            if (hour < 23) Assert.Equal(numbers.Select(n => n + " " + text).OrderBy(s => s), Sent(messages[0], numbers).OrderBy(s => s));
         }
 
         [Fact]
         public void BirthdayScheduleSendsOnlyToTheRecipientBornToday()
         {
-            if (DateTime.Now.Hour == 23) return; // no whole hour is left today
+            bool late = DateTime.Now.Hour == 23;
             string text = "happy birthday " + Guid.NewGuid().ToString("N");
             AddressList list = NewList();
             string born = Msisdn(), notBorn = Msisdn();
             NewRecipient(list.ListId, "Ada", born, DateTime.Today.AddYears(-30));
             NewRecipient(list.ListId, "Bob", notBorn, DateTime.Today.AddYears(-30).AddDays(1));
-            ScheduleMessage schedule = Run(EScheduleType.BirthDate, text, s => { s.RecipientFromList.Add(list.ListId); s.HoursOfDay = new List<int> { DateTime.Now.Hour + 1 }; });
+            ScheduleMessage schedule = Run(EScheduleType.BirthDate, text, s => { s.RecipientFromList.Add(list.ListId); s.HoursOfDay = new List<int> { 23 }; });
 
-            Message message = Assert.Single(Made(schedule));
-            Assert.Equal(new[] { born }, Recipients(message.MessageId));
+            Message[] made = Made(schedule);
             Assert.Equal(Tomorrow0001, schedule.NextProcessDate);
+            Assert.Equal(late ? 0 : 1, made.Length);
+            if (late) return;
+            Message message = made[0];
+            Assert.Equal(new[] { born }, Recipients(message.MessageId));
             Assert.Equal(new[] { born + " " + text }, Sent(message, new[] { born }));
         }
 
         [Fact]
         public void CustomFieldDateScheduleSendsToTheRecipientWhoseDateIsToday()
         {
-            if (DateTime.Now.Hour == 23) return; // no whole hour is left today
+            bool late = DateTime.Now.Hour == 23;
             AddressList list = NewList();
             AddressListCustomField anniversary = Lists.AddressListCustomField_Create(new AddressListCustomField { ListId = list.ListId, FieldName = "Anniversary", FieldType = 3 });
             string today = Msisdn(), other = Msisdn();
@@ -86,18 +89,19 @@ namespace SMSCenter.Tests
             }
             ScheduleMessage schedule = Run(EScheduleType.CustomFieldDate, "anniversary", s =>
             {
-                s.RecipientFromList.Add(list.ListId); s.CustomFieldIds.Add(anniversary.CustomFieldId); s.HoursOfDay = new List<int> { DateTime.Now.Hour + 1 };
+                s.RecipientFromList.Add(list.ListId); s.CustomFieldIds.Add(anniversary.CustomFieldId); s.HoursOfDay = new List<int> { 23 };
             });
 
-            Message message = Assert.Single(Made(schedule));
-            Assert.Equal(new[] { today }, Recipients(message.MessageId));
+            Message[] made = Made(schedule);
             Assert.Equal(Tomorrow0001, schedule.NextProcessDate);
+            Assert.Equal(late ? 0 : 1, made.Length);
+            if (!late) Assert.Equal(new[] { today }, Recipients(made[0].MessageId));
         }
 
         [Fact]
         public void ScheduleFromACsvFileSendsEachRowItsOwnText()
         {
-            if (DateTime.Now.Hour == 23) return; // no whole hour is left today
+            bool late = DateTime.Now.Hour == 23;
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
             string[] numbers = { Msisdn(), Msisdn() };
             string folder = Path.Combine(Path.GetTempPath(), "schedule-" + tag);
@@ -110,12 +114,15 @@ namespace SMSCenter.Tests
                 s.RecipientFromFilePath = file;
                 s.RecipientFromFileDefiner = new OleDbFileDefiner(file, true, ";");
                 s.RecipientFromFileMap = new AddressListRecipientImportMap { MobilePhoneMapValue = "Phone" };
-                s.HoursOfDay = new List<int> { DateTime.Now.Hour + 1 };
+                s.HoursOfDay = new List<int> { 23 };
             });
 
-            Message message = Assert.Single(Made(schedule));
-            Assert.Equal(DateTime.Today.AddHours(DateTime.Now.Hour + 1).ToUniversalTime(), message.SendDate);
+            Message[] made = Made(schedule);
             Assert.Equal(Tomorrow0001, schedule.NextProcessDate);
+            Assert.Equal(late ? 0 : 1, made.Length);
+            if (late) return;
+            Message message = made[0];
+            Assert.Equal(DateTime.Today.AddHours(23).ToUniversalTime(), message.SendDate);
             Assert.Equal(new[] { numbers[0] + " Hi Ada " + tag, numbers[1] + " Hi Linus " + tag }, Sent(message, numbers).OrderBy(s => s.StartsWith(numbers[0]) ? 0 : 1));
         }
 
