@@ -1,7 +1,8 @@
-// Stand-in for the SMSC the SMPP gateway binds to (SMPP v3.4): accepts any bind, answers
-// enquire_link and unbind, gives each submit_sm an id MSG<n>, appends one line per part to
-// submitted.log in its folder (time, id, source, dest, data_coding, part i/n, ref, text; tab-separated)
-// and, when registered_delivery asks for a receipt, sends a DELIVRD receipt about a second later.
+// Stand-in for the SMSC the SMPP gateway binds to (SMPP v3.4): accepts a bind whose password is its
+// system_id (others get ESME_RINVPASWD), answers enquire_link and unbind, gives each submit_sm an id MSG<n>,
+// appends one line per part to submitted.log in its folder (time, id, source, dest, data_coding, part i/n,
+// ref, text; tab-separated) and, when registered_delivery asks for a receipt, sends one about a second
+// later: UNDELIV for a destination ending in 0, else DELIVRD.
 // Control (shared HTTP host): GET /smpp/hold keeps submits unanswered, /smpp/down closes every session
 // and refuses connections (as a stopped SMSC), /smpp/up serves again.
 using System;
@@ -100,7 +101,9 @@ namespace SMSCenter.Stubs
                         if (command == BindReceiver || command == BindTransmitter || command == BindTransceiver)
                         {
                             int p = 0;
-                            s.SystemId = cstring(body, ref p);
+                            string systemId = cstring(body, ref p);
+                            if (cstring(body, ref p) != systemId) { s.Send(command | Resp, 0x0E, seq); continue; } // ESME_RINVPASWD, no body
+                            s.SystemId = systemId;
                             s.Bind = command;
                             s.Send(command | Resp, 0, seq, z("SMSCSTUB"));
                         }
@@ -161,11 +164,11 @@ namespace SMSCenter.Stubs
             if ((registered & 0x03) == 0x01) // receipt on final outcome (0x02 asks only for failures)
             {
                 byte[] addresses = new[] { new byte[] { 0, destTon, destNpi }, z(dest), new byte[] { sourceTon, sourceNpi }, z(source) }.SelectMany(a => a).ToArray();
-                Task.Delay(1000).ContinueWith(_ => receipt(s, id, addresses, submitted, text));
+                Task.Delay(1000).ContinueWith(_ => receipt(s, id, addresses, submitted, text, dest.EndsWith("0")));
             }
         }
 
-        private void receipt(Session from, string id, byte[] addresses, DateTime submitted, string text)
+        private void receipt(Session from, string id, byte[] addresses, DateTime submitted, string text, bool undelivered)
         {
             // To the submitting session if it can receive, else to a receiver or transceiver bound with the same system_id.
             Session to;
@@ -173,13 +176,13 @@ namespace SMSCenter.Stubs
                 to = sessions.Where(x => x.SystemId == from.SystemId && (x.Bind == BindReceiver || x.Bind == BindTransceiver))
                              .OrderBy(x => x == from ? 0 : 1).FirstOrDefault();
             if (to == null) { Console.WriteLine("stubs: smpp has no receiver bound as " + from.SystemId + ", receipt for " + id + " dropped"); return; }
-            byte[] message = Latin1.GetBytes("id:" + id + " sub:001 dlvrd:001 submit date:" + submitted.ToString("yyMMddHHmm") + " done date:"
-                + DateTime.Now.ToString("yyMMddHHmm") + " stat:DELIVRD err:000 text:" + (text.Length > 20 ? text.Substring(0, 20) : text));
+            byte[] message = Latin1.GetBytes("id:" + id + " sub:001 dlvrd:" + (undelivered ? "000" : "001") + " submit date:" + submitted.ToString("yyMMddHHmm") + " done date:"
+                + DateTime.Now.ToString("yyMMddHHmm") + (undelivered ? " stat:UNDELIV err:001 text:" : " stat:DELIVRD err:000 text:") + (text.Length > 20 ? text.Substring(0, 20) : text));
             List<byte> body = new List<byte>(addresses);
             body.AddRange(new byte[] { 0x04, 0, 0, 0, 0, 0, 0, 0, 0, (byte)message.Length }); // esm_class receipt, times "", data_coding 0
             body.AddRange(message);
             body.AddRange(new byte[] { 0x00, 0x1E, 0, (byte)(id.Length + 1) }); body.AddRange(z(id)); // receipted_message_id
-            body.AddRange(new byte[] { 0x04, 0x27, 0, 1, 2 }); // message_state DELIVERED
+            body.AddRange(new byte[] { 0x04, 0x27, 0, 1, (byte)(undelivered ? 5 : 2) }); // message_state UNDELIVERABLE or DELIVERED
             try
             {
                 to.Send(DeliverSm, 0, to.NextSequence(), body.ToArray());

@@ -31,7 +31,7 @@ namespace SMSCenter.Tests
         private static IncomingProvider Incoming => MainSystem.Context.Gateway.Incoming;
         private static int IncomingUserId => MainSystem.Context.Users.GetUserId("3501-incoming");
         private static string Token() => Guid.NewGuid().ToString("N").Substring(0, 12);
-        private static string Msisdn() => "90532" + random.Next(1000000, 9999999);
+        private static string Msisdn() => "90532" + random.Next(100000, 999999) + "1"; // not ending in 0, which the SMSC stand-in reports undelivered
 
         private static IncomingMessage Received(string content, string channel = "4848")
             => new IncomingMessage { Channel = channel, Content = content, SenderAddress = Msisdn(), RecipientAddress = channel, RemoteMsgId = Token(), SendDate = DateTime.UtcNow };

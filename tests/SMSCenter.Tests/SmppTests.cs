@@ -1,11 +1,15 @@
 extern alias app;
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading;
+using System.Xml.Linq;
 using log4net.Appender;
+using SMSCenter.Gateway.Gateways;
+using SMSCenter.Gateway.Gateways.Internals;
 using SMSCenter.Gateway.Messages;
 using SMSCenter.SystemClasses;
 using SMSCenter.Users;
@@ -17,8 +21,8 @@ namespace SMSCenter.Tests
 {
     /// <summary>
     /// The SMPP gateway SmppTx (transmitter bind + receiver bind, asynchronous submits), reached by the users of
-    /// the gateway group SmppTransmitter, against the SMSC stand-in that test.sh starts (controlled through
-    /// http://127.0.0.1:8088/smpp/{hold,down,up}).
+    /// the gateway group SmppTransmitter, and Smpp with a refused bind, against the SMSC stand-in that test.sh starts
+    /// (controlled through http://127.0.0.1:8088/smpp/{hold,down,up}).
     /// </summary>
     [Collection("system")]
     public class SmppTests
@@ -57,6 +61,47 @@ namespace SMSCenter.Tests
         }
 
         [Fact]
+        public void ReceiptForANumberTheSmscCannotReachMarksItNotDelivered()
+        {
+            int messageId = send("undelivered " + Guid.NewGuid().ToString("N"), "905321234570");
+
+            Assert.Equal(new[] { (int)RecipientStatus.NotDelivered }, Wait.ForStatuses(messageId, s => s == (int)RecipientStatus.NotDelivered));
+        }
+
+        [Fact]
+        public void GatewayWhoseBindIsRefusedLogsTheBindStatusAndLeavesItsRecipientsWaiting()
+        {
+            // the Smpp gateway's own settings with a password that is not its system_id, in its place while the test runs
+            GatewayCollection collection = MainSystem.Context.Gateway.GatewayCollection;
+            GatewayBase smpp = collection.Gateways["Smpp"];
+            Dictionary<string, string> config = XDocument.Load(Path.Combine(MainSystem.Context.Paths.Config, "gateways.xml")).Root.Elements("gateway")
+                .Single(g => (string)g.Attribute("name") == "Smpp").Elements().ToDictionary(e => e.Name.LocalName, e => e.Value);
+            config["password"] = "not-smscenter";
+            SmppGateway refused = new SmppGateway("Smpp", config, collection.FThreadCancelationTokenSource);
+            int logged = textLog().Length;
+            refused.Start();
+            collection.Gateways["Smpp"] = refused;
+            try
+            {
+                Message message = new Message(MainSystem.Context.Authorize.SystemAdminUser, "sms");
+                message.MessageCategory = MessageCategory.Active;
+                message.FromName = "SMSCENTER";
+                message.Text = "refused " + Guid.NewGuid().ToString("N");
+                message.AddRecipient("905321234572");
+                int messageId = MainSystem.Context.Gateway.Messages.SaveMessage(message);
+
+                string line = "Bad status returned during Bind : BindTransceiverResp with status ESME_RINVPASWD";
+                Assert.NotNull(Wait.For(() => textLog().Substring(logged).Contains(line) ? line : null));
+                Assert.Equal(new[] { (int)RecipientStatus.Wait }, Wait.StatusesOf(messageId));
+            }
+            finally
+            {
+                collection.Gateways["Smpp"] = smpp;
+                refused.Stop();
+            }
+        }
+
+        [Fact]
         public void DroppedConnectionMarksThePendingSubmitsAndSendingResumesWhenTheSmscIsBack()
         {
             DateTime start = DateTime.UtcNow;
@@ -88,7 +133,7 @@ namespace SMSCenter.Tests
         }
 
         /// <summary>An active sms from a new user of the gateway group SmppTransmitter to a Turkish mobile.</summary>
-        private static int send(string text)
+        private static int send(string text, string number = "905321234571")
         {
             UserProvider users = MainSystem.Context.Users;
             User user = users.CreateUser("smpp" + Guid.NewGuid().ToString("N").Substring(0, 12), "secret1", 3501);
@@ -101,7 +146,7 @@ namespace SMSCenter.Tests
             message.MessageCategory = MessageCategory.Active;
             message.FromName = "SMSCENTER";
             message.Text = text;
-            message.AddRecipient("905321234571");
+            message.AddRecipient(number);
             return MainSystem.Context.Gateway.Messages.SaveMessage(message);
         }
 
