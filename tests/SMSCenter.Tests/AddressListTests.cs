@@ -126,6 +126,9 @@ namespace SMSCenter.Tests
             Lists.AddressListRecipient_GetSearchPageableList_AllList(user.UserId, 1, 10, false, false, false, false, true, false, false, false,
                 false, EPermissionStatus.Free, false, EKVKKPermissionStatus.Free, phone, out int byPhone);
             Assert.Equal(1, byPhone);
+            DataTable byEmail = Lists.AddressListRecipient_GetSearchPageableInList(list.ListId, user.UserId, 1, 10, false, false, false, false, false,
+                true, false, false, false, EPermissionStatus.Free, false, EKVKKPermissionStatus.Free, "veli@example.com", out int byEmailCount);
+            Assert.Equal((1, "Veli"), (byEmailCount, (string)byEmail.Rows[0]["Name"]));
             Assert.Equal(new[] { "Ali" }, AddressListRecipient.GetSearchPageableList(list.ListId, 1, 10, false, false, true, false, false, false, false,
                 null, EPermissionStatus.Free, "yil", out int bySurname).Select(r => r.Name));
 

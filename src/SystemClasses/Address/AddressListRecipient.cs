@@ -1520,6 +1520,10 @@ namespace SMSCenter.SystemClasses.Address
                 {
                     _columnList.Add("MobilePhone");
                 }
+                if (inEmail)
+                {
+                    _columnList.Add("Email");
+                }
                 if (inTcKimlik)
                 {
                     _columnList.Add("TcKimlik");
