@@ -155,7 +155,9 @@ namespace SMSCenter.Tests
 
             EmergencyMessageLocations read = EmergencyDb.EmergencyMessageLocations_Read(first.Id.Value);
             Assert.Equal(("Ev", 41.0082m, 28.9784m, address), (read.Title, read.Latitude, read.Longitude, read.SenderAddress));
-            Assert.Equal(new[] { "Ev", "Is" }, EmergencyDb.EmergencyMessageLocations_GetByJobId(jobId).Select(l => l.Title).ToArray());
+            read.Title = "Yazlik";
+            EmergencyDb.EmergencyMessageLocations_Update(read);
+            Assert.Equal(new[] { "Yazlik", "Is" }, EmergencyDb.EmergencyMessageLocations_GetByJobId(jobId).Select(l => l.Title).ToArray());
             Assert.Equal(2, EmergencyDb.EmergencyMessageLocations_GetByRecipientId(jobId, recipientId).Count);
 
             EmergencyDb.EmergencyMessageLocations_Delete(first.Id.Value, recipientId);

@@ -52,7 +52,7 @@ namespace SMSCenter.Users.EmergencyDb
         internal int Update()
         {
             return MainSystem.Context.Databases.System.ExecuteNonQuery("usp_EmergencyMessageLocations_Update", CommandType.StoredProcedure,
-                                                                              new SqlParameter("@Id", this.Id) {Direction = ParameterDirection.Output},
+                                                                              new SqlParameter("@Id", this.Id) {Direction = ParameterDirection.InputOutput},
                                                                               new SqlParameter("@JobId", (object) this.JobId ?? DBNull.Value),
                                                                               new SqlParameter("@RecipientId", (object) this.RecipientId ?? DBNull.Value),
 
