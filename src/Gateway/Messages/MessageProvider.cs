@@ -52,6 +52,9 @@ namespace SMSCenter.Gateway.Messages
         {
             IMessageType type = message.MessageType;
             if (type == null) throw new ArgumentException("Unknown message type '" + message.MessageTypeKey + "'.");
+            // A message without an expiry gets the default one: its send date plus MessageDefaultExpireMinute.
+            if (message.ExpireDate == DateTime.MinValue)
+                message.ExpireDate = message.SendDate.AddMinutes(MainSystem.Context.Gateway.Variables.MessageDefaultExpireMinute);
             var rows = new List<object>();
             for (int i = 0; i < message.Recipients.Count; i++)
             {
