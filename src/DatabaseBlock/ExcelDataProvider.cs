@@ -66,15 +66,14 @@ namespace SMSCenter.DatabaseBlock
             if (dataTable == null)
                 throw new Exception("Excel Tablosu Bulunamadı. Tablo :-" + tableName + "-");
 
-            // CSV keeps the reader's own column names; only Excel sheets get renamed.
-            if (!definer.FileName.EndsWith("csv") && !definer.IsFirstRowHeader)
+            if (!definer.IsFirstRowHeader)
             {
                 for (int i = 1; i <= dataTable.Columns.Count; i++)
                 {
                     dataTable.Columns[i - 1].ColumnName = "F" + i;
                 }
             }
-            else if (!definer.FileName.EndsWith("csv") && definer.IsFirstRowHeader)
+            else
             {
                 // Throws on an empty sheet. The first row's values become column names and the row
                 // is then removed.

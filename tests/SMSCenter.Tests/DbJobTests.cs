@@ -117,9 +117,11 @@ namespace SMSCenter.Tests
         {
             string[] numbers = { Msisdn(), Msisdn() };
             string file = Path.Combine(Path.GetTempPath(), "dbjob-" + Guid.NewGuid().ToString("N") + ".csv");
-            File.WriteAllText(file, "Ada," + numbers[0] + "\nLinus," + numbers[1] + "\n");
+            File.WriteAllText(file, "Ad;Telefon\nAda;" + numbers[0] + "\nLinus;" + numbers[1] + "\n");
+            // The job is mapped by the names the field list offers.
+            Assert.Equal(new[] { "Ad", "Telefon" }, OleDbProvider.GetFieldNames(new OleDbFileDefiner { FileFullPath = file, IsFirstRowHeader = true }, CsvTable));
             AddressList list = NewList();
-            DBJob job = Run(EDbJobType.ImportAddressList, Import(list.ListId, file, CsvTable, false, "Column0", "Column1"));
+            DBJob job = Run(EDbJobType.ImportAddressList, Import(list.ListId, file, CsvTable, true, "Ad", "Telefon"));
 
             Assert.Equal(EDbJobStatus.Completed, job.JobStatus);
             Assert.Equal(new[] { "Ada " + numbers[0], "Linus " + numbers[1] }, Recipients(list.ListId));
