@@ -276,8 +276,8 @@ namespace SMSCenter.Authorizes
         {
 
             bool? res = UserCheckPassKey(password);
-            if (res != null)
-                return (Boolean)res ? true : false;
+            if (res == false)
+                return false;
 
             User user = MainSystem.Context.Users.GetUser(userId);
             if (user.IsClearPassWord)
@@ -285,14 +285,7 @@ namespace SMSCenter.Authorizes
                 return user.Password.Equals(password, StringComparison.Ordinal);
             }
 
-            if (user.Password.Equals(password, StringComparison.Ordinal))
-            {
-                return true;
-            }
-            else
-            {
-                return user.Password.Equals(CryptographyUtils.MD5Hash(password));
-            }
+            return user.Password.Equals(CryptographyUtils.MD5Hash(password));
         } // UserPassWordIsValid Sonu
         public void ChangeUserPassword(string userHint, string password, bool isClear)
         {

@@ -314,7 +314,7 @@ namespace SMSCenter.Tests
         public void PasskeyCheckInItsPlainFormLeavesTheNormalPasswordCheck()
         {
             Assert.Null(Authorize.UserCheckPassKey("admin"));
-            Assert.Equal(new[] { true, true, false }, new[] { "admin", "21232f297a57a5a743894a0e4a801fc3", "Admin" }.Select(p => Authorize.UserPassWordIsValid(SeedAdminId, p)));
+            Assert.Equal(new[] { true, false, false }, new[] { "admin", "21232f297a57a5a743894a0e4a801fc3", "Admin" }.Select(p => Authorize.UserPassWordIsValid(SeedAdminId, p)));
             Assert.Equal("3501-admin", Authorize.SystemAdminUser.UserHint);
         }
 
