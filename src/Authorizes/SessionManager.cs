@@ -62,7 +62,7 @@ namespace SMSCenter.Authorizes
                    return Add(UserId, ClientIp);
                }
 
-               session = m_Sessions.FirstOrDefault(e => e.Value.UserId == UserId).Value;
+               session = m_Sessions.FirstOrDefault(e => e.Value.UserId == UserId && !e.Value.IsExpired && DateTime.Now.Subtract(e.Value.LastAccess).TotalMinutes <= m_LifeTimeMinute).Value;
 
                 if (session == null)
                 {
@@ -83,7 +83,14 @@ namespace SMSCenter.Authorizes
             {
                 if (m_Sessions.TryGetValue(sessionId, out session))
                 {
-                    session.LastAccess = DateTime.Now;
+                    if (session.IsExpired || DateTime.Now.Subtract(session.LastAccess).TotalMinutes > m_LifeTimeMinute)
+                    {
+                        session = null;
+                    }
+                    else
+                    {
+                        session.LastAccess = DateTime.Now;
+                    }
                 }
             }
 

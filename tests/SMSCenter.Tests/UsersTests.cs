@@ -303,6 +303,10 @@ namespace SMSCenter.Tests
             idleSession.LastAccess = DateTime.Now.AddMinutes(-21);
             Assert.True(Authorize.TryGetSession(markedId, out UserSession markedSession));
             markedSession.IsExpired = true;
+            // Before the expiry check has run they are refused already, and a new login gets a new session.
+            Assert.Equal(new[] { UserAuthorizeStatus.SessionTimeOut, UserAuthorizeStatus.SessionTimeOut },
+                new[] { idleId, markedId }.Select(id => Authorize.GetAuthorize(id).Status).ToArray());
+            Assert.NotEqual(idleId, Login(idle.UserHint, "sesspw", session: true).SessionId);
             // The expiry check runs on the session manager's 20-minute timer; run it now.
             object sessions = typeof(AuthorizeManager).GetField("m_SessionManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Authorize);
             sessions.GetType().GetMethod("CheckSessionExpire", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(sessions, new object[] { null, null });
