@@ -127,6 +127,11 @@ namespace SMSCenter.BulkMailGateway.Gateways.GarterixMailGateway
                             if (_remoteMsgId == 0)
                             {
                                 _remoteMsgId = CreateRemoteMessage(_message);
+                                if (_remoteMsgId == 0)
+                                {
+                                    BulkMailLog.InfoFormat("BulkMail DoSendRecipientTask-2 remote message not created :'{0}'", _message.MailMessageId);
+                                    return;
+                                }
                                 _message.UpdateRemoteMessageId(_remoteMsgId);
                                 BulkMailLog.InfoFormat("BulkMail DoSendRecipientTask-2 remote message created :'{0}'", _remoteMsgId);
                             }
@@ -260,6 +265,7 @@ namespace SMSCenter.BulkMailGateway.Gateways.GarterixMailGateway
                 _bulkLoader.FieldTerminator = "\t";
                 _bulkLoader.LineTerminator = "\n";
 
+                _bulkLoader.Local = true;
                 _bulkLoader.FileName = fullFilePath;
                 _bulkLoader.NumberOfLinesToSkip = 0;
                 _bulkLoader.Columns.AddRange(new string[] { "MessageId", "Email", "ThisIsATest", "JobTypeIndex", "Parameters", "UniqueID" });
@@ -278,6 +284,7 @@ namespace SMSCenter.BulkMailGateway.Gateways.GarterixMailGateway
                 _bulkLoader.FieldTerminator = ";";
                 _bulkLoader.LineTerminator = "\r\n";
 
+                _bulkLoader.Local = true;
                 _bulkLoader.FileName = fullFilePath;
                 _bulkLoader.NumberOfLinesToSkip = 0;
                 _bulkLoader.Columns.AddRange(new string[] { "MessageId", "Email", "Parameters", "UniqueID", "JobTime" });
