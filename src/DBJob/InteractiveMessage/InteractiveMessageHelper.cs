@@ -437,6 +437,7 @@ namespace SMSCenter.DBJob.InteractiveMessage
             {
                 _interactiveMessage.TcellErrorCode = doc.SelectSingleNode("/packet/error/code").InnerText;
                 _interactiveMessage.TcellErrorDescription = doc.SelectSingleNode("/packet/error/description").InnerText;
+                Message_Update(_interactiveMessage);
                 return;
             }
             _interactiveMessage.TcellStatusCode = doc.SelectSingleNode("/packet/callSimInteraktiveService/simInteraktifOutputResult/statusCode").InnerText;
