@@ -55,7 +55,7 @@ namespace SMSCenter.DatabaseBlock
         {
             get
             {
-                return !string.IsNullOrEmpty(FileFullPath) ? Path.GetExtension(FileFullPath) : "";
+                return !string.IsNullOrEmpty(FileFullPath) ? Path.GetExtension(FileFullPath).ToLowerInvariant() : "";
             }
         }
 
