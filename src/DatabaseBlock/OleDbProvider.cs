@@ -102,14 +102,16 @@ namespace SMSCenter.DatabaseBlock
                             fields.Add(column["columns"].ToString());
                         break;
                     default:
+                        OleDbConnection con = null;
+                        IDataReader reader = null;
                         try
                         {
-                            OleDbConnection con = GetConnection(definer);
+                            con = GetConnection(definer);
                             con.Open();
                             string selectFields = string.Format("SELECT TOP 1 * FROM {0}", tableName);	// Name of table in textfile
                             OleDbCommand cmd = con.CreateCommand();
                             cmd.CommandText = selectFields;
-                            IDataReader reader = cmd.ExecuteReader(CommandBehavior.SchemaOnly);
+                            reader = cmd.ExecuteReader(CommandBehavior.SchemaOnly);
                             for (int i = 0; i < reader.FieldCount; i++)
                             {
                                 fields.Add(reader.GetName(i));
@@ -121,6 +123,11 @@ namespace SMSCenter.DatabaseBlock
                         {
                             MainSystem.Context.LogSystemError("OleDbProvider Exception", exp); 
                             return null;
+                        }
+                        finally
+                        {
+                            if (reader != null) reader.Close();
+                            if (con != null) con.Close();
                         }
                 }
             }
