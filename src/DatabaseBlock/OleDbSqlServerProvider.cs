@@ -20,7 +20,7 @@ namespace SMSCenter.DatabaseBlock
             return MainSystem.Context.Databases.System.ExecuteNonQuery(@"
                     IF NOT EXISTS(SELECT * FROM sys.servers WHERE name = @server)
                         EXEC master.sys.sp_addlinkedserver @server, @srvproduct, @provider, @datasrc, @provstr
-                    GO", CommandType.Text,
+                    ", CommandType.Text,
                     new SqlParameter("@server", definer.FileName),
                     new SqlParameter("@srvproduct", "ExcelData"),
                     new SqlParameter("@provider", "Microsoft.ACE.OLEDB.12.0"),
@@ -33,7 +33,7 @@ namespace SMSCenter.DatabaseBlock
             return MainSystem.Context.Databases.System.ExecuteNonQuery(@"
                     IF EXISTS(SELECT * FROM master.sys.servers WHERE name = @server)
                         EXEC master.sys.sp_dropserver @server,@droplogins  
-                    GO", CommandType.Text, 
+                    ", CommandType.Text, 
                       new SqlParameter("@server", definer.FileName),
                       new SqlParameter("@droplogins", "droplogins"));
         }
