@@ -289,17 +289,18 @@ namespace SMSCenter.DbJobCommander
                 {
                     switch (ex.Number)
                     {
-                        // Timeouts and deadlocks rerun the whole job, status update included, as a
-                        // recursive call on the same worker. This repeats for as long as the error
-                        // recurs. When the rerun returns, the failure mail below is still sent.
+                        // Timeouts and deadlocks rerun the whole job, status update included, by
+                        // queuing it again from another task, which waits until this worker has
+                        // freed its queue slot. This repeats for as long as the error recurs. No
+                        // failure mail is sent for a rerun.
                         case -2:
                         case 11: // Timeout
                             MainSystem.Context.LogSystemError("DbJobCommander Timeout catched. Job will rerun; JobId: " + dbActiveJob.JobId, ex);
-                            ProcessDBJob(dbActiveJob);
+                            Task.Run(() => PCQ_JobQue.EnqueueAction(new QueueAction(() => ProcessDBJob(dbActiveJob))));
                             break;
                         case 1205:
                             MainSystem.Context.LogSystemError("DbJobCommander Deadlock catched. Job will rerun; JobId: " + dbActiveJob.JobId, ex);
-                            ProcessDBJob(dbActiveJob);
+                            Task.Run(() => PCQ_JobQue.EnqueueAction(new QueueAction(() => ProcessDBJob(dbActiveJob))));
                             break;
                         // Any other SQL error is final. The full message and stack trace are
                         // stored as the status description, and UpdateStatus retries the write
@@ -310,9 +311,9 @@ namespace SMSCenter.DbJobCommander
                             dbActiveJob.JobStatusDescription = ex.Message + " " + ex.StackTrace;
                             dbActiveJob.UpdateDate = DateTime.Now;
                             dbActiveJob.UpdateStatus();
+                            DBJobProvider.SendUserMessageSendInfoMail(dbActiveJob, false);
                             break;
                     }
-                    DBJobProvider.SendUserMessageSendInfoMail(dbActiveJob, false);
                 }
                 catch (Exception ex)
                 {
