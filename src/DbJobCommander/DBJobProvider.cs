@@ -388,12 +388,18 @@ namespace SMSCenter.DbJobCommander
 
             DataTable dtRecipients = ExcelDataProvider.GetAllDataWithIdentityKey(_jobDetail.RecipientFromFileDefiner, _jobDetail.RecipientFromFileDefiner.TableName, "ListRecipientId", recipientStartId, 1);
 
-            // The lists stay locked for the whole import. If ImportOleDbData throws, the unlock
-            // below never runs, so the lists stay locked.
+            // The lists stay locked for the whole import and are unlocked even if
+            // ImportOleDbData throws.
             AddressList.UpdateImportLock(_jobDetail.RecipientFromList.ToArray(), true, "");
-            // tüm alıcılar tabloya insert edilir
-            ImportOleDbData(_jobDetail.RecipientFromList, _jobDetail.AddresslistImportType, dbJob.UserId, dtRecipients, _jobDetail.RecipientFromFileMap, recipientStartId, recipientEndId, dbJob.JobId);
-            AddressList.UpdateImportLock(_jobDetail.RecipientFromList.ToArray(), false, "");
+            try
+            {
+                // tüm alıcılar tabloya insert edilir
+                ImportOleDbData(_jobDetail.RecipientFromList, _jobDetail.AddresslistImportType, dbJob.UserId, dtRecipients, _jobDetail.RecipientFromFileMap, recipientStartId, recipientEndId, dbJob.JobId);
+            }
+            finally
+            {
+                AddressList.UpdateImportLock(_jobDetail.RecipientFromList.ToArray(), false, "");
+            }
 
             dbJob.JobStatusDescription = "Aktarım başarı ile tamamlandı.";
         }
@@ -1260,9 +1266,9 @@ namespace SMSCenter.DbJobCommander
             List<string> tempMsisdnList = new List<string>();
             foreach (DataRow dr in dt.Rows)
             {
-                // The cast needs the mobile column to hold text. A numeric cell throws
-                // InvalidCastException and a DBNull cell throws too.
-                string msisdn = FormatRecipientNumberString(((string)dr[_jobDetail.RecipientFromFileMap.MobilePhoneMapValue]));
+                // The mobile cell is converted to text; a numeric cell gives its digits and a
+                // DBNull cell gives an empty string, which is skipped.
+                string msisdn = FormatRecipientNumberString(Convert.ToString(dr[_jobDetail.RecipientFromFileMap.MobilePhoneMapValue]));
                 if (!string.IsNullOrEmpty(msisdn) && !tempMsisdnList.Contains(msisdn))
                 {
                     tempMsisdnList.Add(msisdn);

@@ -113,6 +113,17 @@ namespace SMSCenter.Tests
         }
 
         [Fact]
+        public void AFailedImportLeavesItsListUnlocked()
+        {
+            string file = Xlsx(new[] { "Ad", "Telefon" }, new[] { "Ada", Msisdn() });
+            AddressList list = NewList();
+            DBJob job = Run(EDbJobType.ImportAddressList, Import(list.ListId, file, "Sheet1", true, "Ad", "Cep"));
+
+            Assert.Equal(EDbJobStatus.Error, job.JobStatus);
+            Assert.False(MainSystem.Context.AddressListManager.AddressList_Read(list.ListId).ImportLock);
+        }
+
+        [Fact]
         public void CsvImportPutsItsRowsIntoTheList()
         {
             string[] numbers = { Msisdn(), Msisdn() };
