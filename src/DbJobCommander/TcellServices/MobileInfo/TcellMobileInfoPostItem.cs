@@ -123,6 +123,7 @@ namespace SMSCenter.DbJobCommander.TcellServices.MobileInfo
         public static void ReadParametersFromReader(SqlDataReader _reader, TcellMobileInfoPostItem instance)
         {
             instance.PostItemId = (_reader["PostItemId"] == DBNull.Value ? (int)0 : (int)_reader["PostItemId"]);
+            instance.PostId = (_reader["PostId"] == DBNull.Value ? (int)0 : (int)_reader["PostId"]);
             instance.UserId = (_reader["UserId"] == DBNull.Value ? (int)0 : (int)_reader["UserId"]);
             instance.InfoId = (_reader["InfoId"] == DBNull.Value ? (int)0 : (int)_reader["InfoId"]);
             instance.PageId = (_reader["PageId"] == DBNull.Value ? (int)0 : (int)_reader["PageId"]);
