@@ -86,12 +86,11 @@ namespace SMSCenter.DbJobCommander.TcellServices.SmartCapabilities
 
 
         /// <summary>
-        /// The argument is stored in QueryId, but Read looks rows up by ItemId, so this overload
-        /// reads by whatever ItemId already holds.
+        /// The argument is the ItemId of the row to load; Read looks rows up by ItemId.
         /// </summary>
-        public void Read(int queryId)
+        public void Read(int itemId)
         {
-            this.QueryId = queryId;
+            this.ItemId = itemId;
 
             this.Read();
         }
