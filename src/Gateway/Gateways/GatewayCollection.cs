@@ -17,7 +17,7 @@ namespace SMSCenter.Gateway.Gateways
     {
         readonly SerializableDictionary<string, GatewayBase> gateways;
         readonly string gatewaysFile;
-        public readonly CancellationTokenSource FThreadCancelationTokenSource;
+        public CancellationTokenSource FThreadCancelationTokenSource;
 
         public SerializableDictionary<string, GatewayBase> Gateways
         {
@@ -35,6 +35,8 @@ namespace SMSCenter.Gateway.Gateways
 
         protected override void start()
         {
+            if (FThreadCancelationTokenSource.IsCancellationRequested)
+                FThreadCancelationTokenSource = new CancellationTokenSource();
             loadGateways();
             base.start();
         }
