@@ -455,11 +455,11 @@ namespace SMSCenter.Gateway.Gateways.Internals.SmppClientInetlab
                     TextLogger.AddSubmitResponseAsyncReceivedLog(arg);
 
                 string statusDetail = SmppErorCodeDescriptions.GetInetlabCommandStatusErrorCodeDescription(arg.Status);
-                // In this asynchronous path throttling and a full queue count as RejectByRemote,
-                // while in GetResponseRecipientStatus the same codes give ThrottlingError; any
+                // In this asynchronous path throttling and a full queue count as ThrottlingError,
+                // as in GetResponseRecipientStatus; any
                 // other non-OK status here becomes Error.
                 RecipientStatus status = arg.Status == CommandStatus.ESME_ROK ? RecipientStatus.OnRemote :
-                                            arg.Status == CommandStatus.ESME_RMSGQFUL || arg.Status == CommandStatus.ESME_RTHROTTLED ? RecipientStatus.RejectByRemote :
+                                            arg.Status == CommandStatus.ESME_RMSGQFUL || arg.Status == CommandStatus.ESME_RTHROTTLED ? RecipientStatus.ThrottlingError :
                                             RecipientStatus.Error;
 
                 // Throttled and queue-full answers carry no usable id, so they are stored under
