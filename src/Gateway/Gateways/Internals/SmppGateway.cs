@@ -304,9 +304,14 @@ namespace SMSCenter.Gateway.Gateways.Internals
 				welbelorSMSCClientSMPPTransmitter.Disconnect();
 			}
 			// Disconnecting first lets the in-flight client tasks end before waiting on them, and
-			// they remove themselves through OnTaskEndedEvent. The snapshot is taken without
+			// they remove themselves through OnTaskEndedEvent. The snapshot is taken under
 			// FTaskDictionaryLock.
-			Task.WaitAll(FTaskDictionary.Values.ToArray());
+			Task[] tasks;
+			lock (FTaskDictionaryLock)
+			{
+				tasks = FTaskDictionary.Values.ToArray();
+			}
+			Task.WaitAll(tasks);
 			base.stop();
 		}
 		public bool CheckConnection()
