@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Security;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Transactions;
 using System.Xml;
@@ -201,6 +202,8 @@ namespace SMSCenter.Gateway.Gateways.TelvirixCorp
                 DataTable dt = MainSystem.Context.Gateway.Messages.GetTelvirixMMSJobIdForReporting(Name, 200, 201, MMSMessageType.TypeId);
                 foreach (DataRow row in dt.Rows)
                 {
+                    try
+                    {
                     int messageId = (int)row["MessageId"];
                     Message message = MainSystem.Context.Gateway.Messages.GetMessage(messageId);
                     string url = "";
@@ -240,11 +243,16 @@ namespace SMSCenter.Gateway.Gateways.TelvirixCorp
                     }
                     TelvirixCorpLog.InfoFormat("TelvirixCorpReporterThread UserId:{0}  RemoteMessageId:{1}", (int)row["UserId"],
                             (string)row["RemoteMsgId"]);
+                    }
+                    catch (Exception RowEx)
+                    {
+                        TelvirixCorpLog.Error("", RowEx);
+                    }
                 }
             }
             catch (Exception Ex)
             {
-                // A single bad job aborts the loop for all remaining jobs in this pass.
+                // A failure outside the per-job handling, such as loading the job list, ends this pass.
                 TelvirixCorpLog.Error("", Ex);
             }
 
@@ -279,10 +287,14 @@ namespace SMSCenter.Gateway.Gateways.TelvirixCorp
 
         private WebResponse CallServiceAndGetResponse(string _parameters)
         {
-            // Up to 19 attempts with no delay between them; after the last failure null is
+            return CallServiceAndGetResponse(_parameters, 19);
+        }
+
+        private WebResponse CallServiceAndGetResponse(string _parameters, int controlIndex)
+        {
+            // Up to controlIndex attempts with no delay between them; after the last failure null is
             // returned, and callers that open a using block on it then fail on GetResponseStream
             // and land in their own catch.
-            int controlIndex = 19;
             while (controlIndex > 0)
             {
                 controlIndex--;
@@ -304,7 +316,7 @@ namespace SMSCenter.Gateway.Gateways.TelvirixCorp
                 }
                 catch (Exception Ex)
                 {
-                    TelvirixCorpLog.Error("CallServiceAndGetResponse Exception parameter : " + _parameters, Ex);
+                    TelvirixCorpLog.Error("CallServiceAndGetResponse Exception parameter : " + Regex.Replace(_parameters, "<typ:password>.*?</typ:password>", "<typ:password>***</typ:password>", RegexOptions.Singleline), Ex);
                 }
             }
             return null;
@@ -409,7 +421,7 @@ namespace SMSCenter.Gateway.Gateways.TelvirixCorp
                                     </typ:SendBulkMmsRequest>";
 
             TelvirixCorpLog.InfoFormat("SendMMSSoapService messageID : {0}  parameters:{1}   token:{2}", message.MessageId, parameter, token);
-            using (WebResponse response = CallServiceAndGetResponse(parameter))
+            using (WebResponse response = CallServiceAndGetResponse(parameter, 1))
             {
                 using (StreamReader rd = new StreamReader(response.GetResponseStream()))
                 {
@@ -488,9 +500,8 @@ namespace SMSCenter.Gateway.Gateways.TelvirixCorp
                 WebRequest request = WebRequest.Create(url);
 
                 // Get the response.
-                WebResponse response = request.GetResponse();
-
-                StreamReader reader = new StreamReader(response.GetResponseStream());
+                using (WebResponse response = request.GetResponse())
+                using (StreamReader reader = new StreamReader(response.GetResponseStream()))
                 while (!reader.EndOfStream)
                 {
                     string line = reader.ReadLine();
