@@ -420,9 +420,13 @@ namespace SMSCenter.Gateway.Gateways.TelvirixCorp
                         doc.LoadXml(res);
 
                         XmlNode messageStatus = doc.SelectSingleNode("/VIPSMS_REPORT/SMS");
-                        // A response without an SMS node adds no status for this recipient, and it
-                        // is not marked for a new report wait either.
-                        if (messageStatus != null)
+                        // A response without an SMS node adds no status for this recipient; it is
+                        // returned to waiting for a report.
+                        if (messageStatus == null)
+                        {
+                            MainSystem.Context.Gateway.Messages.UpdateRecipientsAsWaitReport(new[] { recipient });
+                        }
+                        else
                         {
                             string remoteMessageId = doc.SelectSingleNode("/VIPSMS_REPORT/SMS/MESSAGEID").InnerText;
                             string returnCode = doc.SelectSingleNode("/VIPSMS_REPORT/SMS/STATUS").InnerText;
