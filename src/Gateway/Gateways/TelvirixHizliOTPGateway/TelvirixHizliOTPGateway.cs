@@ -47,9 +47,8 @@ namespace SMSCenter.Gateway.Gateways.TelvirixHizliOTPGateway
             _tokenUrl = config["tokenUrl"];
             _apiBaseUrl = config["apiBaseUrl"];
             _sendSmsEndpoint = config["sendSmsEndpoint"];
-            // The indexer throws on a missing key, so this default only applies when the key is
-            // present with a null value.
-            _scope = config["scope"] ?? "generic"; // Default to "generic" if not specified
+            // The default applies when the key is missing or present with a null value.
+            _scope = config.TryGetValue("scope", out string scope) && scope != null ? scope : "generic"; // Default to "generic" if not specified
 
             _accessToken = string.Empty;
             // MinValue forces the first send to fetch a token.
