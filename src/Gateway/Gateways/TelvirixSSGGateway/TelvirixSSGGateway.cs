@@ -91,7 +91,7 @@ namespace SMSCenter.Gateway.Gateways.TelvirixSSGGateway
                         {
 
                             msisdnList = new List<string> { smsNumber },
-                            content = subJobDt.Rows.Count > 0 ? (string)subJobDt.Rows[0]["Text"] : activeSsJobItem.Messg.Text
+                            content = (string)dataRow["Text"]
                         };
                         TelvirixCorpLog.InfoFormat("TelvirixCorpLog : TELVIRIX SSG SendRecipientSS address:{0}, xml:{1}", client.BaseUrl + _sms1ToNEndpoint, JsonConvert.SerializeObject(sendSmsRequest.content));
 
