@@ -98,7 +98,7 @@ namespace SMSCenter.Gateway.Gateways.TelvirixSSGOTPGateway
                             chargedParty = userSettings.TELVIRIX_USERNAME,
                             senderAddress = item.Messg.FromName,
                             destinationMsisdn = fixedAddress,
-                            content = jobItemDt.Rows.Count > 0 ? (string)jobItemDt.Rows[0]["Text"] : item.Messg.Text,
+                            content = (string)dataRow["Text"],
                             iysSendingType = "BILGILENDIRME"
                         };
 
