@@ -126,15 +126,14 @@ namespace SMSCenter.Gateway.Gateways.TurkcellGateway
                     tRec.TextParts = messageparts;
                     tRec.PartCount = recipient.PartCount;
 
-                    // Multipart recipients go only to ConcatRecipientList, which SendMMS never
-                    // reads, so no status is recorded for them here.
+                    // Multipart recipients are also kept in ConcatRecipientList; SendMMS reads
+                    // only SingleRecipientList, which holds every recipient.
                     if (recipient.PartCount > 1)
                     {
                         tRec.MultiPart = true;
                         tMessage.ConcatRecipientList.Add(tRec);
                     }
-                    else
-                        tMessage.SingleRecipientList.Add(tRec);
+                    tMessage.SingleRecipientList.Add(tRec);
 
                 }
             }
