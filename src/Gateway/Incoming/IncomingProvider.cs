@@ -524,7 +524,7 @@ namespace SMSCenter.Gateway.Incoming
                                                         </sendMessage>
                                                     </body>
                                                 </packet>";
-                string serviceSendMessageAddress = "http://" + (String.IsNullOrEmpty(user.Settings.RedirectServerUrl) ? "service.smsplatform.example" : user.Settings.RedirectServerUrl.Equals("user.smsplatform.example") ? "service.smsplatform.example" : user.Settings.RedirectServerUrl.Equals("user2.smsplatform.example") ? "service2.smsplatform.example" : user.Settings.RedirectServerUrl.Equals("user3.smsplatform.example") ? "service3.smsplatform.example" : user.Settings.RedirectServerUrl.Equals("test.smsplatform.example") ? "testservice.smsplatform.example" : user.Settings.RedirectServerUrl.Equals("user7.smsplatform.example") ? "service7.smsplatform.example" : user.Settings.RedirectServerUrl.Equals("user6.smsplatform.example") ? "service6.smsplatform.example" : "service.smsplatform.example") + "/xml/default.aspx";
+                string serviceSendMessageAddress = "https://" + (String.IsNullOrEmpty(user.Settings.RedirectServerUrl) ? "service.smsplatform.example" : user.Settings.RedirectServerUrl.Equals("user.smsplatform.example") ? "service.smsplatform.example" : user.Settings.RedirectServerUrl.Equals("user2.smsplatform.example") ? "service2.smsplatform.example" : user.Settings.RedirectServerUrl.Equals("user3.smsplatform.example") ? "service3.smsplatform.example" : user.Settings.RedirectServerUrl.Equals("test.smsplatform.example") ? "testservice.smsplatform.example" : user.Settings.RedirectServerUrl.Equals("user7.smsplatform.example") ? "service7.smsplatform.example" : user.Settings.RedirectServerUrl.Equals("user6.smsplatform.example") ? "service6.smsplatform.example" : "service.smsplatform.example") + "/xml/default.aspx";
                 if (!String.IsNullOrEmpty(MainSystem.Context.Gateway.Variables.IncomingReplyServiceUrl))
                     serviceSendMessageAddress = MainSystem.Context.Gateway.Variables.IncomingReplyServiceUrl + "/xml/default.aspx";
                 string loggedRequestStr = requestStr.Replace(@"password=""" + passwordXml + @"""", @"password=""***""");
@@ -542,7 +542,7 @@ namespace SMSCenter.Gateway.Incoming
         // for optin message
         public void SendAutoReplyMessageIYS(Users.User user, IncomingMessageIYS message, string autoReplyMessageText, string originator, bool sendByOTP)
         {
-            string redirectUrl = user.Settings.RedirectServerUrl;
+            string redirectUrl = user.Settings.RedirectServerUrl ?? string.Empty;
             string serverUrl = "";
 
             if (redirectUrl.Contains("panel.") || redirectUrl.Contains("user6."))
