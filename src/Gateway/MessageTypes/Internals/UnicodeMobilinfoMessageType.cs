@@ -13,8 +13,7 @@ namespace SMSCenter.Gateway.MessageTypes.Internals
     {
         #region Public Properties
         /// <summary>
-        /// Instance Id is 9, while the static TypeId below returns 0, the same value as
-        /// SmsMessageType.
+        /// Instance Id is 9, the same value as the static TypeId below.
         /// </summary>
         public byte Id
         {
@@ -41,13 +40,13 @@ namespace SMSCenter.Gateway.MessageTypes.Internals
         }
 
         /// <summary>
-        /// Returns 0, which differs from the instance Id of 9.
+        /// Returns 9, the same as the instance Id.
         /// </summary>
         public static int TypeId
         {
           get 
 	       {
-              return 0;
+              return 9;
 	       }
         }
 
