@@ -116,8 +116,8 @@ namespace SMSCenter.Gateway.MessageTypes.Internals
                 return new string[0];
             }
 
-            // The array is sized by the threshold count, so the loop below writes parts only up to
-            // that size.
+            // The array is sized by the threshold count and grows if the loop below needs more
+            // parts.
             int msgPartCount = this.GetMessagePartCount(messageContent);
             int msgLength = GetMessageLength(messageContent);
 
@@ -145,14 +145,14 @@ namespace SMSCenter.Gateway.MessageTypes.Internals
 
                 if (partCounter == 0)
                 {
-                    // The first part closes at 81 units or at the last character; the equality
-                    // test means a two-unit character that jumps past 81 will not close it.
-                    if (msgPartSize == 81 || i == msgChars.Length - 1)
+                    // The first part closes at 81 units or at the last character; a two-unit
+                    // character that jumps past 81 also closes it.
+                    if (msgPartSize >= 81 || i == msgChars.Length - 1)
                     {
                         // Everything up to and including the first '@' and the character after it
                         // is cut from the first part; with no '@', IndexOf gives -1, so the cut
                         // starts at index 1.
-                        int bayrakindex =tmpMsg.IndexOf('@') + 2;
+                        int bayrakindex = Math.Min(tmpMsg.IndexOf('@') + 2, tmpMsg.Length);
                         msgParts[0] =  tmpMsg.Substring(bayrakindex);
 
                         tmpMsg = string.Empty;
@@ -162,9 +162,14 @@ namespace SMSCenter.Gateway.MessageTypes.Internals
                 }
                 else
                 {
-                    // Later parts close at 127 units or at the end of the input.
-                    if (msgPartSize == 127 || i == msgChars.Length - 1)
+                    // Later parts close at 127 units or at the end of the input; a two-unit
+                    // character that jumps past 127 also closes one.
+                    if (msgPartSize >= 127 || i == msgChars.Length - 1)
                     {
+                        if (partCounter >= msgParts.Length)
+                        {
+                            Array.Resize(ref msgParts, partCounter + 1);
+                        }
                         msgParts[partCounter] = tmpMsg; tmpMsg = string.Empty;
                         msgPartSize = 0;
                         partCounter++;
