@@ -68,8 +68,7 @@ namespace SMSCenter.Gateway.Routes
         }
 
         /// <summary>
-        /// Serialises cache fills in getRate and getGatewaySet. Reads before the lock are not
-        /// synchronised.
+        /// Serialises cache reads and fills in getRate and getGatewaySet.
         /// </summary>
         private object syncLock = new object();
 
@@ -390,7 +389,9 @@ namespace SMSCenter.Gateway.Routes
             decimal retVal;
             // Double-checked read: a second thread waiting on the lock finds the value the first
             // thread stored and does not query again.
-            if (!routeRates[rateId].TryGetValue(key, out retVal))
+            bool found;
+            lock (syncLock) { found = routeRates[rateId].TryGetValue(key, out retVal); }
+            if (!found)
             {
                 try
                 {
@@ -436,7 +437,9 @@ namespace SMSCenter.Gateway.Routes
         {
             byte retVal;
             // Same double-checked caching as getRate. A result of 0 is cached too.
-            if (!routeGatewaySets[gatewaySetGroupId].TryGetValue(routePath, out retVal))
+            bool found;
+            lock (syncLock) { found = routeGatewaySets[gatewaySetGroupId].TryGetValue(routePath, out retVal); }
+            if (!found)
             {
                 try
                 {
