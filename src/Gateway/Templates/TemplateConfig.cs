@@ -11,14 +11,14 @@ namespace SMSCenter.Gateway.Templates
 {
     /// <summary>
     /// E-mail template loaded from an XML config. Relative paths are resolved against the config
-    /// file's folder, and the body, inline files and attachments are read once in the constructor.
+    /// file's folder, and the body is read and the inline files and attachments are listed once in the constructor.
     /// </summary>
     public class TemplateConfig : XmlConfigFile
     {
         private readonly string workingPath;
         private string body = string.Empty;
-        private LinkedResource[] linkedResources = new LinkedResource[0];
-        private Attachment[] attachments = new Attachment[0];
+        private string[] linkedResourcePaths = new string[0];
+        private string[] attachmentPaths = new string[0];
         private string[] paramsBody = new string[0];
         private string[] paramsSubject = new string[0];
 
@@ -77,32 +77,16 @@ namespace SMSCenter.Gateway.Templates
 
             if (!string.IsNullOrEmpty(InlineAttachmentPath))
             {
-                List<LinkedResource> blobs = new List<LinkedResource>();
-                // Every file in the folder becomes an inline resource. Its ContentId is the file
-                // name, which an HTML body references as cid:filename.
-                foreach (string blobPath in Directory.GetFiles(MainSystem.Context.Paths.ResolvePath(InlineAttachmentPath, workingPath)))
-                {
-                    LinkedResource blob = new LinkedResource(blobPath);
-                    blob.ContentId = Path.GetFileName(blobPath);
-
-                    blobs.Add(blob);
-                }
-
-                linkedResources = blobs.ToArray();
+                // Every file in the folder becomes an inline resource of each message. Its ContentId
+                // is the file name, which an HTML body references as cid:filename.
+                linkedResourcePaths = Directory.GetFiles(MainSystem.Context.Paths.ResolvePath(InlineAttachmentPath, workingPath));
             }
 
             if (!string.IsNullOrEmpty(AttachmentPath))
             {
-                List<Attachment> blobs = new List<Attachment>();
-                foreach (string blobPath in Directory.GetFiles(MainSystem.Context.Paths.ResolvePath(AttachmentPath, workingPath)))
-                {
-                    // These Attachment objects are created once and added to every message built
-                    // from this template.
-                    Attachment blob = new Attachment(blobPath);
-
-                    blobs.Add(blob);
-                }
-                attachments = blobs.ToArray();
+                // The file paths are kept so that every message built from this template gets its
+                // own Attachment objects.
+                attachmentPaths = Directory.GetFiles(MainSystem.Context.Paths.ResolvePath(AttachmentPath, workingPath));
             }
 
             // Placeholders are parsed once here. A subject taken from a message header is parsed
@@ -161,9 +145,9 @@ namespace SMSCenter.Gateway.Templates
                 retVal.Bcc.Add(addr);
             }
 
-            foreach (Attachment item in attachments)
+            foreach (string item in attachmentPaths)
             {
-                retVal.Attachments.Add(item);
+                retVal.Attachments.Add(new Attachment(item));
             }
             // The same header paths are also added below as linked resources, so each file is both
             // attached and available inline.
@@ -188,9 +172,11 @@ namespace SMSCenter.Gateway.Templates
             // resources only display inline in HTML mail.
             AlternateView avHtml = AlternateView.CreateAlternateViewFromString(mailBody, Encoding.UTF8, retVal.IsBodyHtml ? "text/html" : "text/plain");
             retVal.AlternateViews.Add(avHtml);
-            foreach (LinkedResource item in linkedResources)
+            foreach (string item in linkedResourcePaths)
             {
-                avHtml.LinkedResources.Add(item);
+                LinkedResource res = new LinkedResource(item);
+                res.ContentId = Path.GetFileName(item);
+                avHtml.LinkedResources.Add(res);
             }
             foreach (string attachment in recipient.Parent.Header["egp:attachmentPaths"].Split(new char[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
