@@ -61,7 +61,7 @@ namespace SMSCenter.IYSOrg
             // With MaxDegreeOfParallelism = 1 the batches run one after another, each holding up
             // to 100 records. A batch that fails to get a token is skipped and the next one still
             // runs.
-            Parallel.ForEach(this._getPushQueue().ToArray().Split(100), new ParallelOptions() { MaxDegreeOfParallelism = 1 }, m =>
+            Parallel.ForEach(this._getPushQueue().GroupBy(q => q.UserId).SelectMany(g => g.ToArray().Split(100)), new ParallelOptions() { MaxDegreeOfParallelism = 1 }, m =>
             {
                 if (m != null)
                 {
@@ -150,7 +150,8 @@ namespace SMSCenter.IYSOrg
                 // on null.
                 var data = this._readBulkPermissionRequestStatus(
                     MainSystem.Context.Users.SettingsProvider.UserSettingsIYSOrg_Get(m.Value.Value), m.Key.Value, accessToken);
-                _writeResultToSQL(data, "IYSOrgActivationDetail_TempQueried");
+                if (data != null)
+                    _writeResultToSQL(data, "IYSOrgActivationDetail_TempQueried");
             });
         }
 
