@@ -121,11 +121,11 @@ namespace SMSCenter.Mail
                 parameters.Add(new SqlParameter("@GatewayName", GatewayName) { Direction = System.Data.ParameterDirection.Input });
                 parameters.Add(new SqlParameter("@Priority", Priority) { Direction = System.Data.ParameterDirection.Input });
                 // DateTime.MinValue stands for "not set" and is written as NULL. This applies only
-                // to LastProcessDate and UpdateDate; CreateDate, SendDate and ExpireDate are sent
+                // to LastProcessDate, SendDate and UpdateDate; CreateDate and ExpireDate are sent
                 // as they are.
                 parameters.Add(new SqlParameter("@LastProcessDate", LastProcessDate == DateTime.MinValue ? DBNull.Value : (object)LastProcessDate) { Direction = System.Data.ParameterDirection.Input });
                 parameters.Add(new SqlParameter("@CreateDate", CreateDate) { Direction = System.Data.ParameterDirection.Input });
-                parameters.Add(new SqlParameter("@SendDate", SendDate) { Direction = System.Data.ParameterDirection.Input });
+                parameters.Add(new SqlParameter("@SendDate", SendDate == DateTime.MinValue ? DBNull.Value : (object)SendDate) { Direction = System.Data.ParameterDirection.Input });
                 parameters.Add(new SqlParameter("@ExpireDate", ExpireDate) { Direction = System.Data.ParameterDirection.Input });
                 parameters.Add(new SqlParameter("@UpdateDate", UpdateDate == DateTime.MinValue ? DBNull.Value : (object)UpdateDate) { Direction = System.Data.ParameterDirection.Input });
                 parameters.Add(new SqlParameter("@TestAddresses", testAddresses) { Direction = System.Data.ParameterDirection.Input });
