@@ -60,8 +60,8 @@ namespace SMSCenter.Mail
 				prms.Add(new SqlParameter("@StatusId", StatusId) { Direction = ParameterDirection.Input });
 				prms.Add(new SqlParameter("@StatusDate", StatusDate == DateTime.MinValue ? (object)System.DBNull.Value : StatusDate) { Direction = ParameterDirection.Input });
 				prms.Add(new SqlParameter("@OutDate", OutDate == DateTime.MinValue ? (object)System.DBNull.Value : OutDate) { Direction = ParameterDirection.Input });
-				prms.Add(new SqlParameter("@RemoteId", RemoteId) { Direction = ParameterDirection.Input });
-				prms.Add(new SqlParameter("@Email", Email) { Direction = ParameterDirection.Input });
+				prms.Add(new SqlParameter("@RemoteId", (object)RemoteId ?? DBNull.Value) { Direction = ParameterDirection.Input });
+				prms.Add(new SqlParameter("@Email", (object)Email ?? DBNull.Value) { Direction = ParameterDirection.Input });
 				// An empty string is stored as NULL, while reading turns NULL into an empty
 				// string, so the two round-trip the same way.
 				prms.Add(new SqlParameter("@CustomizedText", !String.IsNullOrEmpty(CustomizedText) ? CustomizedText : (object)DBNull.Value) { Direction = ParameterDirection.Input });
