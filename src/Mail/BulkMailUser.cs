@@ -44,9 +44,9 @@ namespace SMSCenter.Mail
 		string  testAddresses = "";
         public List<string> TestAddresses
         {
-            // With StringSplitOptions.None, an empty store yields a list holding one empty string,
-            // not an empty list. A trailing ";" also adds an empty entry.
-            get { return this.testAddresses.Split(new string[] { ";" }, StringSplitOptions.None).ToList(); }
+            // With StringSplitOptions.RemoveEmptyEntries, an empty store yields an empty list,
+            // and a trailing ";" adds no empty entry.
+            get { return this.testAddresses.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries).ToList(); }
             // Assigning null throws an ArgumentNullException from string.Join.
             set { this.testAddresses = string.Join(";", value); }
         }
