@@ -161,13 +161,16 @@ namespace SMSCenter.NotificationManager
                     // before the outgoing HTTPS call.
                     System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
                     IRestResponse response = client.Execute(request);
-                    // A non-OK status is only logged as info; the item is still marked pushed
-                    // below and is not retried.
+                    // A non-OK status is logged as info and leaves the item unpushed, so it is
+                    // picked up again next run.
                     if (response.StatusCode != System.Net.HttpStatusCode.OK)
                     {
                         MainSystem.Context.LogSystemInfo("NotificationManager DoGlobalNotificationManagementJob New addressListRecipient created but push service response not ok, The User : " + user.UserId + ". Status : " + response.StatusCode + "Message \r\n" + response.ErrorException);
                     }
-                    processed = true;
+                    else
+                    {
+                        processed = true;
+                    }
 
                 }
                 catch (Exception ex)
@@ -235,7 +238,10 @@ namespace SMSCenter.NotificationManager
                     {
                         MainSystem.Context.LogSystemInfo("NotificationManager DoGlobalNotificationManagementJob New SmsChannelChage created but push service response not ok, The User : " + user.UserId + ". Status : " + response.StatusCode + "Message \r\n" + response.ErrorException);
                     }
-                    processed = true;
+                    else
+                    {
+                        processed = true;
+                    }
 
                 }
                 catch (Exception ex)
@@ -243,11 +249,11 @@ namespace SMSCenter.NotificationManager
                     MainSystem.Context.LogSystemError("NotificationManager DoGlobalNotificationManagementJob Exception when SmsChannelChage service calling, The User : " + user.UserId + ". Message \r\n" + ex.Message);
                 }
             }
-            // Keyed by ListRecipientId, so every queued SMS change for that recipient is
-            // acknowledged by this one call.
+            // Keyed by ListRecipientId and this change's process date, so every queued SMS change
+            // for that recipient up to this one is acknowledged by this one call.
             if (processed)
             {
-                MainSystem.Context.AddressListManager.SetPushedChangeSmsChannel(recipient.ListRecipientId);
+                recipient.SetPushed(recipient.ListRecipientId);
             }
         }
 
@@ -304,7 +310,10 @@ namespace SMSCenter.NotificationManager
                     {
                         MainSystem.Context.LogSystemInfo("NotificationManager DoGlobalNotificationManagementJob New SmsChannelChage created but push service response not ok, The User : " + user.UserId + ". Status : " + response.StatusCode + "Message \r\n" + response.ErrorException);
                     }
-                    processed = true;
+                    else
+                    {
+                        processed = true;
+                    }
 
                 }
                 catch (Exception ex)
@@ -314,7 +323,7 @@ namespace SMSCenter.NotificationManager
             }
             if (processed)
             {
-                MainSystem.Context.AddressListManager.SetPushedChangeCallcenterChannel(recipient.ListRecipientId);
+                recipient.SetPushed(recipient.ListRecipientId);
             }
         }
 
@@ -365,7 +374,10 @@ namespace SMSCenter.NotificationManager
                     {
                         MainSystem.Context.LogSystemInfo("NotificationManager DoGlobalNotificationManagementJob New EmailChannelChage created but push service response not ok, The User : " + user.UserId + ". Status : " + response.StatusCode + "Message \r\n" + response.ErrorException);
                     }
-                    processed = true;
+                    else
+                    {
+                        processed = true;
+                    }
 
                 }
                 catch (Exception ex)
@@ -375,7 +387,7 @@ namespace SMSCenter.NotificationManager
             }
             if (processed)
             {
-                MainSystem.Context.AddressListManager.SetPushedChangeEmailChannel(recipient.ListRecipientId);
+                recipient.SetPushed(recipient.ListRecipientId);
             }
         }
     }

@@ -91,19 +91,20 @@ namespace SMSCenter.Tests
         }
 
         [Fact]
-        public void AnErrorOrNoAnswerMarksRestItemsButKeepsSoapRecipientsQueued()
+        public void AnErrorOrNoAnswerKeepsTheItemsQueued()
         {
             // 8088 answers 404 where no stand-in is mapped; nothing listens on port 1.
             string[] urls = { "http://127.0.0.1:8088/nocustomer", "http://127.0.0.1:1/rest", "http://127.0.0.1:8088/nocustomer/service.asmx", "http://127.0.0.1:1/service.asmx" };
             int[] users = urls.Select(NewUser).ToArray();
             AddressListRecipient[] failing = users.Select(u => NewRecipient(u, "Failing")).ToArray();
             Lists.AddressListRecipient_UpdateIsActiveAddress(failing[0].ListRecipientId, false, false, false, false, false, false, false);
-            // A later recipient of a working service: once it is pushed, the pass has been through the failing ones.
+            // Later items of a working service: once they are pushed, the pass has been through the failing ones.
             AddressListRecipient control = NewRecipient(NewUser(Rest), "Control");
-            Assert.True(SpinWait.SpinUntil(() => Pushed("AddressListRecipient", "IsPushed", control.ListRecipientId), 20000));
+            Lists.AddressListRecipient_UpdateIsActiveAddress(control.ListRecipientId, false, false, false, false, false, false, false);
+            Assert.True(SpinWait.SpinUntil(() => Pushed("AddressListRecipient_SMSChannelChangesForPush", "ChangeIsPushed", control.ListRecipientId), 20000));
 
-            Assert.Equal(new[] { true, true, false, false }, failing.Select(r => Pushed("AddressListRecipient", "IsPushed", r.ListRecipientId)).ToArray());
-            Assert.True(SpinWait.SpinUntil(() => Pushed("AddressListRecipient_SMSChannelChangesForPush", "ChangeIsPushed", failing[0].ListRecipientId), 10000));
+            Assert.Equal(new[] { false, false, false, false }, failing.Select(r => Pushed("AddressListRecipient", "IsPushed", r.ListRecipientId)).ToArray());
+            Assert.False(Pushed("AddressListRecipient_SMSChannelChangesForPush", "ChangeIsPushed", failing[0].ListRecipientId));
             // The kept ones would be retried on every pass: take their users off the push.
             foreach (int u in users) Serve(u, "");
         }
