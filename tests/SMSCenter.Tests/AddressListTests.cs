@@ -319,9 +319,9 @@ namespace SMSCenter.Tests
         public void UnsubscribeIsKeptOncePerMessageAndAddress()
         {
             int messageId = random.Next(1, int.MaxValue);
-            Assert.True(Lists.HasBeforeUnsubscribe(messageId, "a@example.com"));
-            Assert.True(Lists.UnsubscribeInsert(messageId, "a@example.com", 100000001));
             Assert.False(Lists.HasBeforeUnsubscribe(messageId, "a@example.com"));
+            Assert.True(Lists.UnsubscribeInsert(messageId, "a@example.com", 100000001));
+            Assert.True(Lists.HasBeforeUnsubscribe(messageId, "a@example.com"));
         }
 
         [Fact]

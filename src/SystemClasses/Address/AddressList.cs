@@ -869,7 +869,7 @@ namespace SMSCenter.SystemClasses.Address
                 var sql = " select * from Unsubscribe where MessageId= @messageId and Email= @email ";
 
                 if (MainSystem.Context.Databases.System
-                        .ExecuteScalar(sql, CommandType.Text, llist.ToArray()) == null)
+                        .ExecuteScalar(sql, CommandType.Text, llist.ToArray()) != null)
                 {
                     return true;
 
