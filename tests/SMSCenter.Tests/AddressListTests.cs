@@ -316,6 +316,21 @@ namespace SMSCenter.Tests
         }
 
         [Fact]
+        public void RowsImportedThroughTheManagerJoinTheList()
+        {
+            User user = NewUser();
+            AddressList list = NewList(user, "Imported");
+            DataTable rows = new DataTable();
+            rows.Columns.Add("Ad");
+            rows.Columns.Add("Telefon");
+            rows.Rows.Add("Ada", "05321112233");
+            AddressListRecipientImportMap map = new AddressListRecipientImportMap { NameMapValue = "Ad", MobilePhoneMapValue = "Telefon" };
+
+            Assert.Equal(1, Lists.BulkImportOleDbData(list.ListId, user.UserId, rows, map));
+            Assert.Equal("Ada 05321112233", AddressListRecipient.GetListByListId(list.ListId, user.UserId).Select(r => r.Name + " " + r.MobilePhone).Single());
+        }
+
+        [Fact]
         public void UnsubscribeIsKeptOncePerMessageAndAddress()
         {
             int messageId = random.Next(1, int.MaxValue);

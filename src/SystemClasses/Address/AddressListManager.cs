@@ -685,7 +685,17 @@ namespace SMSCenter.SystemClasses.Address
         }
         public int BulkImportOleDbData(int addressListId, int userId, DataTable dtRecipients, AddressListRecipientImportMap importMap)
         {
-            return BulkImportOleDbData(addressListId, userId, dtRecipients, importMap);
+            // Imports the rows into the list as a list-import job does, under a reserved range of recipient ids.
+            int recipientStartId, recipientEndId;
+            AddressListRecipient.GetPrimaryKeyRange(dtRecipients.Rows.Count, out recipientStartId, out recipientEndId);
+            DataColumn recipientIdColumn = dtRecipients.Columns.Add("ListRecipientId", typeof(int));
+            for (int i = 0; i < dtRecipients.Rows.Count; i++)
+            {
+                dtRecipients.Rows[i][recipientIdColumn] = recipientStartId + i;
+            }
+            MainSystem.Context.DbJobCommander.DBJobProvider.ImportOleDbData(new List<int> { addressListId }, DbJobCommander.DbJobEnums.EDbJobDetailImportType.CreateNewAndUpdateIfExist,
+                userId, dtRecipients, importMap, recipientStartId, recipientEndId, 0);
+            return dtRecipients.Rows.Count;
         }
 
         /// <summary>
