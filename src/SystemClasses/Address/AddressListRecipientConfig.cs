@@ -59,11 +59,11 @@ namespace SMSCenter.SystemClasses.Address {
 		
 		
 		/// <summary>
-		/// UserId is not filled from the row; after a read it keeps whatever the instance held
-		/// before.
+		/// Fills every field of the instance from the current row.
 		/// </summary>
 		private static void ReadParametersFromReader(SqlDataReader _reader, AddressListRecipientConfig instance) {
 			instance.AddressListRecipientConfigID = (_reader["AddressListRecipientConfigID"] == DBNull.Value) ? 0 : (int)_reader["AddressListRecipientConfigID"];
+			instance.UserId = (_reader["UserId"] == DBNull.Value) ? 0 : (int)_reader["UserId"];
 			instance.ListId = (_reader["ListId"] == DBNull.Value) ? 0 : (int)_reader["ListId"];
 			instance.Name = (_reader["Name"] != DBNull.Value && (bool)_reader["Name"]);
 			instance.Surname = (_reader["Surname"] != DBNull.Value && (bool)_reader["Surname"]);
