@@ -35,10 +35,8 @@ namespace SMSCenter.SystemClasses.Address
                 _pars.Add(new SqlParameter("@ListRecipientId", ListRecipientId) { Direction = ParameterDirection.Input });
                 _pars.Add(new SqlParameter("@CityId", CityId) { Direction = ParameterDirection.Input });
                 _pars.Add(new SqlParameter("@DistrictId", DistrictId) { Direction = ParameterDirection.Input });
-                // A null FullAddress leaves the parameter value null, which ADO.NET does not send;
-                // the statement then fails because the parameter is missing, unlike the DBNull
-                // handling in the config class.
-                _pars.Add(new SqlParameter("@FullAddress", FullAddress) { Direction = ParameterDirection.Input });
+                // A null FullAddress is sent as DBNull, matching the DBNull handling in the config class.
+                _pars.Add(new SqlParameter("@FullAddress", (object)FullAddress ?? DBNull.Value) { Direction = ParameterDirection.Input });
             }
             return _pars;
         }
@@ -112,7 +110,7 @@ namespace SMSCenter.SystemClasses.Address
             _pars.Add(new SqlParameter("@ListRecipientId", ListRecipientId) { Direction = ParameterDirection.Input });
             _pars.Add(new SqlParameter("@CityId", CityId) { Direction = ParameterDirection.Input });
             _pars.Add(new SqlParameter("@DistrictId", DistrictId) { Direction = ParameterDirection.Input });
-            _pars.Add(new SqlParameter("@FullAddress", FullAddress) { Direction = ParameterDirection.Input });
+            _pars.Add(new SqlParameter("@FullAddress", (object)FullAddress ?? DBNull.Value) { Direction = ParameterDirection.Input });
             // Upsert keyed on ListRecipientId: insert a bare row if none exists, then update all
             // rows for that recipient. The count and the insert are not atomic, so two concurrent
             // calls can both insert, and later updates then touch both rows. The return value
