@@ -81,13 +81,13 @@ namespace SMSCenter.SystemClasses.Address
         }
 
         /// <summary>
-        /// The update matches on recipient only, so every pending e-mail row for that recipient is
-        /// flagged, not just the one forwarded.
+        /// The update matches on recipient and, when this change has a process date, on rows
+        /// processed no later than it, so changes queued after it stay pending.
         /// </summary>
         public void SetPushed(int listRecipientId)
         {
-            MainSystem.Context.Databases.AddressBook.ExecuteNonQuery("UPDATE AddressListRecipient_EmailChannelChangesForPush SET ChangeIsPushed = 1 WHERE ListRecipientId = @ListRecipientId",
-                CommandType.Text, new SqlParameter("@ListRecipientId", listRecipientId));
+            MainSystem.Context.Databases.AddressBook.ExecuteNonQuery("UPDATE AddressListRecipient_EmailChannelChangesForPush SET ChangeIsPushed = 1 WHERE ListRecipientId = @ListRecipientId AND (@ProcessDate IS NULL OR ProcessDate <= @ProcessDate)",
+                CommandType.Text, new SqlParameter("@ListRecipientId", listRecipientId), new SqlParameter("@ProcessDate", ProcessDate == DateTime.MinValue ? DBNull.Value : (object)ProcessDate));
         }
     }//end of class
 
