@@ -79,10 +79,10 @@ namespace SMSCenter.SystemClasses.AddressBook
         public bool IsGroupExist(int userId, string groupName)
         {
             string qry =
-            @"SELECT ListId FROM AddressList WHERE UserId=@UserId AND ListName=@GroupName";
+            @"SELECT GroupId FROM AddressbookGroups WHERE UserId=@UserId AND GroupName=@GroupName";
 
 
-            // ExecuteScalar returns null when no row matches, so any matching ListId, even 0,
+            // ExecuteScalar returns null when no row matches, so any matching GroupId, even 0,
             // counts as existing.
             return MainSystem.Context.Databases.System.ExecuteScalar(qry, CommandType.Text, new SqlParameter("@UserId", userId), new SqlParameter("@GroupName", groupName)) != null;
         }
@@ -109,8 +109,8 @@ namespace SMSCenter.SystemClasses.AddressBook
             string qry;
 
             // With no group name, the query reports GroupId -1 and empty name and comment. It
-            // still groups by g.GroupId, so the reader gets one row per group and only the first
-            // row is read below.
+            // has no GROUP BY, so the reader gets one row with the totals over all groups, even
+            // when the user has none.
             if (string.IsNullOrEmpty(groupName))
             {
                 qry =
@@ -130,8 +130,6 @@ namespace SMSCenter.SystemClasses.AddressBook
                     LEFT JOIN AddressbookRecipients r ON (m.recipientId=r.RecipientId)
                 WHERE
                     g.UserId=@UserId 
-                GROUP BY
-                    g.GroupId,g.GroupName,g.GroupComment,g.CreateDate,g.UpdateDate
                 ";
             }
             else
