@@ -294,7 +294,7 @@ namespace SMSCenter.SystemClasses.ConfigFile
             XmlAttribute slientValue = slientOption.Attributes["value"];
             if (slientValue == null)
                 slientValue = slientOption.Attributes.Append(xDoc.CreateAttribute("value"));
-            slientValue.Value = isSlient.ToString();
+            slientValue.Value = isSlient ? "true" : "false";
 
             XmlNode autosaveOption = configNode.SelectSingleNode("option[@name='autosave']");
             if (autosaveOption == null)
