@@ -111,12 +111,12 @@ namespace SMSCenter.SystemClasses
             string fullPath = ResolvePath(path, userId);
             if (user.Role.IsInRole(Role.Resellers))
             {
-                string resellerHomePath = GetResellerHomePath(user.ResellerId);
-                // This is a plain prefix test on lowercased full paths. The home path has no
-                // trailing separator, so homes\7 also matches homes\70.
-                if (fullPath.StartsWith(resellerHomePath))
+                string resellerHomePath = FixPath(GetResellerHomePath(user.ResellerId));
+                // This is a prefix test on lowercased full paths. The home path is matched as a
+                // whole segment, so homes\7 does not match homes\70.
+                if (fullPath == resellerHomePath || fullPath.StartsWith(resellerHomePath + Path.DirectorySeparatorChar))
                 {
-                    if (fullPath.StartsWith(Path.Combine(resellerHomePath, @"system\"))) return false;
+                    if (fullPath == Path.Combine(resellerHomePath, "system") || fullPath.StartsWith(Path.Combine(resellerHomePath, @"system\"))) return false;
                     if (fullPath.StartsWith(Path.Combine(resellerHomePath, @"users\")))
                     {
                         // pathParts[0] is the user name and pathParts[1] is the first folder
@@ -131,8 +131,8 @@ namespace SMSCenter.SystemClasses
 
             if (user.Role.IsInRole(Role.Users))
             {
-                string userHomePath = GetUserHomePath(userId);
-                return fullPath.StartsWith(userHomePath) &&
+                string userHomePath = FixPath(GetUserHomePath(userId));
+                return (fullPath == userHomePath || fullPath.StartsWith(userHomePath + Path.DirectorySeparatorChar)) &&
                        !fullPath.StartsWith(Path.Combine(userHomePath, "system")) &&
                        !fullPath.StartsWith(Path.Combine(userHomePath, "private"));
             }

@@ -118,6 +118,16 @@ namespace SMSCenter.Tests
         }
 
         [Fact]
+        public void AUserReachesItsOwnHomeButNotTheHomeOfAUserWhoseNameBeginsWithItsOwn()
+        {
+            User user = NewUser();
+            Paths paths = MainSystem.Context.Paths;
+            Assert.Equal((true, false, false), (paths.IsHaveAuthorize(user.UserId, "%userhome%/readme.txt"),
+                paths.IsHaveAuthorize(user.UserId, Path.Combine(paths.GetUserHomePath(SeedReseller, user.UserName + "0"), "readme.txt")),
+                paths.IsHaveAuthorize(user.UserId, "%userhome%/system/readme.txt")));
+        }
+
+        [Fact]
         public void AddResellerCopiesTheResellerTemplateAndItsUsersCopyFromTheResellerAdmin()
         {
             int resellerId = random.Next(100000, 2000000000);
