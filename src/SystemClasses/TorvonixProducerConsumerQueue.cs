@@ -52,7 +52,7 @@ namespace SMSCenter.SystemClasses
             {
                 lock (_producerLocker)
                 {
-                    if (QueCount == QueLimit)
+                    while (QueCount == QueLimit)
                     {
                         // The slot counts items until a worker has finished running them, not just
                         // until they leave the queue.
@@ -81,12 +81,29 @@ namespace SMSCenter.SystemClasses
                     item = _itemQ.Dequeue();
                 }
 
-                // A worker that receives null exits without decrementing QueCount.
-                if (item == null) return;
+                // A worker that receives null releases its QueCount slot and exits.
+                if (item == null)
+                {
+                    if (QueLimit != 0)
+                    {
+                        lock (_producerLocker)
+                        {
+                            QueCount--;
+                            Monitor.Pulse(_producerLocker);
+                        }
+                    }
+                    return;
+                }
 
-                // An exception thrown here ends this worker's task and leaves its QueCount slot
-                // taken.
-                item();
+                // An exception thrown here is caught so this worker keeps running and releases
+                // its QueCount slot.
+                try
+                {
+                    item();
+                }
+                catch (Exception)
+                {
+                }
 
                 if (QueLimit != 0)
                 {

@@ -13,6 +13,7 @@ using SMSCenter.DbJobCommander.CustomizedRecipient;
 using SMSCenter.DbJobCommander.DbJobEnums;
 using SMSCenter.DbJobCommander.TcellServices.SmartCapabilities;
 using SMSCenter.Gateway.Messages;
+using SMSCenter.SystemClasses;
 using SMSCenter.SystemClasses.Address;
 using SMSCenter.Users;
 using SMSCenter.Users.Configs;
@@ -121,6 +122,19 @@ namespace SMSCenter.Tests
 
             Assert.Equal(EDbJobStatus.Error, job.JobStatus);
             Assert.False(MainSystem.Context.AddressListManager.AddressList_Read(list.ListId).ImportLock);
+        }
+
+        [Fact]
+        public void AJobQueueWorkerOutlivesAnActionThatThrows()
+        {
+            TorvonixProducerConsumerQueue queue = new TorvonixProducerConsumerQueue();
+            queue.Start(1, 1);
+            bool ran = false;
+            queue.EnqueueAction(() => throw new InvalidOperationException());
+
+            Assert.True(System.Threading.Tasks.Task.Run(() => queue.EnqueueAction(() => ran = true)).Wait(5000));
+            Assert.True(SpinWait.SpinUntil(() => ran, 5000));
+            queue.Shutdown(waitForWorkers: true);
         }
 
         [Fact]
