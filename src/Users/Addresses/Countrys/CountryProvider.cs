@@ -31,9 +31,8 @@ namespace SMSCenter.Users.Addresses.Countrys
 		/// </summary>
 		public Country GetCountry(string countryCode)
 		{
-			// The lookup key is the code as passed, but entries are stored under the code read
-			// back from the row, so a code that differs in case or padding from the stored value
-			// will miss the cache each time.
+			// The lookup key is the code as passed; entries are stored under both the passed code
+			// and the code read back from the row, so a repeated lookup hits the cache.
 			if (loadedCountries.ContainsKey(countryCode))
 				return loadedCountries[countryCode];
 				
@@ -49,9 +48,10 @@ namespace SMSCenter.Users.Addresses.Countrys
 							_country = getCountryFromReader(reader);
 						});
 
-			// Add throws if the key already exists, which can happen when the passed code differed
-			// from the stored one and an earlier call already cached it.
-			this.loadedCountries.Add(_country.CountryCode, _country);
+			// The stored code may already be cached when the passed code differed from it, so
+			// existing entries are overwritten rather than added.
+			this.loadedCountries[_country.CountryCode] = _country;
+			this.loadedCountries[countryCode] = _country;
 			return _country;
 		}
 
