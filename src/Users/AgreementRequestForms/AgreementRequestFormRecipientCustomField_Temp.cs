@@ -33,7 +33,7 @@ namespace SMSCenter.Users.AgreementRequestForms
                  new SqlParameter("@ListRecipientId",ListRecipientId),
                   new SqlParameter("@ListId",ListId),
                   
-                    new SqlParameter("@CustomFieldValue",CustomFieldValue)                              
+                    new SqlParameter("@CustomFieldValue",(object)CustomFieldValue ?? DBNull.Value)
                     };
 
 
