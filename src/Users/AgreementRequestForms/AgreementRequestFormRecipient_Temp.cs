@@ -365,8 +365,9 @@ namespace SMSCenter.Users.AgreementRequestForms
             instance.permissionStatus = reader["PermissionStatus"] == DBNull.Value ? (byte)0 : (byte)reader["PermissionStatus"];
             // The same single-byte requirement applies to the KVKK status column.
             instance.kVKKPermissionStatus = reader["KVKKPermissionStatus"] == DBNull.Value ? (byte)0 : (byte)reader["KVKKPermissionStatus"];
-            // The description columns are not read here, so instances loaded this way leave both
-            // of them null.
+            // The description columns are read too, so a later Update keeps the stored text.
+            instance.PermissionDescription = reader["PermissionDescription"] == DBNull.Value ? null : (string)reader["PermissionDescription"];
+            instance.KVKKPermissionDescription = reader["KVKKPermissionDescription"] == DBNull.Value ? null : (string)reader["KVKKPermissionDescription"];
             instance.CreatedBy = reader["CreatedBy"] == DBNull.Value ? 0 : (int)reader["CreatedBy"];
         }
 
