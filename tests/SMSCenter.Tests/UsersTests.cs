@@ -360,6 +360,10 @@ namespace SMSCenter.Tests
             s.IsSendLimitActive = true; s.DailySendLimit = 100; s.MonthlySendLimit = 1000;
             Assert.Equal(1, Settings.UpdateSendLimit(s));
             s.DailySendCount = 40;
+            Assert.Equal(1, Settings.UpdateSendCount(s));
+            Assert.Equal(1, Settings.UpdateSendCount(s, 3));
+            // A second send counted from the same counters, now old, adds to the stored ones.
+            s.DailySendCount = 40;
             Assert.Equal(1, Settings.UpdateSendCount(s, 3));
             s.ConfigRouteGatewayGroup = "my-Vodafone";
             Assert.Equal(1, Settings.UpdateConfigSettings(s));
@@ -368,7 +372,7 @@ namespace SMSCenter.Tests
             Assert.Equal(1, Settings.UpdateAccountActivationCodes(user.UserId, "1234567890", "ABCDE"));
             Assert.Equal(1, Settings.UpdateMailToSmsSetting(new User { UserId = user.UserId, MailToSmsAddress = "m2s@example.com" }));
             UserSettings read = Users.GetUser(user.UserId).Settings;
-            Assert.Equal((true, 100m, 43m, EGatewayOperator.VODAFONE, "note", "ABCDE"),
+            Assert.Equal((true, 100m, 46m, EGatewayOperator.VODAFONE, "note", "ABCDE"),
                 (read.IsSendLimitActive, read.DailySendLimit, read.DailySendCount, read.Operator, read.SuspendSubject, read.AccountSmsActivationCode));
             Assert.True(Settings.GetUserSms2FAStatus(user.UserId));
             Assert.Equal("m2s@example.com", Users.GetUser(user.UserId).MailToSmsAddress);

@@ -267,9 +267,9 @@ namespace SMSCenter.Users.Configs
 
          /// <summary>
          /// Adds the amount to all four period counters on the caller's object and stamps the send
-         /// time in UTC, then persists absolute values. The object must hold the current counters,
-         /// or the stored totals will be based on stale numbers. Example: a DailySendCount of 40
-         /// with an amount of 3 writes 43.
+         /// time in UTC, then adds the same amount to the stored counters in a single statement,
+         /// so concurrent sends each count. Example: a stored DailySendCount of 40 with an amount
+         /// of 3 becomes 43.
          /// </summary>
          public int UpdateSendCount(UserSettings sett, decimal amount)
          {
@@ -283,7 +283,30 @@ namespace SMSCenter.Users.Configs
              // against this date must use UTC too.
              sett.LastSendDate = DateTime.UtcNow;
 
-             return UpdateSendCount(sett);
+             try
+             {
+                 int result = MainSystem.Context.Databases.System.ExecuteNonQuery
+                      (@"UPDATE UserSettings SET DailySendCount=ISNULL(DailySendCount,-1)+@Amount, MonthlySendCount=ISNULL(MonthlySendCount,-1)+@Amount,
+                                            YearlySendCount=ISNULL(YearlySendCount,-1)+@Amount, TotalSendCount=ISNULL(TotalSendCount,-1)+@Amount, LastSendDate=@LastSendDate
+                       WHERE UserId=@UserId",
+                         CommandType.Text,
+                         new SqlParameter("@Amount", amount),
+                         new SqlParameter("@LastSendDate", sett.LastSendDate),
+                         new SqlParameter("@UserId", sett.UserId));
+                 if (result < 1)
+                 {
+                     throw new ItemNotFoundException(string.Format("UserSettings User not found to update UserId:'{0}' -  Amount:'{1}', LastSendDate:'{2}'", sett.UserId, amount, sett.LastSendDate), typeof(UserSettings));
+                 }
+
+                 LogManager.SystemLog.InfoFormat("UserSettings SendCount incremented UserId:'{0}' -  Amount:'{1}', LastSendDate:'{2}'", sett.UserId, amount, sett.LastSendDate);
+
+                 return result;
+             }
+             catch (Exception ex)
+             {
+                 LogManager.SystemLog.Warn("", ex);
+             }
+             return 0;
          }
 
          /// <summary>
