@@ -461,6 +461,8 @@ namespace SMSCenter.Tests
             Assert.Equal(new object[] { 40.50m, 79.50m, "spend" }, rows.Rows[1].ItemArray);
             Users.Credits.ChangeCreditRecord(spend, 30.50m, "");
             Assert.Equal(30.50m, Users.Credits.GetUserCreditResult(user.UserId).Expend);
+            // A smaller expense raises the balance of its record.
+            Assert.Equal(89.50m, Scalar("SELECT CreditResult FROM CreditRecords WHERE CreditRecordId=@I", "@I", spend));
             Users.Credits.DeleteCreditRecord(load);
             result = Users.Credits.GetUserCreditResult(user.UserId);
             Assert.Equal(new[] { 0m, 30.50m }, new[] { result.Load, result.Expend });

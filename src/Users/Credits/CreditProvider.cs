@@ -135,8 +135,8 @@ namespace SMSCenter.Users.Credits
 		public void ChangeCreditRecord(int creditRecordId, decimal newValue, string comment)
 		{
 			// The difference is old minus new value. Example: a record changed from 100.00 to
-			// 80.00 gives 20.00, which is taken off CreditResult on this and every later record of
-			// the user and off LoadTotal or ExpendTotal.
+			// 80.00 gives 20.00, which is taken off CreditResult (added to it for an expense) on this
+			// and every later record of the user, and taken off LoadTotal or ExpendTotal.
 			string commandText = @"
 			-- //////////////////////////////////////////////////////////////////////////////////////////////
 			-- ışlemler sırasında kullanıcak değişkenler.
@@ -183,7 +183,7 @@ namespace SMSCenter.Users.Credits
 			UPDATE
 				CreditRecords
 			SET
-				CreditResult=CreditResult-@AbsoluteValue
+				CreditResult=CreditResult-(CASE WHEN @IsLoad=1 THEN @AbsoluteValue ELSE -@AbsoluteValue END)
 			WHERE
 				UserId=@UserId AND
 				CreditRecordId>=@RecordId;
