@@ -144,8 +144,9 @@ namespace SMSCenter.Users.PermissionDb
             instance.OptOutAutoReplyText = _reader["OptOutAutoReplyText"] == DBNull.Value ? "" : (string)_reader["OptOutAutoReplyText"];
             instance.OptInEmailRequired = _reader["OptInEmailRequired"] == DBNull.Value ? false : (bool)_reader["OptInEmailRequired"];
             instance.Orginator = _reader["Orginator"] == DBNull.Value ? "" : (string)_reader["Orginator"];
-            // ShortNumberLastIncomingDate is never read here, so after a Read it stays at MinValue
-            // and the next Update writes NULL for it.
+            // ShortNumberLastIncomingDate is read here, so the next Update after a Read writes back
+            // the stored value.
+            instance.ShortNumberLastIncomingDate = _reader["ShortNumberLastIncomingDate"] == DBNull.Value ? DateTime.MinValue : (DateTime)_reader["ShortNumberLastIncomingDate"];
             instance.TariffActivationDate = _reader["TariffActivationDate"] == DBNull.Value ? DateTime.MinValue : (DateTime)_reader["TariffActivationDate"];
             instance.TariffExpireDate = _reader["TariffExpireDate"] == DBNull.Value ? DateTime.MinValue : (DateTime)_reader["TariffExpireDate"];
             instance.EmergencyKeyword = _reader["EmergencyKeyword"] == DBNull.Value ? "" : (string)_reader["EmergencyKeyword"];
