@@ -142,6 +142,7 @@ namespace SMSCenter.Users.PermissionDb
             instance.ShortNumberIncomingLimit = (_reader["ShortNumberIncomingLimit"] == DBNull.Value ? 0 : (int)_reader["ShortNumberIncomingLimit"]);
             instance.ShortNumberThisMonthIncomingCount = (_reader["ShortNumberThisMonthIncomingCount"] == DBNull.Value ? 0 : (int)_reader["ShortNumberThisMonthIncomingCount"]);
             instance.ShortNumberThisYearIncomingCount = (_reader["ShortNumberThisYearIncomingCount"] == DBNull.Value ? 0 : (int)_reader["ShortNumberThisYearIncomingCount"]);
+            instance.ShortNumberLastIncomingDate = (_reader["ShortNumberLastIncomingDate"] == DBNull.Value ? DateTime.MinValue : (DateTime)_reader["ShortNumberLastIncomingDate"]);
             instance.ShortNumberKeyword = (_reader["ShortNumberKeyword"] == DBNull.Value ? "" : (string)_reader["ShortNumberKeyword"]);
             instance.OptInKeyword = (_reader["OptInKeyword"] == DBNull.Value ? "" : (string)_reader["OptInKeyword"]);
             instance.OverIncoming = (_reader["OverIncoming"] == DBNull.Value ? 0 : (int)_reader["OverIncoming"]);
