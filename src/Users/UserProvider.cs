@@ -203,7 +203,7 @@ namespace SMSCenter.Users
 
         public bool IsValidUserName(string userName)
         {
-            string pattern = @"([a-z]|[0-9]){4,50}";
+            string pattern = @"^([a-z]|[0-9]){4,50}\z";
             return Regex.IsMatch(userName, pattern, RegexOptions.IgnoreCase | RegexOptions.Singleline);
         }
 
@@ -269,7 +269,7 @@ namespace SMSCenter.Users
                     }
                 case UserHintType.FullUserName:
                     {
-                        string[] splittedUserName = userHint.Split(new char[] { '-' });
+                        string[] splittedUserName = userHint.Split(new char[] { '-' }, 2);
 
                         resellerId = int.Parse(splittedUserName[0]);
                         userHint = splittedUserName[1];
