@@ -1117,9 +1117,9 @@ namespace SMSCenter.DbJobCommander.TcellServices.Location
 
             foreach (DataRow row in _recipientListDataTable.Rows)
             {
-                // The mapped column is cast straight to string, so a DBNull or non-text cell
-                // throws InvalidCastException and stops the whole file import.
-                string number = (string)row[dBJobDetail.RecipientFromFileMap.MobilePhoneMapValue];
+                // The mapped cell is converted to text; a numeric cell gives its digits and a
+                // DBNull cell gives an empty string, which is skipped.
+                string number = Convert.ToString(row[dBJobDetail.RecipientFromFileMap.MobilePhoneMapValue]);
 
                 string _formatString = FormatRecipientNumberString(number);
 
