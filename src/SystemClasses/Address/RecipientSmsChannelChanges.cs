@@ -103,10 +103,10 @@ namespace SMSCenter.SystemClasses.Address
 
         public void SetPushed(int listRecipientId)
         {
-            // The update is keyed by recipient, so all of that recipient's pending SMS rows are
-            // flagged at once.
-            MainSystem.Context.Databases.AddressBook.ExecuteNonQuery("UPDATE AddressListRecipient_SMSChannelChangesForPush SET ChangeIsPushed = 1 WHERE ListRecipientId = @ListRecipientId",
-                CommandType.Text, new SqlParameter("@ListRecipientId", listRecipientId));
+            // Marks the queued rows for the recipient as pushed, up to the process date of this
+            // entry when it has one; rows queued later stay pending.
+            MainSystem.Context.Databases.AddressBook.ExecuteNonQuery("UPDATE AddressListRecipient_SMSChannelChangesForPush SET ChangeIsPushed = 1 WHERE ListRecipientId = @ListRecipientId AND (@ProcessDate IS NULL OR ProcessDate <= @ProcessDate)",
+                CommandType.Text, new SqlParameter("@ListRecipientId", listRecipientId), new SqlParameter("@ProcessDate", ProcessDate == DateTime.MinValue ? DBNull.Value : (object)ProcessDate));
         }
 
     }//end of class
