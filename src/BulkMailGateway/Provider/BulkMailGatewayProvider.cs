@@ -51,15 +51,15 @@ namespace SMSCenter.BulkMailGateway.Provider
         private readonly string mailGatewaysFile;
         private readonly ILog bulkMailLog;
 
-        public readonly CancellationTokenSource FThreadCancelationTokenSource;
+        public CancellationTokenSource FThreadCancelationTokenSource;
 
         public ILog BulkMailLog { get { return bulkMailLog; } }
         public readonly object MailRecipientsLock;
 
-        private readonly Task FGlobalGatewayJob;
+        private Task FGlobalGatewayJob;
         private readonly object FGlobalGatewayJobTaskSynch;
 
-        private readonly Task FRecipientMoverJob;
+        private Task FRecipientMoverJob;
         private readonly object FRecipientMoverJobTaskSynch;
 
         #region Init
@@ -83,6 +83,13 @@ namespace SMSCenter.BulkMailGateway.Provider
         protected override void start()
         {
             base.start();
+            // A start after a stop gets a new cancellation source for the reloaded gateways and new jobs.
+            if (FThreadCancelationTokenSource.IsCancellationRequested)
+            {
+                FThreadCancelationTokenSource = new CancellationTokenSource();
+                FGlobalGatewayJob = new Task(DoGlobalMailGatewayJob);
+                FRecipientMoverJob = new Task(MoveToRecipientReportJob);
+            }
             LoadMailGateways();
             RollbackPendingMessages();
             FGlobalGatewayJob.Start(); 
