@@ -118,6 +118,16 @@ namespace SMSCenter.Tests
         }
 
         [Fact]
+        public void AUserReachesItsOwnHomeButNotTheHomeOfAUserWhoseNameBeginsWithItsOwn()
+        {
+            User user = NewUser();
+            Paths paths = MainSystem.Context.Paths;
+            Assert.Equal((true, false, false), (paths.IsHaveAuthorize(user.UserId, "%userhome%/readme.txt"),
+                paths.IsHaveAuthorize(user.UserId, Path.Combine(paths.GetUserHomePath(SeedReseller, user.UserName + "0"), "readme.txt")),
+                paths.IsHaveAuthorize(user.UserId, "%userhome%/system/readme.txt")));
+        }
+
+        [Fact]
         public void AddResellerCopiesTheResellerTemplateAndItsUsersCopyFromTheResellerAdmin()
         {
             int resellerId = random.Next(100000, 2000000000);
@@ -303,6 +313,10 @@ namespace SMSCenter.Tests
             idleSession.LastAccess = DateTime.Now.AddMinutes(-21);
             Assert.True(Authorize.TryGetSession(markedId, out UserSession markedSession));
             markedSession.IsExpired = true;
+            // Before the expiry check has run they are refused already, and a new login gets a new session.
+            Assert.Equal(new[] { UserAuthorizeStatus.SessionTimeOut, UserAuthorizeStatus.SessionTimeOut },
+                new[] { idleId, markedId }.Select(id => Authorize.GetAuthorize(id).Status).ToArray());
+            Assert.NotEqual(idleId, Login(idle.UserHint, "sesspw", session: true).SessionId);
             // The expiry check runs on the session manager's 20-minute timer; run it now.
             object sessions = typeof(AuthorizeManager).GetField("m_SessionManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Authorize);
             sessions.GetType().GetMethod("CheckSessionExpire", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(sessions, new object[] { null, null });
@@ -314,7 +328,7 @@ namespace SMSCenter.Tests
         public void PasskeyCheckInItsPlainFormLeavesTheNormalPasswordCheck()
         {
             Assert.Null(Authorize.UserCheckPassKey("admin"));
-            Assert.Equal(new[] { true, true, false }, new[] { "admin", "21232f297a57a5a743894a0e4a801fc3", "Admin" }.Select(p => Authorize.UserPassWordIsValid(SeedAdminId, p)));
+            Assert.Equal(new[] { true, false, false }, new[] { "admin", "21232f297a57a5a743894a0e4a801fc3", "Admin" }.Select(p => Authorize.UserPassWordIsValid(SeedAdminId, p)));
             Assert.Equal("3501-admin", Authorize.SystemAdminUser.UserHint);
         }
 
@@ -346,6 +360,10 @@ namespace SMSCenter.Tests
             s.IsSendLimitActive = true; s.DailySendLimit = 100; s.MonthlySendLimit = 1000;
             Assert.Equal(1, Settings.UpdateSendLimit(s));
             s.DailySendCount = 40;
+            Assert.Equal(1, Settings.UpdateSendCount(s));
+            Assert.Equal(1, Settings.UpdateSendCount(s, 3));
+            // A second send counted from the same counters, now old, adds to the stored ones.
+            s.DailySendCount = 40;
             Assert.Equal(1, Settings.UpdateSendCount(s, 3));
             s.ConfigRouteGatewayGroup = "my-Vodafone";
             Assert.Equal(1, Settings.UpdateConfigSettings(s));
@@ -354,7 +372,7 @@ namespace SMSCenter.Tests
             Assert.Equal(1, Settings.UpdateAccountActivationCodes(user.UserId, "1234567890", "ABCDE"));
             Assert.Equal(1, Settings.UpdateMailToSmsSetting(new User { UserId = user.UserId, MailToSmsAddress = "m2s@example.com" }));
             UserSettings read = Users.GetUser(user.UserId).Settings;
-            Assert.Equal((true, 100m, 43m, EGatewayOperator.VODAFONE, "note", "ABCDE"),
+            Assert.Equal((true, 100m, 46m, EGatewayOperator.VODAFONE, "note", "ABCDE"),
                 (read.IsSendLimitActive, read.DailySendLimit, read.DailySendCount, read.Operator, read.SuspendSubject, read.AccountSmsActivationCode));
             Assert.True(Settings.GetUserSms2FAStatus(user.UserId));
             Assert.Equal("m2s@example.com", Users.GetUser(user.UserId).MailToSmsAddress);
@@ -443,6 +461,8 @@ namespace SMSCenter.Tests
             Assert.Equal(new object[] { 40.50m, 79.50m, "spend" }, rows.Rows[1].ItemArray);
             Users.Credits.ChangeCreditRecord(spend, 30.50m, "");
             Assert.Equal(30.50m, Users.Credits.GetUserCreditResult(user.UserId).Expend);
+            // A smaller expense raises the balance of its record.
+            Assert.Equal(89.50m, Scalar("SELECT CreditResult FROM CreditRecords WHERE CreditRecordId=@I", "@I", spend));
             Users.Credits.DeleteCreditRecord(load);
             result = Users.Credits.GetUserCreditResult(user.UserId);
             Assert.Equal(new[] { 0m, 30.50m }, new[] { result.Load, result.Expend });
