@@ -204,45 +204,45 @@ namespace SMSCenter.Gateway.Gateways.TelvirixCorp
                 {
                     try
                     {
-                    int messageId = (int)row["MessageId"];
-                    Message message = MainSystem.Context.Gateway.Messages.GetMessage(messageId);
-                    string url = "";
-                    // The report url is cached in the message header so a later pass downloads the
-                    // same report instead of requesting a new one.
-                    if (!message.Header.AllKeys.Contains("MmsReportUrl"))
-                    {
-                        url = GetMMSReportUrl((int)row["UserId"],
-                            (string)row["RemoteMsgId"],
-                               (DateTime)row["StatusDate"],
-                             (DateTime)row["RequestReportDate"]);
-
-                        // When no url comes back nothing is cached and the next pass asks again.
-                        if (!string.IsNullOrEmpty(url))
+                        int messageId = (int)row["MessageId"];
+                        Message message = MainSystem.Context.Gateway.Messages.GetMessage(messageId);
+                        string url = "";
+                        // The report url is cached in the message header so a later pass downloads the
+                        // same report instead of requesting a new one.
+                        if (!message.Header.AllKeys.Contains("MmsReportUrl"))
                         {
-                            message.Header.Add("MmsReportUrl", url);
-                            MainSystem.Context.Gateway.Messages.UpdateMessageHeader(message);
-                        }
-                    }
-                    else
-                    {
-                        url = message.Header["MmsReportUrl"];
-                    }
+                            url = GetMMSReportUrl((int)row["UserId"],
+                                (string)row["RemoteMsgId"],
+                                   (DateTime)row["StatusDate"],
+                                 (DateTime)row["RequestReportDate"]);
 
-                    DataTable resp = ParseMMSReportUrl(url, (string)row["RemoteMsgId"]);
-                    // No rows, an empty url or a failed download puts the job's recipients back to
-                    // wait for the next report pass.
-                    if (resp != null && resp.Rows.Count > 0)
-                    {
-                        MainSystem.Context.Gateway.Messages.UpdateRecipientMMSReportStatusWithDt(resp,
-                            (string)row["RemoteMsgId"]);
-                    }
-                    else
-                    {
-                        MainSystem.Context.Gateway.Messages.UpdateBackTelvirixMMSRecipientsToWaitReport(Name,
-                            (string)row["RemoteMsgId"]);
-                    }
-                    TelvirixCorpLog.InfoFormat("TelvirixCorpReporterThread UserId:{0}  RemoteMessageId:{1}", (int)row["UserId"],
-                            (string)row["RemoteMsgId"]);
+                            // When no url comes back nothing is cached and the next pass asks again.
+                            if (!string.IsNullOrEmpty(url))
+                            {
+                                message.Header.Add("MmsReportUrl", url);
+                                MainSystem.Context.Gateway.Messages.UpdateMessageHeader(message);
+                            }
+                        }
+                        else
+                        {
+                            url = message.Header["MmsReportUrl"];
+                        }
+
+                        DataTable resp = ParseMMSReportUrl(url, (string)row["RemoteMsgId"]);
+                        // No rows, an empty url or a failed download puts the job's recipients back to
+                        // wait for the next report pass.
+                        if (resp != null && resp.Rows.Count > 0)
+                        {
+                            MainSystem.Context.Gateway.Messages.UpdateRecipientMMSReportStatusWithDt(resp,
+                                (string)row["RemoteMsgId"]);
+                        }
+                        else
+                        {
+                            MainSystem.Context.Gateway.Messages.UpdateBackTelvirixMMSRecipientsToWaitReport(Name,
+                                (string)row["RemoteMsgId"]);
+                        }
+                        TelvirixCorpLog.InfoFormat("TelvirixCorpReporterThread UserId:{0}  RemoteMessageId:{1}", (int)row["UserId"],
+                                (string)row["RemoteMsgId"]);
                     }
                     catch (Exception RowEx)
                     {
