@@ -81,28 +81,17 @@ namespace SMSCenter.SystemClasses
                     item = _itemQ.Dequeue();
                 }
 
-                // A worker that receives null releases its QueCount slot and exits.
-                if (item == null)
-                {
-                    if (QueLimit != 0)
-                    {
-                        lock (_producerLocker)
-                        {
-                            QueCount--;
-                            Monitor.Pulse(_producerLocker);
-                        }
-                    }
-                    return;
-                }
-
                 // An exception thrown here is caught so this worker keeps running and releases
                 // its QueCount slot.
-                try
+                if (item != null)
                 {
-                    item();
-                }
-                catch (Exception)
-                {
+                    try
+                    {
+                        item();
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
 
                 if (QueLimit != 0)
@@ -113,6 +102,9 @@ namespace SMSCenter.SystemClasses
                         Monitor.Pulse(_producerLocker);
                     }
                 }
+
+                // A worker that receives null exits once its QueCount slot is released.
+                if (item == null) return;
             }
         }
     }
