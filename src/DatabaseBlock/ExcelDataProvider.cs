@@ -34,16 +34,16 @@ namespace SMSCenter.DatabaseBlock
 
             IExcelDataReader excelReader = null;
 
-            if (definer.FileName.EndsWith("xlsx"))
+            if (definer.FileName.EndsWith("xlsx", StringComparison.OrdinalIgnoreCase))
                 excelReader = ExcelReaderFactory.CreateOpenXmlReader(fs);
 
             // Checked after xlsx; a name ending in "xlsx" does not end in "xls", so the two never
             // both match. Any other ending leaves the reader null and throws below.
-            if (definer.FileName.EndsWith("xls"))
+            if (definer.FileName.EndsWith("xls", StringComparison.OrdinalIgnoreCase))
                 excelReader = ExcelReaderFactory.CreateBinaryReader(fs);
 
 
-            if (definer.FileName.EndsWith("csv"))
+            if (definer.FileName.EndsWith("csv", StringComparison.OrdinalIgnoreCase))
                 excelReader = ExcelReaderFactory.CreateCsvReader(fs);
 
 
@@ -130,14 +130,14 @@ namespace SMSCenter.DatabaseBlock
 
             IExcelDataReader excelReader = null;
 
-            if (definer.FileName.EndsWith("xlsx"))
+            if (definer.FileName.EndsWith("xlsx", StringComparison.OrdinalIgnoreCase))
                 excelReader = ExcelReaderFactory.CreateOpenXmlReader(fs);
 
-            if (definer.FileName.EndsWith("xls"))
+            if (definer.FileName.EndsWith("xls", StringComparison.OrdinalIgnoreCase))
                 excelReader = ExcelReaderFactory.CreateBinaryReader(fs);
 
 
-            if (definer.FileName.EndsWith("csv"))
+            if (definer.FileName.EndsWith("csv", StringComparison.OrdinalIgnoreCase))
                 excelReader = ExcelReaderFactory.CreateCsvReader(fs);
 
 
@@ -206,10 +206,10 @@ namespace SMSCenter.DatabaseBlock
 
             IExcelDataReader excelReader = null;
 
-            if (definer.FileName.EndsWith("xlsx"))
+            if (definer.FileName.EndsWith("xlsx", StringComparison.OrdinalIgnoreCase))
                 excelReader = ExcelReaderFactory.CreateOpenXmlReader(fs);
 
-            if (definer.FileName.EndsWith("xls"))
+            if (definer.FileName.EndsWith("xls", StringComparison.OrdinalIgnoreCase))
                 excelReader = ExcelReaderFactory.CreateBinaryReader(fs);
 
             DataSet result = excelReader.AsDataSet();

@@ -145,6 +145,10 @@ namespace SMSCenter.Tests
             File.WriteAllText(file, "Ad;Telefon\nAda;" + numbers[0] + "\nLinus;" + numbers[1] + "\n");
             // The job is mapped by the names the field list offers.
             Assert.Equal(new[] { "Ad", "Telefon" }, OleDbProvider.GetFieldNames(new OleDbFileDefiner { FileFullPath = file, IsFirstRowHeader = true }, CsvTable));
+            // an upper-case ending is read the same way
+            string upper = Path.Combine(Path.GetTempPath(), "dbjob-" + Guid.NewGuid().ToString("N") + ".CSV");
+            File.WriteAllText(upper, "Ad;Telefon\n");
+            Assert.Equal(new[] { "Ad", "Telefon" }, OleDbProvider.GetFieldNames(new OleDbFileDefiner { FileFullPath = upper, IsFirstRowHeader = true }, CsvTable));
             AddressList list = NewList();
             DBJob job = Run(EDbJobType.ImportAddressList, Import(list.ListId, file, CsvTable, true, "Ad", "Telefon"));
 
