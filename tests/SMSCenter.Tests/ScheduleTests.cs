@@ -43,6 +43,8 @@ namespace SMSCenter.Tests
             string[] numbers = { Msisdn(), Msisdn() };
             foreach (string n in numbers) NewRecipient(list.ListId, "Ada", n, DateTime.MinValue);
             int hour = DateTime.Now.Hour;
+            // a due schedule of a type the manager doesn't send holds up no other
+            Run(EScheduleType.CustomDate, "mail " + text, s => s.MessageType = MessageType.email);
             ScheduleMessage schedule = Run(EScheduleType.CustomDate, text, s => { s.RecipientFromList.Add(list.ListId); s.HoursOfDay = new List<int> { 22, 23 }; });
 
             Message[] messages = Made(schedule);

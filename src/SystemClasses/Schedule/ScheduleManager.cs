@@ -89,9 +89,9 @@ namespace SMSCenter.SystemClasses.Schedule
                             case MessageTypes.MessageType.voicemessage:
                                 break;
                             default:
-                                // An unknown message type leaves the whole loop, so the schedules
-                                // after it in this tick are not processed.
-                                return;
+                                // An unknown message type is skipped; the schedules after it in
+                                // this tick are still processed.
+                                continue;
                         }
                     }
                     catch (Exception ex)
