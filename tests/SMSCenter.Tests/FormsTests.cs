@@ -61,7 +61,7 @@ namespace SMSCenter.Tests
             PermitRequestFormRecipient_Temp recipient = Permit.PermitRequestFormRecipient_Temp_Create(new PermitRequestFormRecipient_Temp
             {
                 UserId = form.UserId, PermitRequestFormId = form.Id, ListId = form.ListId, Name = "Ayse", Surname = "Yilmaz", FixedMobilePhone = phone,
-                IsActiveSms = true, PermissionStatus = SystemClasses.Address.EPermissionStatus.Permitted, CreatedBy = form.UserId
+                IsActiveSms = true, PermissionStatus = SystemClasses.Address.EPermissionStatus.Permitted, PermissionDescription = "Magazada", CreatedBy = form.UserId
             });
             Permit.PermitRequestFormRecipientCustomField_Temp_Create(new PermitRequestFormRecipientCustomField_Temp
                 { ListRecipientId = recipient.ListRecipientId, ListId = form.ListId, CustomFieldId = 5, CustomFieldValue = "Kadikoy" });
@@ -79,7 +79,8 @@ namespace SMSCenter.Tests
 
             read.Surname = "Demir";
             Permit.PermitRequestFormRecipient_Temp_Update(read);
-            Assert.Equal("Demir", Permit.PermitRequestFormRecipient_Temp_Read(recipient.ListRecipientId).Surname);
+            read = Permit.PermitRequestFormRecipient_Temp_Read(recipient.ListRecipientId);
+            Assert.Equal(("Demir", "Magazada"), (read.Surname, read.PermissionDescription));
         }
 
         [Fact]

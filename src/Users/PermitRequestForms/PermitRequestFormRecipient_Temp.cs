@@ -147,7 +147,7 @@ namespace SMSCenter.Users.PermitRequestForms
         private static void _readParametersFromReader(SqlDataReader reader, PermitRequestFormRecipient_Temp instance)
         {
             // NULL columns map to 0, false or "", so after a read a null string cannot be told
-            // from an empty one. PermissionDescription and KVKKPermissionDescription are not read.
+            // from an empty one; the two descriptions keep NULL as null.
             instance.ListRecipientId = reader["ListRecipientId"] == DBNull.Value ? (Int32)0 : (Int32)reader["ListRecipientId"];
             instance.UserId = reader["UserId"] == DBNull.Value ? (Int32)0 : (Int32)reader["UserId"];
             instance.PermitRequestFormId = reader["PermitRequestFormId"] == DBNull.Value ? (Int32)0 : (Int32)reader["PermitRequestFormId"];
@@ -169,6 +169,8 @@ namespace SMSCenter.Users.PermitRequestForms
 			// InvalidCastException.
 			instance.permissionStatus = reader["PermissionStatus"] == DBNull.Value ? (Byte)0 : (Byte)reader["PermissionStatus"];
             instance.kVKKPermissionStatus = reader["KVKKPermissionStatus"] == DBNull.Value ? (Byte)0 : (Byte)reader["KVKKPermissionStatus"];
+            instance.PermissionDescription = reader["PermissionDescription"] == DBNull.Value ? null : (String)reader["PermissionDescription"];
+            instance.KVKKPermissionDescription = reader["KVKKPermissionDescription"] == DBNull.Value ? null : (String)reader["KVKKPermissionDescription"];
             instance.CreatedBy = reader["CreatedBy"] == DBNull.Value ? (Int32)0 : (Int32)reader["CreatedBy"];
         }
 
