@@ -787,11 +787,11 @@ BEGIN
 END //
 DELIMITER ;
 
--- Stores the recipient under the id the caller reserved (the last one reserved) and adds it to p_ListId. The caller
+-- Stores the recipient under the id the caller reserved and sends (p_ListRecipientId) and adds it to p_ListId. The caller
 -- checks nothing for a number already in the list, so a second create of the same number is a second recipient.
 DROP PROCEDURE IF EXISTS AddressListRecipient_Create;
 DELIMITER //
-CREATE PROCEDURE AddressListRecipient_Create(IN p_UserId INT, IN p_Name VARCHAR(100), IN p_Surname VARCHAR(100),
+CREATE PROCEDURE AddressListRecipient_Create(IN p_ListRecipientId INT, IN p_UserId INT, IN p_Name VARCHAR(100), IN p_Surname VARCHAR(100),
     IN p_MobilePhone VARCHAR(50), IN p_FixedMobilePhone VARCHAR(50), IN p_Email VARCHAR(255), IN p_TcKimlik VARCHAR(11),
     IN p_VergiNo VARCHAR(10), IN p_Birthdate DATETIME, IN p_Gender VARCHAR(10), IN p_CreateDate DATETIME,
     IN p_UpdateDate DATETIME, IN p_IsActiveSms TINYINT(1), IN p_IsActiveMail TINYINT(1), IN p_IsActiveMms TINYINT(1),
@@ -799,17 +799,15 @@ CREATE PROCEDURE AddressListRecipient_Create(IN p_UserId INT, IN p_Name VARCHAR(
     IN p_IsActiveCallCenter TINYINT(1), IN p_PermissionStatus TINYINT UNSIGNED, IN p_KVKKPermissionStatus TINYINT UNSIGNED,
     IN p_Description VARCHAR(250), IN p_CreatedBy INT, IN p_ListId INT)
 BEGIN
-    DECLARE v_Id INT;
-    SELECT LastId INTO v_Id FROM AddressListRecipientKey WHERE KeyId = 1;
     INSERT INTO AddressListRecipient (ListRecipientId, UserId, Name, Surname, MobilePhone, FixedMobilePhone, Email,
         TcKimlik, VergiNo, Gender, Birthdate, CreateDate, UpdateDate, IsActiveSms, IsActiveMail, IsActiveMms, IsActiveIvr,
         IsActivePush, IsActiveWhatsapp, IsActiveCallCenter, PermissionStatus, KVKKPermissionStatus, Description, CreatedBy)
-    VALUES (v_Id, p_UserId, p_Name, p_Surname, p_MobilePhone, p_FixedMobilePhone, p_Email, p_TcKimlik, p_VergiNo,
+    VALUES (p_ListRecipientId, p_UserId, p_Name, p_Surname, p_MobilePhone, p_FixedMobilePhone, p_Email, p_TcKimlik, p_VergiNo,
         p_Gender, p_Birthdate, IFNULL(p_CreateDate, NOW()), p_UpdateDate, p_IsActiveSms, p_IsActiveMail, p_IsActiveMms,
         p_IsActiveIvr, p_IsActivePush, p_IsActiveWhatsapp, p_IsActiveCallCenter, IFNULL(p_PermissionStatus, 0),
         IFNULL(p_KVKKPermissionStatus, 0), p_Description, p_CreatedBy);
     IF p_ListId IS NOT NULL AND p_ListId <> 0 THEN
-        INSERT IGNORE INTO RecipientList (ListId, ListRecipientId, CreateDate) VALUES (p_ListId, v_Id, NOW());
+        INSERT IGNORE INTO RecipientList (ListId, ListRecipientId, CreateDate) VALUES (p_ListId, p_ListRecipientId, NOW());
         CALL AddressList_Recount(p_ListId, NOW());
     END IF;
 END //

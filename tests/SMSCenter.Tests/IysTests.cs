@@ -96,6 +96,11 @@ namespace SMSCenter.Tests
             int history = (int)MainSystem.Context.Databases.AddressBook.ExecuteDataTable("SELECT Id FROM AddressListRecipientIYSOrgActivationHistory WHERE RequestId=@RequestId",
                 CommandType.Text, new[] { new SqlParameter("@RequestId", reported.RequestId.ToString()) }).Rows[0][0];
             Assert.Contains(Lists.AddressListRecipient_GetIYSOrgActivationHistoryDetail(history), r => r.ListRecipientId == recipient.ListRecipientId);
+            // a request whose sub-request id has not come yet still reads
+            MainSystem.Context.Databases.AddressBook.ExecuteNonQuery("UPDATE AddressListRecipientIYSOrgActivationDetails SET SubRequestId = NULL WHERE Id=@Id",
+                CommandType.Text, new SqlParameter("@Id", reported.Id));
+            Assert.Equal(Guid.Empty, Lists.GetRecipientIYSOrgActivationDetails(brand.Value.UserId, recipient.ListRecipientId).Single().SubRequestId);
+            Assert.Contains(Lists.GetIYSOrgHistoryDetailsBetweenDate(brand.Value.UserId, DateTime.Now.AddHours(-1), DateTime.Now.AddHours(1)), d => d.Id == reported.Id);
         }
 
         [Fact]

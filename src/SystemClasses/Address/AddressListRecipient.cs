@@ -372,17 +372,15 @@ namespace SMSCenter.SystemClasses.Address
         /// <returns>created affected count</returns>
         public int Create(int listId)
         {
-            // The key is reserved through AddressListRecipient_GetPrimaryKey before the insert, so
-            // ListRecipientId is known on the client and is not sent back by the procedure. A
-            // failed insert leaves that key unused.
+            // The key is reserved through AddressListRecipient_GetPrimaryKey before the insert and
+            // sent with it, so ListRecipientId is known on the client and is not sent back by the
+            // procedure. A failed insert leaves that key unused.
             this.ListRecipientId = GetPrimaryKey();
             // CreateDate is set here because AddParameters sends it without a MinValue-to-NULL
             // mapping.
             this.CreateDate = DateTime.Now;
 
-            // AllExceptPrimaryKey leaves out @ListRecipientId, even though the key was just
-            // reserved above.
-            List<SqlParameter> plst = AddParameters(CMFNET.CommonLibrary.Data.DalAddParameters.AllExceptPrimaryKey);
+            List<SqlParameter> plst = AddParameters(CMFNET.CommonLibrary.Data.DalAddParameters.All);
 			// @ListId is not part of the entity's parameters and is added only for the create
 			// procedure.
 			plst.Add(new SqlParameter("@ListId",listId){Direction=ParameterDirection.Input});
@@ -845,7 +843,7 @@ namespace SMSCenter.SystemClasses.Address
                         RequestId = _reader["RequestId"] == DBNull.Value ? Guid.Empty : Guid.Parse(_reader["RequestId"].ToString()),
                         RequestStatus = requestStatus,
                         Status = (SMSCenter.IYSOrg.EAddressListRecipientIYSOrgActivationDetailStatus)Enum.Parse(typeof(SMSCenter.IYSOrg.EAddressListRecipientIYSOrgActivationDetailStatus), _reader["Status"].ToString()),
-                        SubRequestId = _reader["RequestId"] == DBNull.Value ? Guid.Empty : Guid.Parse(_reader["SubRequestId"].ToString()),
+                        SubRequestId = _reader["SubRequestId"] == DBNull.Value ? Guid.Empty : Guid.Parse(_reader["SubRequestId"].ToString()),
                         TransactionId = _reader["SubRequestId"].ToString(),
                         Description = _reader["Description"].ToString()
                     };
@@ -904,7 +902,7 @@ namespace SMSCenter.SystemClasses.Address
                         RequestId = _reader["RequestId"] == DBNull.Value ? Guid.Empty : Guid.Parse(_reader["RequestId"].ToString()),
                         RequestStatus = requestStatus,
                         Status = (SMSCenter.IYSOrg.EAddressListRecipientIYSOrgActivationDetailStatus)Enum.Parse(typeof(SMSCenter.IYSOrg.EAddressListRecipientIYSOrgActivationDetailStatus), _reader["Status"].ToString()),
-                        SubRequestId = _reader["RequestId"] == DBNull.Value ? Guid.Empty : Guid.Parse(_reader["SubRequestId"].ToString()),
+                        SubRequestId = _reader["SubRequestId"] == DBNull.Value ? Guid.Empty : Guid.Parse(_reader["SubRequestId"].ToString()),
                         TransactionId = _reader["SubRequestId"].ToString(),
                         Description = _reader["Description"].ToString()
                     };
@@ -963,7 +961,7 @@ namespace SMSCenter.SystemClasses.Address
                         RequestId = _reader["RequestId"] == DBNull.Value ? Guid.Empty : Guid.Parse(_reader["RequestId"].ToString()),
                         RequestStatus = requestStatus,
                         Status = (SMSCenter.IYSOrg.EAddressListRecipientIYSOrgActivationDetailStatus)Enum.Parse(typeof(SMSCenter.IYSOrg.EAddressListRecipientIYSOrgActivationDetailStatus), _reader["Status"].ToString()),
-                        SubRequestId = _reader["RequestId"] == DBNull.Value ? Guid.Empty : Guid.Parse(_reader["SubRequestId"].ToString()),
+                        SubRequestId = _reader["SubRequestId"] == DBNull.Value ? Guid.Empty : Guid.Parse(_reader["SubRequestId"].ToString()),
                         TransactionId = _reader["SubRequestId"].ToString(),
                         Description = _reader["Description"].ToString()
                     };
