@@ -122,6 +122,8 @@ namespace SMSCenter.Tests
             LocationSmsMap read = helper.readLocationSms(stored, lbs);
             Assert.Equal(("Hos geldiniz", "3"), (read.SmsText, read.MaxMsisdnCount));
             Assert.Equal(indoor.Select(a => a.AreaName), read.AreaList.Select(a => a.AreaName));
+            // a campaign the service doesn't know: its error is kept
+            Assert.Equal("-1448", helper.readLocationSms(new LocationSmsMap { SessionId = registered.SessionId, CampaignId = "LS0" }, lbs).ErrorCode);
         }
 
         [Fact]
@@ -207,6 +209,9 @@ namespace SMSCenter.Tests
                 helper.GetAnswersFromContentOnlyOneSelect(choice.PageId).Select(a => a.Phone + " " + a.Answer).OrderBy(a => a));
             Assert.Equal((2, 1), (helper.MobileInfoPageItem_ReadResultCount(yes.PageItemId).CheckedCount, helper.MobileInfoPageItem_ReadResultCount(yes.PageItemId).UncheckedCount));
             Assert.Equal(3, helper.MobileInfoResult_Read(info.InfoId).PostedCount);
+            // a full number's post is found for its completion date
+            helper.MobileInfoPost_UpdatePostDate(info.InfoId, numbers[2], DateTime.Today);
+            Assert.Equal(DateTime.Today, helper.MobileInfoPost_GetListByInfoId(info.InfoId).Single(p => p.Msisdn == numbers[2]).CompleteDate);
         }
 
         /// <summary>A TCKN with right check digits.</summary>

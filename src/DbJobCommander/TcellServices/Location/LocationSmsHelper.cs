@@ -504,10 +504,6 @@ namespace SMSCenter.DbJobCommander.TcellServices.Location
             _campaign.readCampaign(ref _campaignData);
             _campaign.Close();
 
-            // readCampaign fills the map from the response before the status is checked. A failed
-            // read can still change fields if the response carries attributes.
-            _locationSmsMap = loadMessageAttributes(_locationSmsMap, _campaignData, _lbsUser);
-
             if (_campaignData.TSOresult.statusCode != "0")
             {
                 _locationSmsMap.StatusCode = _campaignData.TSOresult.statusCode;

@@ -211,7 +211,7 @@ namespace SMSCenter.DbJobCommander.TcellServices.MobileInfo
         /// <summary>
         /// Narrow update that sets only the post date for one recipient of one survey.
         /// </summary>
-        public int MobileInfoPost_UpdatePostDate(int infoId, int msisdn, DateTime postDate)
+        public int MobileInfoPost_UpdatePostDate(int infoId, string msisdn, DateTime postDate)
         {
             TcellMobileInfoPost _mobileInfoPost = new TcellMobileInfoPost();
 

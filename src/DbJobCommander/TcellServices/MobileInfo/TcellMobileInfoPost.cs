@@ -188,7 +188,7 @@ namespace SMSCenter.DbJobCommander.TcellServices.MobileInfo
         /// <param name="msisdn"></param>
         /// <param name="completeDate"></param>
         /// <returns></returns>
-        public int UpdatePostDate(int infoId, int msisdn, DateTime completeDate)
+        public int UpdatePostDate(int infoId, string msisdn, DateTime completeDate)
         {
             // These parameters are built directly rather than through AddParameters, so none of
             // the instance fields are used.
