@@ -330,15 +330,14 @@ namespace SMSCenter.Gateway.Gateways.TelvirixCorp
         }
 
         /// <summary>
-        /// Built from local time to tenths of a second, then order id and message id, cut to 18
-        /// digits so it fits a long. Example: "202401021530451" + "12" + "345" gives 20 digits,
-        /// truncated to "202401021530451123". Long ids are cut away, so two recipients created in
-        /// the same tenth with similar ids can get the same value.
+        /// Built from local time to tenths of a second, then order id and message id, cut to its
+        /// last 18 digits so it fits a long. Example: "202401021530451" + "12" + "345" gives 20
+        /// digits, cut to "240102153045112345". The leading time digits go, the ids are kept.
         /// </summary>
         private long GenerateLongUniqueNumericId(int messageId, int orderId)
         {
             string id = DateTime.Now.ToString("yyyyMMddHHmmssf") + orderId + messageId;
-            id = id.Length > 18 ? id.Substring(0, 18) : id;
+            id = id.Length > 18 ? id.Substring(id.Length - 18) : id;
             return long.Parse(id);
         }
 

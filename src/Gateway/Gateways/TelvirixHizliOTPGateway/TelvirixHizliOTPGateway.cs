@@ -378,9 +378,8 @@ namespace SMSCenter.Gateway.Gateways.TelvirixHizliOTPGateway
             // 7 and message 12 the result is 202401011230455712.
             string uniqueId = timestamp + orderId.ToString() + messageId.ToString();
 
-            // Cutting to 18 digits can drop part of the ids, so two recipients in the same tenth
-            // of a second may get the same value.
-            uniqueId = uniqueId.Length > 18 ? uniqueId.Substring(0, 18) : uniqueId; // Limit to 18 digits so the value fits in a long
+            // Cutting to the last 18 digits drops leading time digits and keeps the ids whole.
+            uniqueId = uniqueId.Length > 18 ? uniqueId.Substring(uniqueId.Length - 18) : uniqueId; // Limit to 18 digits so the value fits in a long
 
             return long.Parse(uniqueId);
         }

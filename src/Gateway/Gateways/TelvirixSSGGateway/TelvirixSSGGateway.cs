@@ -243,16 +243,15 @@ namespace SMSCenter.Gateway.Gateways.TelvirixSSGGateway
         /// Builds a numeric id from the local time stamp "yyyyMMddHHmmssf" (15 digits), then the
         /// order id, then the message id, all as text. It is cut to 18 digits so that long.Parse
         /// cannot overflow, since a long holds at most 19 digits. For example, a 15-digit stamp
-        /// with order id 4567 and message id 89 gives 15 + 4 + 2 = 21 digits; only the first 18 are
-        /// kept, so the id ends in "456" and the message id is dropped entirely.
+        /// with order id 4567 and message id 89 gives 15 + 4 + 2 = 21 digits; only the last 18 are
+        /// kept, so the first three digits of the stamp go and the id ends in "456789".
         /// </summary>
         private long _generateLongUniqueNumericId(int messageId, int orderId)
         {
             var reportId = DateTime.Now.ToString("yyyyMMddHHmmssf") + orderId + messageId;
-            // Only the first 18 characters survive, so the stamp is always kept whole and only 3
-            // digits are left for the order and message ids. Two recipients whose ids share those
-            // 3 leading digits in the same tenth of a second get the same value.
-            reportId = (reportId.Length > 18) ? reportId.Substring(0, 18) : reportId;
+            // Only the last 18 characters survive, so the order and message ids are kept whole
+            // and the leading digits of the stamp are dropped.
+            reportId = (reportId.Length > 18) ? reportId.Substring(reportId.Length - 18) : reportId;
             return long.Parse(reportId);
         }
 

@@ -245,15 +245,14 @@ namespace SMSCenter.Gateway.Gateways.TelvirixSSGOTPGateway
 
 
         /// <summary>
-        /// The id is the local time to tenths of a second, then orderId, then messageId, cut to 18
-        /// digits so it fits in a long. For example, "202401021530459" + "12" + "345" becomes
-        /// "202401021530459123". The cut can drop the messageId digits, so two ids in the same
-        /// tenth of a second can match.
+        /// The id is the local time to tenths of a second, then orderId, then messageId, cut to its
+        /// last 18 digits so it fits in a long. For example, "202401021530459" + "12" + "345"
+        /// becomes "240102153045912345": the leading time digits go, the ids are kept.
         /// </summary>
         private long _generateLongUniqueNumericId(int messageId, int orderId)
         {
             var id = DateTime.Now.ToString("yyyyMMddHHmmssf") + orderId.ToString() + messageId.ToString();
-            id = id.Length > 18 ? id.Substring(0, 18) : id; // substring to 18 digit
+            id = id.Length > 18 ? id.Substring(id.Length - 18) : id; // substring to 18 digit
             return long.Parse(id); // Return long
         }
 
