@@ -543,7 +543,7 @@ namespace SMSCenter.Gateway.Incoming
         public void SendAutoReplyMessageIYS(Users.User user, IncomingMessageIYS message, string autoReplyMessageText, string originator, bool sendByOTP)
         {
             string redirectUrl = user.Settings.RedirectServerUrl ?? string.Empty;
-            string serverUrl = "";
+            string serverUrl = "https://user.smsplatform.example";
 
             if (redirectUrl.Contains("panel.") || redirectUrl.Contains("user6."))
             {

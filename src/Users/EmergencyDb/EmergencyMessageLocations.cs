@@ -22,12 +22,12 @@ namespace SMSCenter.Users.EmergencyDb
         {
             SqlParameter[] parameters = {
                 new SqlParameter("@Id", SqlDbType.Int) {Direction = ParameterDirection.Output},
-                new SqlParameter("@JobId", JobId) {Direction = ParameterDirection.Input},
-                new SqlParameter("@RecipientId", RecipientId) {Direction = ParameterDirection.Input},       
-                new SqlParameter("@Title", Title) {Direction = ParameterDirection.Input},       
-                new SqlParameter("@Latitude", Latitude) {Direction = ParameterDirection.Input},
-                new SqlParameter("@Longitude", Longitude) {Direction = ParameterDirection.Input},
-                new SqlParameter("@RecivedDate", RecivedDate) {Direction = ParameterDirection.Input},
+                new SqlParameter("@JobId", (object) JobId ?? DBNull.Value) {Direction = ParameterDirection.Input},
+                new SqlParameter("@RecipientId", (object) RecipientId ?? DBNull.Value) {Direction = ParameterDirection.Input},       
+                new SqlParameter("@Title", (object) Title ?? DBNull.Value) {Direction = ParameterDirection.Input},       
+                new SqlParameter("@Latitude", (object) Latitude ?? DBNull.Value) {Direction = ParameterDirection.Input},
+                new SqlParameter("@Longitude", (object) Longitude ?? DBNull.Value) {Direction = ParameterDirection.Input},
+                new SqlParameter("@RecivedDate", (object) RecivedDate ?? DBNull.Value) {Direction = ParameterDirection.Input},
             };
 
             int ret = MainSystem.Context.Databases.System.ExecuteNonQuery("usp_EmergencyMessageLocations_Create", CommandType.StoredProcedure, parameters);
